@@ -8,7 +8,6 @@ using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.Components;
 
 /// <summary>
 /// Level-editor button that opens a deck panel (All / Board / Choix) and, in Choix mode, a second

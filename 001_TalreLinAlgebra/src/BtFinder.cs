@@ -336,7 +336,7 @@ public class BtFinder : DBButton
             bool flag = false;
             Dictionary<string, object> dictionary = (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(FileUtility.LoadFileInTxt(files[i].FullName, false)))["config"];
             LevelPrototype levelPrototype = new LevelPrototype();
-            levelPrototype.SetDataFromJson(dictionary, _editor: true);
+            levelPrototype.SetDataFromJson(dictionary, true);
             if (GUI.Button(new Rect(20f * ScPlayEditor2.m_AdaptToScreen, 10f * ScPlayEditor2.m_AdaptToScreen + (float)i * (50f * ScPlayEditor2.m_AdaptToScreen), 30f * ScPlayEditor2.m_AdaptToScreen, 40f * ScPlayEditor2.m_AdaptToScreen), i.ToString()))
             {
                 flag = true;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.App.Zenject;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Fx;
 using TalreLin.Algebra.Menus.Intro;

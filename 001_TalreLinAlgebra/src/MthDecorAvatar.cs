@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Server;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.App.Zenject;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 using TalreLin.Algebra.Localization;

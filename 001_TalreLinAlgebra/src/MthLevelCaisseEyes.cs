@@ -25,7 +25,7 @@ public class MthLevelCaisseEyes
             int nCard = UnityEngine.Random.Range(0, LCardX.Count);
 
             CardElementString cex = LCardX[nCard] as CardElementString;
-            if (cex != null && cex.prototype.m_CardType == CardPrototype.Type.Element)
+            if (cex != null && cex.prototype.m_CardType == CardPrototype.CardType.Pokemon)
             {
                 // Only an "-x" card is drawn with negative eyes.
                 m_ACE.m_IsCardNegative = cex.m_StrValue == "-x";

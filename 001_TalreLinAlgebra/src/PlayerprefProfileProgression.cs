@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TalreLin.Algebra.Core.Progression;
-using TalreLin.Algebra.Core.Progression.Sorter;
 using UnityEngine;
 
 [Serializable]
@@ -53,7 +52,7 @@ public class PlayerprefProfileProgression
 		bundleList3.name = "AppDB2";
 
 		bundleList1.lockState = LockState.Opened;
-		bundleList2.lockState = UnlockedPractice?LockState.Opened:LockState.Closed;
+		bundleList2.lockState = UnlockedPractice?LockState.Opened:LockState.Locked;
 		bundleList3.lockState = LockState.Opened;
 
 		progression.practiceUnlocked = UnlockedPractice;

@@ -1,7 +1,7 @@
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Algebra.Utilities.Interpolation;
+using static TalreLin.Algebra.Utilities.Interpolation;
 using UnityEngine;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 

@@ -9,6 +9,8 @@ public class PrefMgr
     {
         DB,
         Dream,
+        MISSION_OMI,
+        CaisseMagique,
         Max
     }
 

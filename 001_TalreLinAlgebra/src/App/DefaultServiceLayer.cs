@@ -6,12 +6,19 @@ namespace TalreLin.Algebra.App
 {
     public class DefaultServiceLayer : IAppContextServiceLayer
     {
-        private readonly Zenject.DiContainer container;
+        private readonly global::Zenject.DiContainer container;
         /// <summary>
         /// Every call site gets this one fixed profile; its constructor arguments are kept as they
         /// are.
         /// </summary>
         private readonly IProfile profile = new Profile("auto", "auto");
+
+        public DefaultServiceLayer(global::Zenject.DiContainer container)
+        {
+            this.container = container;
+            container.BindInstance(profile);
+            container.BindInstance(new TalreLin.AccountServices.Profiles.Views.ProfileViewData());
+        }
 
         public void GoToParentArea()
         {

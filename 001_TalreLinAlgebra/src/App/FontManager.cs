@@ -1,5 +1,4 @@
 using TalreLin.Algebra.Localization;
-using TalreLin.Utilities;
 using UnityEngine;
 using Zenject;
 
@@ -12,6 +11,10 @@ namespace TalreLin.Algebra.App {
             Title,
             Tuto
         };
+
+        public static class Align {
+            public const int CENTERED = 2;
+        }
 
         [Inject] private AppStatusManager appStatusManager;
         [Inject] private TextManager textManager;

@@ -17,7 +17,7 @@ namespace TalreLin.Algebra.App
     /// The platform/technology dependant main entry-point for LGE.
     /// </summary>
     [UsedImplicitly]
-    public class ProfileContext : Zenject.MonoInstaller
+    public class ProfileContext : global::Zenject.MonoInstaller
     {
         public static ProfileContext Instance { get; private set; }
         [Inject] private IProfile profile;

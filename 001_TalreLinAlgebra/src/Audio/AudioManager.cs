@@ -114,7 +114,7 @@ namespace TalreLin.Algebra.Audio
             m_MusicSource.Stop();
         }
 
-        public static AudioSource PlayClip2D(AudioClip _clip, float _volume)
+        public static AudioSource PlayClip2D(AudioClip _clip, float _volume = 1f)
         {
             if (!soundEffectEnabled)
             {
@@ -145,7 +145,7 @@ namespace TalreLin.Algebra.Audio
             return source;
         }
 
-        public static AudioSource PlayClip2D(string _SoundName, float _volume)
+        public static AudioSource PlayClip2D(string _SoundName, float _volume = 1f)
         {
             // The name is a path under a Resources folder; a missing clip gives null, and nothing
             // plays.

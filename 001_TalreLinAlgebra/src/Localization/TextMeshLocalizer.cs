@@ -19,9 +19,9 @@ namespace TalreLin.Algebra.Localization
 
         }
 
-        [Zenject.Inject]
+        [global::Zenject.Inject]
         private TalreLin.Algebra.App.AppStatusManager appStatusManager;
-        [Zenject.Inject]
+        [global::Zenject.Inject]
         private TalreLin.Algebra.Localization.TextManager textManager;
 
         /// <summary>

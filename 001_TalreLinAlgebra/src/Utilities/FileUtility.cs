@@ -1,3 +1,4 @@
+#pragma warning disable SYSLIB0011 // BinaryFormatter is obsolete in .NET; the Unity code still uses it here
 using System;
 using System.IO;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace TalreLin.Algebra.Utilities
 {	
-	public class GeometryUtility
+	public static class GeometryUtility
 	{
 		static Vector2 ComputeOrtho(Vector2 _V0)
 		{
@@ -80,7 +80,7 @@ namespace TalreLin.Algebra.Utilities
 		/// <returns>The rect.</returns>
 		/// <param name="_Src">_ source rect.</param>
 		/// <param name="_Fact">_ _ fact.</param>
-		public static Rect ZoomRect(Rect _Src, float _Fact)
+		public static Rect ZoomRect(this Rect _Src, float _Fact)
 		{
 			Rect _ReturnR = _Src;
 			

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Visuals;
 
 using TalreLin.LegacyGUIElements;
 

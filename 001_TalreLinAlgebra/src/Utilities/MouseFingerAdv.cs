@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Visuals;
 
 
 namespace TalreLin.Algebra.Utilities

@@ -5,7 +5,6 @@ using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Localization;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Visuals;
 using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
 using Zenject;
@@ -238,7 +237,7 @@ namespace TalreLin.Algebra.Utilities
                 }
 
                 // currentLevel is the index into GetLevelsData of the chapter now loaded.
-                IDictionary<string, object> levelData = LevelBank.Instance.GetLevelsData()[currentLevel];
+                IDictionary<string, object> levelData = (IDictionary<string, object>)LevelBank.Instance.GetLevelsData()[currentLevel];
                 ProfileContext.Instance.LevelToLoad = levelData["levelId"] as string;
 
                 sceneContextLoader.LoadSceneAsync("MathPlay");

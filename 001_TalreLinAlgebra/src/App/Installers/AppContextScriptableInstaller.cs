@@ -11,7 +11,6 @@ using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.EquationDecoder;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Localization;
-using TalreLin.Algebra.Services;
 using TalreLin.Algebra.Storage;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Analytics;

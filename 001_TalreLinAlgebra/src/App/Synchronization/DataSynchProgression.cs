@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using VALROVIA.Persistence;
 using TalreLin.Algebra.Core.Progression;
-using TalreLin.Utilities.Extensions;
-using static TalreLin.Utilities.GetMyType;
-using Ralvania.CloudStorage.Client;
 
 namespace TalreLin.Algebra.App.Synchronization
 {

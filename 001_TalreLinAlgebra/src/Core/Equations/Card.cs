@@ -20,7 +20,9 @@ namespace TalreLin.Algebra.Core.Equations
         {
             SameSign,
             OppositeSign,
-            DifferentValue
+            DifferentValue,
+            // Other names for SameSign: the same absolute value with the same sign, so the same value.
+            SameValue = SameSign, Equal = SameSign, Same = SameSign
         }
         // if we want to display a circle around a board subex
         public bool m_ShowBracket;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TalreLin.Algebra.Core.Players;
 
 namespace TalreLin.Algebra.Core.Equations
 {

@@ -105,8 +105,8 @@ namespace TalreLin.Algebra.Core.Equations {
             // Values of 9.5 or more are drawn from two digit textures on top of the base texture.
             if (Mathf.Abs(m_Value) >= 9.5f) {
                 Rect g = GUIUtility.AdaptToScreenRect(GetVisibleCardRect());
-                // Negative numbers get brackets on all types except Solid.
-                bool hasBraces = m_Value < 0 && m_CardType != CardPrototype.CardType.Solid;
+                // Negative numbers get brackets on all types except Pokemon.
+                bool hasBraces = m_Value < 0 && m_CardType != CardPrototype.CardType.Pokemon;
                 _rdraw.width *= 0.5f;
                 _rdraw.height *= 0.5f;
                 // Digits are half size and shifted down by a quarter of the visible card height.
@@ -131,7 +131,7 @@ namespace TalreLin.Algebra.Core.Equations {
                 }
 
                 Rect rTens = new Rect(_rdraw);
-                if (m_CardType != CardPrototype.CardType.Solid) {              
+                if (m_CardType != CardPrototype.CardType.Pokemon) {              
                     rTens.center = new Vector2(_rdraw.center.x + 0.1f * g.width, _rdraw.center.y);
                 } else {
                     rTens.center = new Vector2(_rdraw.center.x + 0.05f * g.width, _rdraw.center.y);
@@ -155,7 +155,7 @@ namespace TalreLin.Algebra.Core.Equations {
                 }
 
                 Rect rUnits = new Rect(_rdraw);
-                if (m_CardType != CardPrototype.CardType.Solid) {              
+                if (m_CardType != CardPrototype.CardType.Pokemon) {              
                     rUnits.center = new Vector2(_rdraw.center.x + 0.4f * g.width, _rdraw.center.y);
                 } else {
                     rUnits.center = new Vector2(_rdraw.center.x + 0.45f * g.width, _rdraw.center.y);

@@ -9,6 +9,7 @@ using TalreLin.Algebra.Core.Actions;
 
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 using GeometryUtility = TalreLin.Algebra.Utilities.GeometryUtility;
+using ActionStandard = TalreLin.Algebra.Core.Actions.ActionStandard;
 
 namespace TalreLin.Algebra.Core.Equations {
     /// <summary>
@@ -467,12 +468,12 @@ namespace TalreLin.Algebra.Core.Equations {
             }
             // Lettre et Transparent Different Level 3
             // Lettre et Transparent et Compatible Level 4
-            if (mcb1.m_CardType == CardPrototype.CardType.Solid) {
+            if (mcb1.m_CardType == CardPrototype.CardType.Pokemon) {
                 if (mcb2.m_CardType == CardPrototype.CardType.Letter || mcb2.m_CardType == CardPrototype.CardType.Transparent) {
                     return false;
                 }
             }
-            if (mcb2.m_CardType == CardPrototype.CardType.Solid) {
+            if (mcb2.m_CardType == CardPrototype.CardType.Pokemon) {
                 if (mcb1.m_CardType == CardPrototype.CardType.Letter || mcb1.m_CardType == CardPrototype.CardType.Transparent) {
                     return false;
                 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic; // List
 using UnityEngine;
 
-using TalreLin.Algebra.Core.Operations;
 using TalreLin.Algebra.Core.Levels;
 
 namespace TalreLin.Algebra.Core.Equations

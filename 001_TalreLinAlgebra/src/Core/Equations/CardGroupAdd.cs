@@ -1,4 +1,3 @@
-using TalreLin.Algebra.Core.Card;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using TalreLin.Algebra.Core.Card;
 using TalreLin.Algebra.Core.Rules.Tool;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TalreLin.Algebra.Core.Library;
 
 namespace TalreLin.Algebra.Core.Equations
 {

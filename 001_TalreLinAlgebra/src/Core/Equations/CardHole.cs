@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using TalreLin.Algebra.Core.Library;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;

@@ -10,8 +10,8 @@ namespace TalreLin.Algebra.Core.Equations
 [System.Serializable]
 public class CardLine : Card
 {
-	public Card m_LeftSide=new Card();
-	public Card m_RightSide=new Card();
+	public CardGroupAdd m_LeftSide=new CardGroupAdd();
+	public CardGroupAdd m_RightSide=new CardGroupAdd();
 	public string m_EqualSign=" = ";
 	public Rect m_REqualSign;
 	public bool m_IsInLine=true;
@@ -115,9 +115,9 @@ public class CardLine : Card
 	  CardLine meql=new CardLine();
 	  // Sides are cloned deeply and re-parented to the new line. Drawing state such as
 	  // m_REqualSign and m_IsInLine is not copied.
-	  meql.m_LeftSide=this.m_LeftSide.Clone();
+	  meql.m_LeftSide=(CardGroupAdd)this.m_LeftSide.Clone();
 	  meql.m_LeftSide.parent=meql;
-	  meql.m_RightSide=this.m_RightSide.Clone();
+	  meql.m_RightSide=(CardGroupAdd)this.m_RightSide.Clone();
 	  meql.m_RightSide.parent=meql;
 
 	  return meql;

@@ -4,7 +4,6 @@ using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Activity;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Utilities.Log;
-using TalreLin.Core;
 using Logger = TalreLin.Algebra.Utilities.Log.Logger;
 
 namespace TalreLin.Algebra.Core.Equations {

@@ -5,9 +5,7 @@ using UnityEngine;
 using Zenject;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.Core.Game;
 using TalreLin.Algebra.Core.Activity;
-using TalreLin.Core;
 
 namespace TalreLin.Algebra.Core.Equations
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Algebra.Core.Detune;
 using UnityEngine;
 using Zenject;
 using TalreLin.Algebra.Core.Progression;
@@ -78,7 +77,7 @@ namespace TalreLin.Algebra.Core.Levels
 			IDictionary<string, object> levelMap;
 			levelMap = FindLevelData (levelId);
 
-			LevelPrototype level = LevelPrototype.BuildFromJson (levelMap, fileName, levelId, onCreateEquation: onCreateEquation);
+			LevelPrototype level = LevelPrototype.BuildFromJson (levelMap, fileName, levelId, onCreateEquation);
 			return level;
 		}
 

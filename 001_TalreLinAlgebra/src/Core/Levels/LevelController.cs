@@ -5,11 +5,8 @@ using System.Collections.Generic;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Rules.Tool;
 using TalreLin.Algebra.Core.Modes;
-using TalreLin.Algebra.Core.Simplifications;
-using TalreLin.Algebra.Core.FuncMth;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.EquationDecoder;
-using TalreLin.Algebra.Core.ClueGenerator;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionCard;
@@ -22,12 +19,10 @@ using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Menus;
 using TalreLin.Algebra.Menus.Tests;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Gameplay;
-using LineInfo = TalreLin.Algebra.Core.Equations.CardLine.LineInfo;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
-using TalreLin.Algebra.Core.EquationInvariants;
 using System.Linq;
 using TalreLin.Algebra.Core.Equations.History;
+using ActionStandard = TalreLin.Algebra.Core.Actions.ActionStandard;
 
 namespace TalreLin.Algebra.Core.Levels
 {
@@ -140,7 +135,7 @@ namespace TalreLin.Algebra.Core.Levels
 			displayManager = new DisplayManager(this);
 
 			//Test pour la synchro, il faut déjà récupérer le levelName
-			if (LevelTypeUtility.levelType == LevelType.Editor)
+			if (LevelTypeUtility.levelType == LevelTypeUtility.LevelType.Editor)
 			{
 				levelPrototype = ScPlayEditor2.m_LvlPtoEdition;
 			}
@@ -202,7 +197,7 @@ namespace TalreLin.Algebra.Core.Levels
 
 			//Put cards in m_CardGroupDeck
 			CardGroupDeck.setFullDeckValue(false);
-			if(levelPrototype.m_DeckMode == LevelPrototype.DeckMode.Full)
+			if(levelPrototype.m_DeckMode == LevelPrototype.DeckMode.All)
 				CardGroupDeck.setFullDeckValue(true);
 			else if(levelPrototype.m_DeckMode == LevelPrototype.DeckMode.Selected)
 			{
@@ -226,7 +221,7 @@ namespace TalreLin.Algebra.Core.Levels
 			CreateDeckPosition();
 			// The Full deck is paged through a button, so one simulated click shows its first
 			// page.
-			if(levelPrototype.m_DeckMode == LevelPrototype.DeckMode.Full)
+			if(levelPrototype.m_DeckMode == LevelPrototype.DeckMode.All)
 				CardGroupDeck.m_BtDeckNext.SimulClicked();
 
 			
@@ -236,7 +231,7 @@ namespace TalreLin.Algebra.Core.Levels
 				int l_NbCardBubble = 0;
 				m_CardGroupDeck.CountCard(ref l_NbCardBubble, (typeof(CardElementBubble)));
 				//Bubble are necessary
-				if( levelPrototype.m_DeckMode != LevelPrototype.DeckMode.Full && l_NbCardBubble == 0)
+				if( levelPrototype.m_DeckMode != LevelPrototype.DeckMode.All && l_NbCardBubble == 0)
 				{
 					for (int i = 0; i < levelPrototype.m_LRule.Count; i++)
 					{
@@ -289,7 +284,7 @@ namespace TalreLin.Algebra.Core.Levels
 
 			CardFuncBracket.GetInstance().Start();
 
-			if(PrefMgr.m_Game == Game.CaisseMagique )
+			if(PrefMgr.m_Game == PrefMgr.Game.CaisseMagique )
 				MthLevelCaisseEyes.StartEyes();
 			if (AppStatusManager.editorMode == AppStatusManager.EditorMode.Debug)
 				mouseController.m_TouchPosTex = Resources.Load("Images/Fx/DebugRect") as Texture2D;
@@ -364,7 +359,7 @@ namespace TalreLin.Algebra.Core.Levels
 			float l_DeckWidth = (AppStatusManager.CardSize + 20) * l_Count;
 
 			float DeckWidth = 0;
-			if (ScPlayBase.m_CurrentScene is ScPlayEditor2 && ScPlayEditor2.m_EditorMode == ScPlayEditor2.EditorMode.Default )
+			if (ScPlayBase.m_CurrentScene is ScPlayEditor2 && ScPlayEditor2.m_EditorMode == ScPlayEditor2.EditorMode.Edition )
 				board.m_RectDeck.width = GUIUtility.IpadScreen.x * 35/100;
 			else
 				board.m_RectDeck.width = GUIUtility.IpadScreen.x * 65/100;
@@ -505,7 +500,7 @@ namespace TalreLin.Algebra.Core.Levels
 			if( (UnityEngine.Object)root == null )
 				m_EqtLineList.FixedUpdate();
 
-			if( PrefMgr.m_Game == Game.CaisseMagique )
+			if( PrefMgr.m_Game == PrefMgr.Game.CaisseMagique )
 				MthLevelCaisseEyes.FixedUpdate();
 
 			CardFuncBracket.GetInstance().FixedUpdate();

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Tutorials.Levels.AdaptivePath.Exercises;
-using TalreLin.Algebra.Core.App;
 using System.Linq;
 
 

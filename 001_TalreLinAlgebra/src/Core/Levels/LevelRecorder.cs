@@ -10,7 +10,6 @@ using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
-using TalreLin.Algebra.Dev;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 namespace TalreLin.Algebra.Core.Levels
 {

@@ -9,7 +9,7 @@ namespace TalreLin.Algebra.Core.Levels{
     {
         public enum LevelType
         {
-            Editor, Game, GameNoHelp
+            Editor, Game, GameNoHelp, None
         }
         public static LevelType levelType = LevelType.Game;
     }

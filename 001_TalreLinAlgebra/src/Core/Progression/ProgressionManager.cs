@@ -1,5 +1,3 @@
-using TalreLin.AccountServices.Utilities;
-using VALROVIA.Core;
 using VALROVIA.Persistence;
 using Zenject;
 

@@ -7,7 +7,6 @@ using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities;
 
-using TalreLin.Persistence;
 using UnityEngine;
 
 namespace TalreLin.Algebra.Core.Rules

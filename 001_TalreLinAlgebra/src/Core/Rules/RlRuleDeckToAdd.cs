@@ -239,7 +239,7 @@ namespace TalreLin.Algebra.Core.Rules
 			}
             // Without guidance, or in the editor's play mode, there is no mirrored move to show or
             // require.
-            if (!LevelController.instance.levelPrototype.m_Guidance || (ScPlayBase.m_CurrentScene is ScPlayEditor2 && ScPlayEditor2.m_EditorMode == ScPlayEditorGizmoEditor2.Mode.Playing))
+            if (!LevelController.instance.levelPrototype.m_Guidance || (ScPlayBase.m_CurrentScene is ScPlayEditor2 && ScPlayEditor2.m_EditorMode == ScPlayEditor2.EditorMode.PlayTest))
             {
                 return true;
             }

@@ -4,10 +4,12 @@ using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Actions.Animation;
-using TalreLin.Algebra.Core.Drawing;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Audio;
+using ActionCard = TalreLin.Algebra.Core.Actions.ActionCard;
+using ActionMisc = TalreLin.Algebra.Core.Actions.ActionMisc;
+using ActionStandard = TalreLin.Algebra.Core.Actions.ActionStandard;
+using Evt = TalreLin.Algebra.Utilities.MouseController.Evt;
 
 namespace TalreLin.Algebra.Core.Rules
 {

@@ -2,10 +2,9 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Actions.Animation;
-using TalreLin.Algebra.Core.Drawing;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Audio;
+using Evt = TalreLin.Algebra.Utilities.MouseController.Evt;
 namespace TalreLin.Algebra.Core.Rules
 {
 	public class RlRuleDeckToDiv : RlRuleDeckToMultOrDiv  
@@ -68,7 +67,7 @@ namespace TalreLin.Algebra.Core.Rules
                         downRect = m_RSTFound.m_SnapToSee.GetVisibleCardRect();
                     }
                     
-                    Rect middleRect = m_MultDivResources.DrawDivisionBarBetween( upRect, downRect, m_RSTFound.m_AssociatedCard.m_ZG2);
+                    m_MultDivResources.DrawDivisionBarBetween( upRect, downRect, m_RSTFound.m_AssociatedCard.m_ZG2);
 
                     m_Logger.Debug( "DrawDivisionBar {0} == {1} == {2}", m_RSTFound, upRect, downRect );
                 }

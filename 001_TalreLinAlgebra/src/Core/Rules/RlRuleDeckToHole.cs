@@ -2,15 +2,13 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Actions;
 
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.Core.Drawing;
-using TalreLin.Algebra.Drawing;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Localization;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Calculus;
-using TalreLin.Algebra.Core.Actions.Animation;
 using TalreLin.Algebra.Audio;
+using ActionCard = TalreLin.Algebra.Core.Actions.ActionCard;
+using Evt = TalreLin.Algebra.Utilities.MouseController.Evt;
 namespace TalreLin.Algebra.Core.Rules
 {
 	/// <summary>

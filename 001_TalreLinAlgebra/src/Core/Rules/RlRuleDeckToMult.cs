@@ -2,8 +2,6 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Actions.Animation;
-using TalreLin.Algebra.Core.Drawing;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Audio;
 namespace TalreLin.Algebra.Core.Rules

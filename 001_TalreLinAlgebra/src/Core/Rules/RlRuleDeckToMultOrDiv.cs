@@ -11,10 +11,11 @@ using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Utilities.Log;
-using TalreLin.Algebra.Utilities.MouseController;
+using static TalreLin.Algebra.Utilities.MouseController;
 using UnityEngine;
 using Logger = TalreLin.Algebra.Utilities.Log.Logger;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
+using ActionCard = TalreLin.Algebra.Core.Actions.ActionCard;
 
 namespace TalreLin.Algebra.Core.Rules
 {
@@ -346,7 +347,7 @@ namespace TalreLin.Algebra.Core.Rules
 
             // For the editor, we only do the action card.
             // So this bool is to avoid saving an empty action.
-            if (!LevelController.instance.levelPrototype.m_Guidance || (ScPlayBase.m_CurrentScene is ScPlayEditor2 && ScPlayEditor2.m_EditorMode == ScPlayEditor2.ModeEditor.ModeEditor_Action))
+            if (!LevelController.instance.levelPrototype.m_Guidance || (ScPlayBase.m_CurrentScene is ScPlayEditor2 && ScPlayEditor2.m_EditorMode == ScPlayEditor2.EditorMode.PlayTest))
                 return true;
 
             AddTheCard_DoConsequences(newCard);
@@ -531,7 +532,7 @@ namespace TalreLin.Algebra.Core.Rules
                     Card mcbToGoin = rst.m_AssociatedCard;
                     // A hidden placeholder card is added to each active term, and the target is
                     // redirected to it so the player's drop replaces the placeholder.
-                    Card mceGauffre = new CardElementString("Gauffre", CardPrototype.CardType.Pokemon);
+                    CardElementString mceGauffre = new CardElementString("Gauffre", CardPrototype.CardType.Pokemon);
                     mceGauffre.m_ShowCard = false;
                     if (mcbToGoin is CardGroupMult)
                     {

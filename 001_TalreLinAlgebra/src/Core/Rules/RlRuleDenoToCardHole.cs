@@ -3,7 +3,7 @@ using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Utilities.MouseController;
+using static TalreLin.Algebra.Utilities.MouseController;
 
 namespace TalreLin.Algebra.Core.Rules
 {

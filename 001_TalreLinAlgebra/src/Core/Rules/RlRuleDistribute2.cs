@@ -5,8 +5,7 @@ using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Logic;
-using TalreLin.Algebra.Utilities.MouseController;
+using static TalreLin.Algebra.Utilities.MouseController;
 using UnityEngine;
 
 namespace TalreLin.Algebra.Core.Rules

@@ -7,6 +7,7 @@ using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
+using ActionStandard = TalreLin.Algebra.Core.Actions.ActionStandard;
 
 
 namespace TalreLin.Algebra.Core.Rules

@@ -7,7 +7,6 @@ using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Equations.Filters;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
@@ -16,6 +15,9 @@ using ActionPlaySound = TalreLin.Algebra.Core.Actions.ActionStandard.ActionPlayS
 using ActionSerie = TalreLin.Algebra.Core.Actions.ActionStandard.ActionSerie;
 using ActionWait = TalreLin.Algebra.Core.Actions.ActionStandard.ActionWait;
 using GeometryUtility = TalreLin.Algebra.Utilities.GeometryUtility;
+using ActionCard = TalreLin.Algebra.Core.Actions.ActionCard;
+using ActionMisc = TalreLin.Algebra.Core.Actions.ActionMisc;
+using ActionStandard = TalreLin.Algebra.Core.Actions.ActionStandard;
 
 namespace TalreLin.Algebra.Core.Rules
 {

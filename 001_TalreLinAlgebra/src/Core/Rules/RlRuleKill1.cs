@@ -6,7 +6,6 @@ using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Equations.Verification;
-using TalreLin.Algebra.Core.History;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Levels;
 

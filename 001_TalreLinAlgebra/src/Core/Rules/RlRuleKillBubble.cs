@@ -5,7 +5,6 @@ using GeometryUtility = TalreLin.Algebra.Utilities.GeometryUtility;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.History;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.App;

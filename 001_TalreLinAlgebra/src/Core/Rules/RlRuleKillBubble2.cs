@@ -3,12 +3,12 @@ using TalreLin.Algebra;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Actions;
-using TalreLin.Algebra.Core.Actions.ActionFunc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Utilities;
+using ActionCard = TalreLin.Algebra.Core.Actions.ActionCard;
 
 namespace TalreLin.Algebra.Core.Rules
 {

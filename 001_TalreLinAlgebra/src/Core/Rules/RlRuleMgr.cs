@@ -2,7 +2,7 @@ using TalreLin.Algebra.App;
 using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Core.Actions.ActionStandard.ActionCounter;
+using static TalreLin.Algebra.Core.Actions.ActionStandard.ActionCounter;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Rules.Tool;
@@ -160,7 +160,7 @@ namespace TalreLin.Algebra.Core.Rules
         /// Sets the flags on the first rule, across all tools, whose name matches regardless of
         /// case. An unknown name only logs an error and changes nothing.
         /// </summary>
-        public void SetRuleAttribute(string _RuleName, bool _IsActive, bool _IsAutomatic)
+        public void SetRuleAttribute(string _RuleName, bool _IsActive, bool _IsAutomatic = true)
         {
             this.CorrectOldNames(ref _RuleName);
             bool flag = false;

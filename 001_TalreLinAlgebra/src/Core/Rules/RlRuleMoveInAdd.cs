@@ -8,13 +8,7 @@ using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
-using TalreLin.Algebra.Utilities.SWFAnimation;
-using TalreLin.Algebra.Tutorial;
-using TalreLin.Algebra.Sounds;
-using TalreLin.Algebra.Core.Actions.SWFActions;
-using TalreLin.Algebra.Accessing.SWFObjects;
 using TalreLin.Algebra.Core.Actions.ActionCard;
-using TalreLin.Algebra.Core.Equations.CardFuncs;
 
 namespace TalreLin.Algebra.Core.Rules
 {

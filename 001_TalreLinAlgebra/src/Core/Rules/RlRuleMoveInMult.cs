@@ -4,7 +4,6 @@ using UnityEngine;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Sounds;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Equations;

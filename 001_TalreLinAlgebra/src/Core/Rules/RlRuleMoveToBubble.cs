@@ -7,13 +7,7 @@ using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
-using TalreLin.Algebra.Utilities.SWFAnimation;
-using TalreLin.Algebra.Tutorial;
-using TalreLin.Algebra.Sounds;
-using TalreLin.Algebra.Core.Actions.SWFActions;
-using TalreLin.Algebra.Accessing.SWFObjects;
 using TalreLin.Algebra.Core.Actions.ActionCard;
-using TalreLin.Algebra.Core.Rules.Bubbles;
 using TalreLin.Algebra.App;
 
 namespace TalreLin.Algebra.Core.Rules

@@ -3,9 +3,8 @@ using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Moves;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Algebra.Utilities.MouseController;
+using static TalreLin.Algebra.Utilities.MouseController;
 using System.Collections.Generic;
 using UnityEngine;
 

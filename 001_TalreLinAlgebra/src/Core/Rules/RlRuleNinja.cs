@@ -4,20 +4,11 @@ using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Sounds;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
-using TalreLin.Algebra.Utilities.SWFAnimation;
-using TalreLin.Algebra.Tutorial;
-using TalreLin.Algebra.Navigation;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Actions.SWFActions;
-using TalreLin.Algebra.Accessing.SWFObjects;
 using TalreLin.Algebra.Core.Actions.ActionCard;
-using TalreLin.Algebra.Core.Equations.CardFuncs;
-using TalreLin.Algebra.Core.Rules.Bubbles;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.Core.Bonuses;
 
 namespace TalreLin.Algebra.Core.Rules
 {

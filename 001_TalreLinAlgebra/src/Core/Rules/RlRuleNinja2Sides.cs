@@ -1,19 +1,13 @@
-using Algebra.Common;
-using Algebra.Core;
-using Algebra.Data;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.Core.Actions.ActionCamera;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Networking.Backend;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Utilities.Log;
-using TalreLin.Algebra.Utilities.MouseController;
+using static TalreLin.Algebra.Utilities.MouseController;
 using UnityEngine;
-using static TalreLin.Algebra.Core.Moves.Move;
 using static TalreLin.Algebra.Core.Rules.RlSnapTarget;
 
 namespace TalreLin.Algebra.Core.Rules

@@ -49,9 +49,9 @@ public class RlRuleSnapTargetBase : RlRuleBase
     /// Thin strip to the right of the card: at most one card size wide (half that in line mode), a
     /// quarter of the card height, vertically centred. The _decal argument is not used.
     /// </summary>
-    static public Rect          RightOf(Card _Card, int _decal)
+    static public Rect          RightOf(Card _Card, int _decal = 0)
                                 {
-        Rect  Rect = RlSnapTargetBase.On(_Card);
+        Rect  Rect = RlRuleSnapTargetBase.On(_Card);
         float width = Rect.width > AppStatusManager.CardSize ? AppStatusManager.CardSize : Rect.width;
         float height = Rect.height;
 
@@ -79,9 +79,9 @@ public class RlRuleSnapTargetBase : RlRuleBase
     /// Mirror of RightOf: the strip ends at the card's left edge, so x is moved back by the clamped
     /// width.
     /// </summary>
-    static public Rect          LeftOf(Card _Card, int _decal)
+    static public Rect          LeftOf(Card _Card, int _decal = 0)
                                 {
-        Rect  Rect = RlSnapTargetBase.On(_Card);
+        Rect  Rect = RlRuleSnapTargetBase.On(_Card);
         float width = Rect.width > AppStatusManager.CardSize ? AppStatusManager.CardSize : Rect.width;
         float height = Rect.height;
 
@@ -105,7 +105,7 @@ public class RlRuleSnapTargetBase : RlRuleBase
     /// </summary>
     static public Rect          Under(Card _Card)
                                 {
-        Rect R = RlSnapTargetBase.On(_Card);
+        Rect R = RlRuleSnapTargetBase.On(_Card);
         float width  = R.width;
         float height = R.height > AppStatusManager.CardSize ? AppStatusManager.CardSize : R.height;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Actions.ActionCard;
-using TalreLin.Algebra.Core.Actions.ActionEtat;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Levels;

@@ -8,7 +8,6 @@ namespace TalreLin.Algebra.Core.Tutorials
     using Actions.ActionStandard;
     using Utilities;
     using App;
-    using TalreLin.Algebra.Core.Equations.Factories;
 
     /// <summary>
     /// Tutorial that watches the right side after the unknown is isolated and shows a hint when an

@@ -3,6 +3,7 @@ namespace TalreLin.Algebra.Core.Tutorials
     using UnityEngine;
     using Actions.ActionStandard;
     using Utilities;
+    using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
     using TalreLin.Algebra.App;
     using System;
 

@@ -7,7 +7,6 @@ namespace TalreLin.Algebra.Core.Tutorials
     using Levels;
     using App;
     using Actions.ActionCard;
-    using TalreLin.Algebra.Core.Sides;
 
     /// <summary>
     /// Shows a hint until no zero card is counted on the right side, then clears it once and stops

@@ -7,7 +7,6 @@ namespace TalreLin.Algebra.Core.Tutorials
     using Levels;
     using App;
     using Actions.ActionCard;
-    using Core.Wage;
     using Rules;
 
     /// <summary>

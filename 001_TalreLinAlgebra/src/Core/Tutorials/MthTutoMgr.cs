@@ -8,7 +8,6 @@ using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Localization;
-using TalreLin.Algebra.Core.Token;
 using Logger = TalreLin.Algebra.Utilities.Log.Logger;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TalreLin.Algebra.Core.Utilities.Action;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Actions.ActionStandard;

@@ -4,7 +4,6 @@ using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Levels;
 using UnityEngine;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.Core.Utilities.Action;
 
 namespace TalreLin.Algebra.Core.Tutorials
 {
@@ -160,7 +159,7 @@ namespace TalreLin.Algebra.Core.Tutorials
     }
 
 
-    internal void AddText(string _Texte, Vector2 _TextePos, float _TexteAlpha, FontManager.Type _SkinType, int _SkinSize, float _Delay = 0f, bool _LetterByLetter = false)
+    internal void AddText(string _Texte, Vector2 _TextePos, float _TexteAlpha, FontManager.Type _SkinType, int _SkinSize = 3, float _Delay = 0f, bool _LetterByLetter = false)
     {
       AddText(_Texte, _TextePos, _TexteAlpha, _SkinType, _SkinSize, Color.clear, _Delay, _LetterByLetter);
     }

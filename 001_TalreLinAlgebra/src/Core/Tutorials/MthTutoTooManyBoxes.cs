@@ -2,7 +2,6 @@ using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Levels;
 using UnityEngine;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Values;
 
 namespace TalreLin.Algebra.Core.Tutorials
 {

@@ -6,6 +6,7 @@ using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 using Zenject;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Menus.About
 {

@@ -52,7 +52,7 @@ namespace TalreLin.Algebra.Menus.DB2
             m_TexBtMovie = Resources.Load("Images/MenuLevel/boat") as Texture2D;
             m_TxtBtHelp = Resources.Load("Images/Fx/HelpBt") as Texture2D;
             m_TxtBtNoHelp = Resources.Load("Images/Fx/NoHelpBt") as Texture2D;
-            if (LevelTypeUtility.levelType == LevelTypeUtility.LevelType.Nothing)
+            if (LevelTypeUtility.levelType == LevelTypeUtility.LevelType.None)
             {
                 LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
             }
@@ -423,7 +423,7 @@ namespace TalreLin.Algebra.Menus.DB2
 
 				// Stars select the finished texture 1 to 3, so a stars value of 0 here would index
 				// -1.
-				if(display.m_Status.lockState == LockState.Unlocked)
+				if(display.m_Status.lockState == LockState.Won)
 				{
 					display.IconTex = m_LevelFinishedTex[(display.m_Status.stars)-1];
 					

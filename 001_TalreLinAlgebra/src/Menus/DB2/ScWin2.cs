@@ -67,13 +67,13 @@ namespace TalreLin.Algebra.Menus.DB2
 			progressionManager.Progression.GetOrCreateBundle().GetOrCreateChapter(this.m_NumChapter - 1).lastLevelWon = true;
 			// Unlocking checks run after the won flag is set so they see the finished chapter;
 			// Save follows both so one write covers them.
-			progressionManager.Progression.GetOrCreateBundle().VerifyChapterUnlock(this.m_NumChapter, reset: false);
+			progressionManager.Progression.GetOrCreateBundle().VerifyChapterUnlock(this.m_NumChapter, cheatsEnabled: false);
 			progressionManager.Save();
 			ScMenuChapBase.SetCurrentIsland(this.m_NumChapter, levelBundleManager.GetCurrentLevelBundleKey());
 			this.m_Dragon = GameObject.Find("Dragon");
 			float num = 1f;
 			// Small screens draw the dragon at twice its texture size.
-			if (bp.screen == AppStatusManager.Screen.Small)
+			if (appStatusManager.screen == AppStatusManager.Screen.Small)
 			{
 				num = 2f;
 			}

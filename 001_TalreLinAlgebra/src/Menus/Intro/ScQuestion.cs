@@ -100,7 +100,7 @@ namespace TalreLin.Algebra.Menus.Intro
 				GUI.DrawTexture(m_RFond, m_TexFond);
 				GUI.DrawTexture(m_RNo, m_TexNo);
 				GUI.DrawTexture(m_RYes, m_TexYes);
-				FontManager.GUILabelCenteredInRect(m_RText, m_Text, FontManager.Type.Title, 3, _AllowWrap: true);
+				FontManager.GUILabelCenteredInRect(m_RText, m_Text, FontManager.Type.Title, 3);
 				GUI.color = color;
 			}
 		}

@@ -231,7 +231,7 @@ namespace TalreLin.Algebra.Menus.Levels
 					else
 					{
 						oneDragon.m_IsOpen = true;
-						if (oneDragon.status.lockState == LockState.Open)
+						if (oneDragon.status.lockState == LockState.Won)
 						{
 							oneDragon.col = Color.white;
 							oneDragon.DrawStar = true;
@@ -359,7 +359,7 @@ namespace TalreLin.Algebra.Menus.Levels
 						{
 							// A star-gated level shows a padlock with its required star count
 							// until its lock state becomes Open.
-							if (this.m_LLokedLvl.ContainsKey(num) && oneDragon.status.lockState != LockState.Open)
+							if (this.m_LLokedLvl.ContainsKey(num) && oneDragon.status.lockState != LockState.Won)
 							{
 								GUI.DrawTexture(oneDragon.RLock, (Resources.Load("Images/Fx/cadenas") as Texture2D));
 								Rect rect2 = oneDragon.RLock;
@@ -443,12 +443,12 @@ namespace TalreLin.Algebra.Menus.Levels
 					{
 						// The first icon can always be played. Any other icon can be played once
 						// it is Open.
-						if (this.m_LOneDragon[i].status.lockState == LockState.Open || i == 0)
+						if (this.m_LOneDragon[i].status.lockState == LockState.Won || i == 0)
 						{
 							this.m_SelectedSubLevel = i;
 							this.Play(this.m_LOneDragon[i]);
 						}
-						else if (i > 0 && this.m_LOneDragon[i - 1].status.lockState == LockState.Open)
+						else if (i > 0 && this.m_LOneDragon[i - 1].status.lockState == LockState.Won)
 						{
 							if (this.m_LLokedLvl.ContainsKey(i) && LevelBank.GetCurrentChapterStars(this.progressionManager.Progression) < this.m_LLokedLvl[i])
 							{

@@ -6,18 +6,15 @@ using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Equations.History;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Models;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Tutorials;
-using TalreLin.Algebra.Core.Vocabulary;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Algebra.Views;
 using UnityEngine;
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.Sequencer;
 using TalreLin.Algebra.Localization;
 using UniRx;
 using Zenject;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Menus.Levels
 {
@@ -57,7 +54,7 @@ namespace TalreLin.Algebra.Menus.Levels
         {
             // The history settings are static and shared. They must be set before CardLineHistory
             // is built, because the next screen overwrites them.
-            CardLineHistory.m_Activated = levelController.levelPrototype.m_HistoryMode != LevelPrototype.HistoryMode.None;
+            CardLineHistory.m_Activated = levelController.levelPrototype.m_HistoryMode != LevelPrototype.HistoryMode.No;
             CardLineHistory.m_HistMode = levelController.levelPrototype.m_HistoryMode;
             CardLineHistory.m_CheckLine = (
                 levelController.levelPrototype.m_HistoryMode == LevelPrototype.HistoryMode.NextLineAutomatic
@@ -223,10 +220,10 @@ namespace TalreLin.Algebra.Menus.Levels
             
             actionManager = new ActionManager();
             actionManager.Start();
-            mouseController = new MouseController(bp);
+            mouseController = new MouseController(appStatusManager);
             mouseController.AdaptToScreen();
  
-            levelController = new LevelController(this, bp, cn);
+            levelController = new LevelController(this, appStatusManager, cn);
             levelResult = new LevelResult(levelController);
             
             decor = new MthDecor(chapterManager);
@@ -244,7 +241,7 @@ namespace TalreLin.Algebra.Menus.Levels
             m_HeightReplay = m_TexReplayButtonUp.height;
             
             // Small screens get buttons 1.5 times larger, e.g. a 64 px icon becomes 96 px.
-            if (bp.screen == AppStatusManager.Screen.Small)
+            if (appStatusManager.screen == AppStatusManager.Screen.Small)
             {
                 m_WidthUndo = (int)(m_WidthUndo * 1.5);
                 m_HeightUndo = (int)(m_HeightUndo * 1.5);

@@ -6,13 +6,9 @@ using TalreLin.Algebra.Core.Equations.History;
 using TalreLin.Algebra.Core.Equations.Verification;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Rules;
-using TalreLin.Algebra.HUD;
-using TalreLin.Algebra.Menus.Chapter;
-using TalreLin.Algebra.Menus.Settings;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Algebra.Scene_management;
 using UnityEngine;
-using Assets.Zenject.SceneContextHierarchy.Runtime;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Menus.Levels
 {

@@ -16,6 +16,7 @@ using TalreLin.LegacyGUIElements;
 using UnityEngine;
 using ActionBlockInput = TalreLin.Algebra.Core.Actions.ActionMisc.ActionBlockInput;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
+using TalreLin.Algebra.Core.Player;
 
 namespace TalreLin.Algebra.Menus.Levels
 {
@@ -580,7 +581,7 @@ namespace TalreLin.Algebra.Menus.Levels
 
 		public void AutoRecordLvl()
 		{
-			if (this.m_AutoRecordLvl && !this.m_RecordDone && ScPlayEditor2.m_EditorMode == ScPlayEditor2.EditorMode.PlayTest && this.levelController.m_Recoder.m_State == LevelRecorder.RecordState.STOPED)
+			if (this.m_AutoRecordLvl && !this.m_RecordDone && ScPlayEditor2.m_EditorMode == ScPlayEditor2.EditorMode.PlayTest && this.levelController.m_Recoder.m_State == LevelRecorder.RecordState.STOP)
 			{
 				this.levelController.m_Recoder.StartRecord();
 			}

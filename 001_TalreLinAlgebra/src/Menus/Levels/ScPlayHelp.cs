@@ -7,7 +7,7 @@ using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Equations.History;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Levels.LevelRecorder;
+using static TalreLin.Algebra.Core.Levels.LevelRecorder;
 using TalreLin.Algebra.Core.Progression;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Rules.Tool;
@@ -17,7 +17,6 @@ using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Menus.Tests;
 using TalreLin.Algebra.Menus.Victory;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Utilities.Pooling;
 using UnityEngine;
 using Zenject;
 using Action = TalreLin.Algebra.Core.Actions.ActionStandard.ActionBase;
@@ -154,12 +153,11 @@ namespace TalreLin.Algebra.Menus.Levels
         
         private void CreateMenuWin()
         {
-            // Only the Test game variant gets WinMenuWin3. The AnimWin state casts m_Menu to
-            // WinMenuWin3 unchecked, so with WinMenuWin2 those calls would hit a null reference
-            // once ActionAnimWinSousLevel3 raises its flags.
-            if (PrefMgr.m_Game == PrefMgr.Game.Test)
+            // The DB game gets WinMenuWin3, which the AnimWin state drives once
+            // ActionAnimWinSousLevel3 raises its flags.
+            if (PrefMgr.m_Game == PrefMgr.Game.DB)
             {
-                m_Menu = new WinMenuWin3(this, bp);
+                m_Menu = new WinMenuWin3(this, appStatusManager);
             }
             else
             {
@@ -184,7 +182,7 @@ namespace TalreLin.Algebra.Menus.Levels
 
         protected override void InternalAwake()
         {
-            logger.SetLevel(Log.Level.Error);
+            logger.SetLevel(Utilities.Log.Level.Error);
 
             if (PrefMgr.m_Game == PrefMgr.Game.Dream)
             {
@@ -421,7 +419,7 @@ namespace TalreLin.Algebra.Menus.Levels
         private void StartNextChapter()
         {
             MarkChapterComplete(chapterManager.currentChapterId);
-            LoadScene("ScVictory", transition: true, showLoadingIcon: true, callback: null);
+            LoadScene("ScVictory", doFading: true);
         }
 
         /// <summary>
@@ -594,14 +592,14 @@ namespace TalreLin.Algebra.Menus.Levels
                         ActionAnimWinSousLevel3 lAction3 = (m_ActionAnimWinSousLevel as ActionAnimWinSousLevel3);
                         if (lAction3.m_CanDisplayOpenBoxHalo)
                         {
-                            ((m_Menu as WinMenuWin3).ActivateHaloOpen());
+                            (m_Menu as WinMenuWin3).ActivateHaloOpen();
                         }
                         // Progress is saved and persisted only once the animation allows the menu,
                         // when the state leaves AnimWin. A quit during the animation leaves it
                         // unsaved, though StartMenuWin has already changed it in memory.
                         if (lAction3.m_CanShowMenuWin)
                         {
-                            ((m_Menu as WinMenuWin3).ActivateMenuDisplay());
+                            (m_Menu as WinMenuWin3).ActivateMenuDisplay();
                             m_State = State.MenuScore;
                             statManager.NotifyLevelEnd(levelResult);
                             // Marks that a menu was shown, so the next dismissal of the score menu
@@ -612,7 +610,7 @@ namespace TalreLin.Algebra.Menus.Levels
                         }
                         if (lAction3.m_CanShowDragon)
                         {
-                            ((m_Menu as WinMenuWin3).ActivateDragonDisplay());
+                            (m_Menu as WinMenuWin3).ActivateDragonDisplay();
                         }
                     }
 
@@ -772,7 +770,7 @@ namespace TalreLin.Algebra.Menus.Levels
 
         void InitHist()
         {
-            CardLineHistory.m_Activated = levelController.levelPrototype.m_HistoryMode != LevelPrototype.HistoryMode.NoHistory;
+            CardLineHistory.m_Activated = levelController.levelPrototype.m_HistoryMode != LevelPrototype.HistoryMode.No;
             CardLineHistory.m_HistMode = levelController.levelPrototype.m_HistoryMode;
             CardLineHistory.m_CheckLine = levelController.levelPrototype.m_HistoryMode == LevelPrototype.HistoryMode.NextLineAutomatic || levelController.levelPrototype.m_HistoryMode == LevelPrototype.HistoryMode.NextLineCorrection || levelController.levelPrototype.m_HistoryMode == LevelPrototype.HistoryMode.NextLineHighlighted;
             // NoHelp mode keeps history on without line checking, and allows only the listed

@@ -10,6 +10,7 @@ using TalreLin.Algebra;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Menus.Intro;
 using Zenject;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Menus.Options
 {

@@ -5,12 +5,10 @@ using TalreLin.Algebra.Core.Equations.Verification;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Tutorial.Tutorials.Levels;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 using Zenject;
 using System;
-using TalreLin.Algebra.Core.Levels.Actions;
 using TalreLin.Algebra.Core.Rules;
 
 namespace TalreLin.Algebra.Menus.Tests
@@ -132,7 +130,7 @@ namespace TalreLin.Algebra.Menus.Tests
             l_CorrectCLine.m_RightSide = new CardGroupAdd();
 	    if(_LvlPto.m_BestSolution != null)
 	    {
-                l_CorrectCLine.m_RightSide = _LvlPto.m_BestSolution.Clone();
+                l_CorrectCLine.m_RightSide = (CardGroupAdd)_LvlPto.m_BestSolution.Clone();
 	    }
             
             // Both sides get their parent set only after they have been assigned, because the
@@ -376,7 +374,7 @@ namespace TalreLin.Algebra.Menus.Tests
 	    {
 	            // The comparison uses absolute values. Without a best solution no TRUE/FALSE is
 	            // written.
-	            if (res.CompareAbsoluteValue(l_CorrectCLine.m_RightSide) == CardComparisonResult.Identical)
+	            if (res.CompareAbsoluteValue(l_CorrectCLine.m_RightSide) == Card.ComparedAbsoluteValue.SameValue)
 		    {
                 	ApplyTestString += "TRUE;";
 		    }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Equations.Verification;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Levels.Actions;
 using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;

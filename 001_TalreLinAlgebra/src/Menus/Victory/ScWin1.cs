@@ -15,8 +15,7 @@ using System;
 using TalreLin.Algebra.Menus.AgeGate;
 using Zenject;
 using TalreLin.Algebra.Analytics;
-using TalreLin.Algebra.App.ProfileContext;
-using TalreLin.Diagnostics.Logs;
+using static TalreLin.Algebra.App.ProfileContext;
 using UniRx;
 
 namespace TalreLin.Algebra.Menus.Victory
@@ -116,7 +115,7 @@ namespace TalreLin.Algebra.Menus.Victory
             string DragonPath = "Dragons";
             // Small screens load from the "DragonsDemi" folder and draw at double size to match
             // the full-size art.
-            if (bp.screen == AppStatusManager.Screen.Small)
+            if (appStatusManager.screen == AppStatusManager.Screen.Small)
             {
                 DragonPath += "Demi";
             }
@@ -125,14 +124,14 @@ namespace TalreLin.Algebra.Menus.Victory
             TalreLin.Algebra.Utilities.TextureUtility.LoadFromBytes(ref texture, DragonPath + "/L" + (m_NumChapter).ToString() + "_08");
             m_Dragon.GetComponent<GUITexture>().texture = texture;
             float size = 1f;
-            if (bp.screen == AppStatusManager.Screen.Small)
+            if (appStatusManager.screen == AppStatusManager.Screen.Small)
             {
                 size = 2f;
             }
 
             // When full-size art is missing on a larger screen, this falls back to the "Demi" set
             // and doubles the size, the same as on small screens.
-            if (m_Dragon.GetComponent<GUITexture>().texture == null && bp.screen != AppStatusManager.Screen.Small)
+            if (m_Dragon.GetComponent<GUITexture>().texture == null && appStatusManager.screen != AppStatusManager.Screen.Small)
             {
                 DragonPath += "Demi";
                 Texture2D texture2 = null;
@@ -242,7 +241,7 @@ namespace TalreLin.Algebra.Menus.Victory
             {
                 if (LevelRecorderInputInfoReader.m_SolutionTester)
                 {
-                    ScTest2.Next(bq);
+                    ScTest2.Next(sceneContextLoader);
                     m_ClickDone = true;
                 }
                 else if (IntroMenu.IsSideA())

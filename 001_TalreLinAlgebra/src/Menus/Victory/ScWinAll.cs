@@ -13,7 +13,7 @@ using TalreLin.LegacyGUIElements;
 using UnityEngine;
 using TalreLin.Algebra.Menus.AgeGate;
 using Zenject;
-using TalreLin.Algebra.App.ProfileContext;
+using static TalreLin.Algebra.App.ProfileContext;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Menus.Victory
@@ -87,7 +87,7 @@ namespace TalreLin.Algebra.Menus.Victory
                     // With dragonPath already "DragonsDemi", this fallback appends "Demi" again.
                     // The change persists across loop iterations, so every later dragon also uses
                     // the extended path.
-                    if (dragonGUI.texture == null && bp.screen != AppStatusManager.Screen.Small)
+                    if (dragonGUI.texture == null && appStatusManager.screen != AppStatusManager.Screen.Small)
                     {
                         dragonPath += "Demi";
                         Texture2D texture2 = null;

@@ -97,7 +97,7 @@ public class WinMenuWin3 : WinMenuBase
     {
         this.m_RootScene = root;
 
-        Instantiate(Resources.Load("Prefab/MenuWin"));
+        UnityEngine.Object.Instantiate(Resources.Load("Prefab/MenuWin"));
 
         this.m_EtoileM1_1 = GameObject.Find("EtoileM1_1");
 
@@ -212,7 +212,7 @@ public class WinMenuWin3 : WinMenuBase
                 bestSolution = bestSolution.Substring(1, bestSolution.Length - 2);
 
                 this.m_ResultEqt = new CardLine();
-                this.m_ResultEqt.m_RightSide = levelPrototype.m_BestSolution.Clone();
+                this.m_ResultEqt.m_RightSide = (CardGroupAdd)levelPrototype.m_BestSolution.Clone();
                 // Both sides get their parent set to the new line so later layout and drawing walk
                 // a consistent tree.
                 this.m_ResultEqt.m_RightSide.parent = this.m_ResultEqt;

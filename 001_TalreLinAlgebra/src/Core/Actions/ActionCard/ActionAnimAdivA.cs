@@ -4,7 +4,6 @@ using System.Collections.Generic ;
 using UnityEngine ;
 
 using TalreLin.Algebra.Core.Actions.ActionStandard ;
-using Action = TalreLin.Algebra.Core.Actions.ActionCard.Action ;
 using TalreLin.Algebra.Core.Rules ;
 using TalreLin.Algebra.Core.Equations ;
 using TalreLin.Algebra.Core.Levels ;

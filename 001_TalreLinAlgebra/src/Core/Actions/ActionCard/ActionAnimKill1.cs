@@ -3,7 +3,6 @@ using UnityEngine ;
 using TalreLin.Algebra.Core.Equations ;
 using TalreLin.Algebra.Core.Levels ;
 
-using TalreLin.Algebra.FX.Regles ;
 using TalreLin.Algebra.Utilities ;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Audio;

@@ -1,7 +1,6 @@
 using UnityEngine ;
 using TalreLin.Algebra.Core.Equations ;
 
-using TalreLin.Algebra.FX.Regles ;
 using TalreLin.Algebra.Core.Actions;
 
 

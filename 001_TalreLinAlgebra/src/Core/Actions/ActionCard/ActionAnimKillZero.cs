@@ -121,7 +121,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
 			// If the group is the board side's only element, removing it would leave that side
 			// empty, so a hidden, input-blocked zero card takes its place and is revealed in
 			// EndAction.
-			if (m_CardToKill.GetBoardParent().m_LEqtGroupElt.Count == 1)
+			if ((m_CardToKill.GetBoardParent() as CardGroup).m_LEqtGroupElt.Count == 1)
 			{
 				m_CardToKill.parent.ReplaceChild(m_CardToKill, CZero);
 				CZero.ShowCard(false);

@@ -7,7 +7,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
     {
         bool m_Show;
 
-        public ActionCardShow(Equations.Card _Card, bool _Show)
+        public ActionCardShow(Equations.Card _Card, bool _Show = true)
         {
             SetCard(_Card);
             m_Show = _Show;

@@ -61,7 +61,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
             // Parent and index are kept because the card at that slot is replaced during the
             // animation and must be fetched again by position.
             m_CardSnapParent = m_CardSnap.parent;
-            m_CardSnapIndex = m_CardSnapParent.FindPositionOfCardInGroup(m_CardSnap);
+            m_CardSnapIndex = (m_CardSnapParent as CardGroup).FindPositionOfCardInGroup(m_CardSnap);
             m_Result = (CardGroupMult)_result;
         }
 

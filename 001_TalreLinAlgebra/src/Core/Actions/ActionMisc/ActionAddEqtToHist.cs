@@ -51,7 +51,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
             var verif = new VerificationManager();
             // Correct means the current line checks out against a clone of the first line in the
             // list.
-            if (verif.ProcessVerif(history.m_EqtList.m_LEqtLine[0].Clone() as CardLine, m_Eqt) == ECheckType.es_correct)
+            if (verif.ProcessVerif(history.m_EqtList.m_LEqtLine[0].Clone() as CardLine, m_Eqt) == Card.ComparedAbsoluteValue.SameValue)
             {
                 m_EqtIsGood = true;
             }

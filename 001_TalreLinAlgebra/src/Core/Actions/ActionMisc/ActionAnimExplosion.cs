@@ -2,6 +2,7 @@ using UnityEngine;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Display;
 using TalreLin.Algebra.App;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc
 {
@@ -66,9 +67,9 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 
         void LoadTextures()
         {
-            // Medium screens draw at 1x and other screens at 2x; Small loads the half-size "Demi"
+            // Large screens draw at 1x and other screens at 2x; Small loads the half-size "Demi"
             // images, so doubling them keeps the on-screen size.
-            m_DragonZoom = appStatusManager.screen == AppStatusManager.Screen.Medium ? 1f : 2f;
+            m_DragonZoom = appStatusManager.screen == AppStatusManager.Screen.Large ? 1f : 2f;
 
             string path = "Dragons";
             if (appStatusManager.screen == AppStatusManager.Screen.Small)

@@ -3,6 +3,7 @@ using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Display;
 using TalreLin.Algebra;
 using TalreLin.Algebra.App;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc
 {

@@ -5,6 +5,7 @@ using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Display;
 using TalreLin.Algebra.Utilities;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc
 {

@@ -5,6 +5,7 @@ using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Utilities;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc
 {
@@ -84,7 +85,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
         {
             ActionSerie tmpSerieAction = new ActionSerie();
             // The eating sound only plays in the Algebra game; the squash plays regardless.
-            if (PrefMgr.m_Game == GameType.Algebra)
+            if (PrefMgr.m_Game == PrefMgr.Game.DB)
             {
                 // play schompf sound
                 ActionPlaySound tmpAction = ActionPlaySound.CreatePlaySoundDefault("Sons/SndEff_A_DragonEats");

@@ -2,7 +2,6 @@ using UnityEngine;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Core.Actions.ActionTexture;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Localization;

@@ -1,10 +1,8 @@
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Core.Actions.ActionTexture;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Scenes.SceneThird;
 using TalreLin.Algebra.Localization;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
@@ -83,7 +81,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
             actionSAllBlurp.AddAction(actionDeleGuiHalo);
             // An empty-type card is hidden here because the open-key texture is shown in its
             // place.
-            if (_Card.m_CardType == CardType.ct_Empty)
+            if (_Card.m_CardType == CardPrototype.CardType.Pokemon)
             {
                 ActionCardDelegate actionShowCard = new ActionCardDelegate(_Card);
                 actionShowCard.DoActionEvent += () =>
@@ -99,7 +97,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
             vCenterCardPos.x += 5;
             vCenterCardPos.y -= 25;
 			ActionShowTexture actionkey;
-            if (_Card.m_CardType == CardType.ct_Empty)
+            if (_Card.m_CardType == CardPrototype.CardType.Pokemon)
             {
                 actionkey = new ActionShowTexture(vCenterCardPos, Vector2.one, m_TexCardOpen, 0.5f);
                 actionkey.m_DoPosCenteredZoom = true;
@@ -154,7 +152,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
                             // just the win block.
                             if (!isTreated)
                             {
-                                if (_Card.m_CardType == CardType.ct_Empty)
+                                if (_Card.m_CardType == CardPrototype.CardType.Pokemon)
                                 {
                                     actionSBlurp.AddAction(CreateActionBlurp(_Card, m_TexCardOpen));
                                 }
@@ -182,7 +180,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
             actionSWin1.AddAction(actionDeleGui);
             actionParallBlurpAndWin.AddAction(actionSWin1);
             
-            if (_Card.m_CardType == CardType.ct_Empty)
+            if (_Card.m_CardType == CardPrototype.CardType.Pokemon)
             {
                 ActionShowTexture action_key2 = new ActionShowTexture(vCenterCardPos, Vector2.one, m_TexCardOpen, 1.2f);
                 action_key2.m_DoPosCenteredZoom = true;

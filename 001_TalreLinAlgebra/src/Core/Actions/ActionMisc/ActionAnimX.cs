@@ -1,6 +1,6 @@
 using UnityEngine;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Equations.CardGroup;
+using static TalreLin.Algebra.Core.Equations.CardGroup;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Menus.Levels;

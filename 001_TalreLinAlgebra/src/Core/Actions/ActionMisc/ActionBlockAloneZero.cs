@@ -3,8 +3,7 @@ using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Core.Equations.CardGroup;
-using TalreLin.Algebra.Core.Gameplay;
+using static TalreLin.Algebra.Core.Equations.CardGroup;
 using TalreLin.Algebra.Utilities;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc

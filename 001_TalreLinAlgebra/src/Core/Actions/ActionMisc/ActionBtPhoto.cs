@@ -1,10 +1,10 @@
 using UnityEngine;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Utilities.Interpolation;
+using static TalreLin.Algebra.Utilities.Interpolation;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Equations.CardGroup;
+using static TalreLin.Algebra.Core.Equations.CardGroup;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.App;

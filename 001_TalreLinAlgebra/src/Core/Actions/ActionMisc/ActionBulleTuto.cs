@@ -3,13 +3,13 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Equations.CardGroup;
+using static TalreLin.Algebra.Core.Equations.CardGroup;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Utilities.Interpolation;
+using static TalreLin.Algebra.Utilities.Interpolation;
 using GeometryUtility = TalreLin.Algebra.Utilities.GeometryUtility;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 

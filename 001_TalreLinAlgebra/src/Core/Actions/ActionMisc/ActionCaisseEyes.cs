@@ -4,7 +4,7 @@ using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Equations.CardGroup;
+using static TalreLin.Algebra.Core.Equations.CardGroup;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Equations.CardGroup;
+using static TalreLin.Algebra.Core.Equations.CardGroup;
 using TalreLin.Algebra.Menus.Levels;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc

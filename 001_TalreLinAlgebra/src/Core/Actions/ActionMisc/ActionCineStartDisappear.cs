@@ -1,4 +1,3 @@
-using TalreLin.Algebra.Core.Decors;
 using TalreLin.Algebra.Menus.Levels;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc
@@ -62,7 +61,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
                 return false;
 
             // Casts the current scene to ScPlayHelp, so waiting works only in scenes of that type.
-            if (((ScPlayHelp)ScPlayBase.m_CurrentScene).decor.m_CineState == Decor.CineState.Invisible)
+            if (((ScPlayHelp)ScPlayBase.m_CurrentScene).decor.m_CineState == MthDecor.CinemaScreenState.Invisible)
             {
                 m_DoAction = false;
             }

@@ -258,9 +258,9 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
             CardLine m_Eqt = ( CardLineHistory.m_LEqtTile[_EqtIndex].m_Eqt.Clone() as CardLine );
 
             Equations.Verification.VerificationManager m_Verif = new Equations.Verification.VerificationManager();
-            Equations.Verification.Verification.Result result = m_Verif.ProcessVerif( m_FinalEq, m_Eqt );
+            Card.ComparedAbsoluteValue result = m_Verif.ProcessVerif( m_FinalEq, m_Eqt );
 
-            if( result == Equations.Verification.Verification.Result.Ok )
+            if( result == Card.ComparedAbsoluteValue.SameValue )
             {
                 // Faire apparaître la coche, et on passe à l'équation suivante.
                 CardLineHistory.m_LEqtTile[_EqtIndex].m_TxtResult = UnityEngine.Resources.Load( "Images/Fx/Tick64" ) as UnityEngine.Texture2D;

@@ -1,8 +1,5 @@
 using TalreLin.Algebra.App;
-using TalreLin.Algebra.App.ProfileContext;
-using TalreLin.Algebra.App.Scene;
-using TalreLin.Algebra.Levels;
-using TalreLin.Algebra.Misc;
+using static TalreLin.Algebra.App.ProfileContext;
 using TalreLin.Algebra.Utilities;
 using TalreLin.LegacyGUIElements;
 using System;

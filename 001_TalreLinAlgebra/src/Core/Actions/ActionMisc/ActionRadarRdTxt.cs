@@ -2,18 +2,9 @@ using UnityEngine;
 
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Units;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Animations.PieceOps.Opers;
-using TalreLin.Algebra.Particles;
-using TalreLin.Algebra.Core.Equations.Transformation;
-using TalreLin.Algebra.Core.Signals;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Algebra.Engines.ScoreSystem;
-using TalreLin.Algebra.Core.Tools;
-using TalreLin.Algebra.Engines.Statistics;
-using TalreLin.Algebra.States;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc

@@ -1,28 +1,12 @@
 using UnityEngine;
 
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Core.Actions.ActionCosmetic;
-using TalreLin.Algebra.Core.Actions.ActionPlayer;
-using TalreLin.Algebra.Core.Actions.ActionConstraints;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Units;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Animations.PieceOps.Opers;
-using TalreLin.Algebra.Particles;
-using TalreLin.Algebra.Core.Equations.Transformation;
-using TalreLin.Algebra.Core.Signals;
-using TalreLin.Algebra.Engines.ScoreSystem;
-using TalreLin.Algebra.Core.Tools;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Piles;
-using TalreLin.Algebra.Piles.Slots;
-using TalreLin.Algebra.Engines.Statistics;
-using TalreLin.Algebra.Engines.Play;
-using TalreLin.Algebra.States;
-using TalreLin.Algebra.Thumbnails;
 using System;
 
 

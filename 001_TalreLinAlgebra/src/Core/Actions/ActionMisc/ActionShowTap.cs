@@ -3,27 +3,11 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Audio;
-using TalreLin.Algebra.Core.Actions.ActionPlayer;
-using TalreLin.Algebra.Core.Actions.ActionConstraints;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Units;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Animations.PieceOps.Opers;
-using TalreLin.Algebra.Particles;
-using TalreLin.Algebra.Core.Equations.Transformation;
-using TalreLin.Algebra.Core.Signals;
-using TalreLin.Algebra.Engines.ScoreSystem;
-using TalreLin.Algebra.Core.Tools;
 using TalreLin.Algebra.Core.Actions.ActionCard;
 using TalreLin.Algebra.Menus.Levels;
-using TalreLin.Algebra.Piles;
-using TalreLin.Algebra.Piles.Slots;
-using TalreLin.Algebra.Engines.Statistics;
 using TalreLin.Algebra.Core.Equations.History;
-using TalreLin.Algebra.Core.Equations.Undoing;
-using TalreLin.Algebra.Engines.Play;
-using TalreLin.Algebra.States;
-using TalreLin.Algebra.Thumbnails;
 
 namespace TalreLin.Algebra.Core.Actions.ActionMisc
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Core.Actions.ActionCard;
-using TalreLin.Algebra.States;
 using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Core.Equations.History;
 using TalreLin.Algebra.Utilities;

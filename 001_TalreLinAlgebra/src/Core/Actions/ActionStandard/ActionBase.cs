@@ -25,7 +25,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
         {
             // The base action finishes immediately, so an action that does not override this lasts
             // zero frames.
-            return true;
+            return false;
         }
 
         //

@@ -8,7 +8,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 	/// </summary>
 	public class ActionPlaySound : ActionBase
 	{
-		public ActionPlaySound(string _SoundName, float _Volume, float _WaitLength)
+		public ActionPlaySound(string _SoundName, float _Volume = 1f, float _WaitLength = 0f)
 		{
 			this.m_SoundName = _SoundName;
 			this.m_WaitLength = _WaitLength;

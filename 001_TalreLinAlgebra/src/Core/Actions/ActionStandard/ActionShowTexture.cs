@@ -43,7 +43,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
         /// <summary>
         /// Create a texture to be show at the pos for the _MvtDuration without any special tint and pingpong
         /// </summary>
-        public ActionShowTexture(Vector2 _Pos, Vector2 _Zoom, Texture2D _Tex, float _MvtDuration)
+        public ActionShowTexture(Vector2 _Pos, Vector2 _Zoom, Texture2D _Tex, float _MvtDuration = 0f)
         {
             // Color.clear means no tint: OnGUI then keeps the current GUI color and only replaces
             // its alpha.

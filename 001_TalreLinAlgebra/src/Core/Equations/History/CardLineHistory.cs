@@ -6,8 +6,6 @@ using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
-using TalreLin.Core;
-using TalreLin.Diagnostics.Logs;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 namespace TalreLin.Algebra.Core.Equations.History
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionCard;
-using TalreLin.Algebra.Core.Actions.ActionFromTransformation;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Display;

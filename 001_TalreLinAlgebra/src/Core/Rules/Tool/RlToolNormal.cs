@@ -1,7 +1,6 @@
 using UnityEngine;
 using TalreLin.Algebra.Audio;
 using TalreLin.Algebra.Utilities;
-using GUIDrawer = TalreLin.Algebra.Utilities.GUIDrawer;
 using TalreLin.Algebra.Core.Levels;
 
 namespace TalreLin.Algebra.Core.Rules.Tool

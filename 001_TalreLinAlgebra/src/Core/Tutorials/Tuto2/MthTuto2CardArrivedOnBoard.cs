@@ -5,7 +5,6 @@ using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.States;
 using TalreLin.Algebra.Utilities;
 using System;
 using System.Collections.Generic;

@@ -5,6 +5,7 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Levels;
+using ActionStandard = TalreLin.Algebra.Core.Actions.ActionStandard;
 
 namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 {

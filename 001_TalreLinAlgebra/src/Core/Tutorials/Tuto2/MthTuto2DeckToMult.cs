@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.House;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Tutorials;

@@ -5,10 +5,10 @@ using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.House;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Tutorials;
+using ActionMisc = TalreLin.Algebra.Core.Actions.ActionMisc;
 
 namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 {

@@ -1,6 +1,5 @@
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Utils;
 
 using UnityEngine;
 

@@ -1,11 +1,8 @@
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Templates;
-using TalreLin.Algebra.Core.Managers;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
-using TalreLin.Algebra.Core.Utils;
 
 using UnityEngine;
 using System;

@@ -52,7 +52,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
                 {
                     // The first card has to be the non-positive element. Its match is then
                     // searched for among the positive elements of the same group only.
-                    if (_elt.m_Positiv == false && _elt.m_Value as CardElementString) // card x
+                    if (_elt.m_Positiv == false && _elt.m_Value is CardElementString) // card x
                     {
                         // This is set before a match is confirmed, so when the method returns
                         // false the field can still hold a card with no partner.
@@ -60,7 +60,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
                         string _x = (m_CardFound as CardElementString).m_StrValue;
                         foreach (CardGroup.EqtGroupElt _elt2 in _Cg.m_LEqtGroupElt)
                         {
-                            if (_elt2.m_Positiv == true && _elt2.m_Value as CardElementString && (_x == (_elt2.m_Value as CardElementString).m_StrValue))
+                            if (_elt2.m_Positiv == true && _elt2.m_Value is CardElementString && (_x == (_elt2.m_Value as CardElementString).m_StrValue))
                             {
                                 this.m_OtherCardFound = _elt2.m_Value; // card x
                                 return true;

@@ -5,6 +5,7 @@ using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;
 using System.Collections.Generic;
 using UnityEngine;
+using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 {
     /// <summary>

@@ -1,18 +1,13 @@
 using System;
 using UnityEngine;
-using TalreLin.Ralvania.Utilities;
 using TalreLin.Algebra.Core;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
-using TalreLin.Algebra.Core.Anims;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.GroupOperationAnims;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Sounds;
-using TalreLin.Algebra.Unity;
 using GUIUtility = TalreLin.Algebra.Utilities.GUIUtility;
 
 

@@ -4,18 +4,9 @@ using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Actions;
 using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Core.Actions.AnimationGroup1;
-using TalreLin.Algebra.Core.Actions.AnimationGroup3;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Games;
-using TalreLin.Algebra.Core.GroupOperationAnims;
 using TalreLin.Algebra.Core.Levels;
-using TalreLin.Algebra.Core.Miscellaneous;
-using TalreLin.Algebra.Application.Screen;
 using TalreLin.Algebra.Utilities;
-using TalreLin.Algebra.Core.Show;
-using TalreLin.Algebra.Core.Sounds;
-using TalreLin.Algebra.Unity;
 using UnityEngine;
 
 namespace TalreLin.Algebra.Core.Tutorials.Tuto2

@@ -3,7 +3,6 @@ using UnityEngine;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Actions.ActionStandard;
-using TalreLin.Algebra.Core.Actions.GUIAction;
 
 namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 {

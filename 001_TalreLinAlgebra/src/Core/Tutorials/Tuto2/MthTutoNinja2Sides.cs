@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Core.Equations;
-using TalreLin.Algebra.Core.Tutorials.TMath;
 using TalreLin.Algebra.Core.Levels;
 
 namespace TalreLin.Algebra.Core.Tutorials.Tuto2

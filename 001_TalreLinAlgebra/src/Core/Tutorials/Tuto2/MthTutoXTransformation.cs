@@ -27,7 +27,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 			this.m_Type = MthTutoBase.Type.InGameInfo;
 			this.m_ActCineAppear = new ActionCineStartAppear(true);
 			this.m_ActCineDisappear = new ActionCineStartDisappear(true);
-			this.m_ActSpeak = new ActionAvatarSpeak("Tuto2.TransformX", 4f, 0f, (float)(Screen.height - 180), ActionAvatarSpeak.eAvatarSide.eRightSide, false, 5f, false);
+			this.m_ActSpeak = new ActionAvatarSpeak("Tuto2.TransformX", 4f, 0f, (float)(Screen.height - 180), 3, false, 5f, false);
 			this.m_ActSerie = new ActionSerie();
 			this.m_ActParaXT = new ActionParallel();
 			List<Card> list = new List<Card>();

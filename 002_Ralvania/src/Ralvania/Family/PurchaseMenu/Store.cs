@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Ralvania.Family.DeepLink;
 using Ralvania.Family.Service;
+using Ralvania.Family.Subscription;
 using TalreLin.Analytics;
 using UniRx;
 using UnityEngine;

@@ -4,6 +4,7 @@ using System.Linq;
 using Cysharp.Threading.Tasks;
 using Ralvania.Family.DeepLink;
 using Ralvania.Family.Service;
+using Ralvania.Family.Subscription;
 using TalreLin.Analytics;
 using UniRx;
 using UnityEngine;

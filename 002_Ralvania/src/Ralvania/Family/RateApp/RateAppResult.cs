@@ -1,0 +1,7 @@
+namespace Ralvania.Family.RateApp
+{
+    public enum RateAppResult
+    {
+        Dismissed
+    }
+}

@@ -1,0 +1,274 @@
+// The start (stand-in for the Unity player, not served here): builds the ProjectContext from the game's
+// installers, the scenes the game loads (a table of root components and named objects, since the Unity scenes
+// are not in this repository), runs frames at 1024x768 with a fixed time step and feeds input from commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Cysharp.Threading.Tasks;
+using TalreLin.Zenject.SceneContextHierarchy;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace TalreLin.Host
+{
+	public static class GameHost
+	{
+		public const string ProfileScene = "ProfileContext";
+		static readonly Assembly Game = Assembly.Load("TalreLinAlgebra");
+		// uGUI buttons have no layout here: the host gives each active one a rect, in a column, so a click can reach it.
+		public static readonly Dictionary<Button, Rect> ButtonRects = new Dictionary<Button, Rect>();
+
+		// Root components of each scene the game loads, by full type name; named objects the scene code looks up.
+		static readonly Dictionary<string, (string[] components, string[] objects)> Scenes = new Dictionary<string, (string[], string[])>
+		{
+			["Intro"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroMenu" }, new[] { "Fond", "ButQuit", "ButEditor", "ButWeb", "PlaneCacheY" }),
+			["IntroLevel1"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroLevel1Menu" }, new string[0]),
+			["ScMenuChap"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuChap" }, new[] { "Fond" }),
+			["ScMenuLevel"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuLevel2" }, new[] { "Fond" }),
+			["ScMenuChapPractice"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuChapPractice" }, new[] { "Fond" }),
+			["ScMenuLevelPractice"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuLevelPractice" }, new[] { "Fondall" }),
+			["MathPlay"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScPlayableSelection" }, new[] { "Fond" }),
+			["ScOption"] = (new[] { "TalreLin.Algebra.Menus.Options.OptionMenu" }, new string[0]),
+			["ScAbout"] = (new[] { "TalreLin.Algebra.Menus.About.AboutMenu" }, new string[0]),
+			["ScVictory"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWin1" }, new[] { "Fond" }),
+			["ScVictoryAll"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWinAll" }, new[] { "Fond" }),
+			["ScTest2"] = (new[] { "TalreLin.Algebra.Menus.Tests.ScTest2" }, new string[0]),
+			["RalvaniaFamilyGameMenu"] = (new[] { "Ralvania.Family.RalvaniaFamilySubscriptionController" }, new string[0]),
+		};
+
+		public static string Layer { get; private set; }
+		public static readonly List<string> LoadedScenes = new List<string>();
+
+		/// <summary>Starts the game: ProjectContext with the app installer, the profile context, then Intro as its child.</summary>
+		public static void Start(string dataDir, string layer = "Default")
+		{
+			EngineHost.Reset();
+			ButtonRects.Clear();
+			Layer = layer;
+			Directory.CreateDirectory(dataDir);
+			EngineHost.PersistentDataPath = Path.GetFullPath(dataDir);
+			EngineHost.SetScreen(1024, 768);
+			RegisterScenes();
+			LoadedScenes.Clear();
+			SceneManager.sceneLoaded -= OnLoaded;
+			SceneManager.sceneLoaded += OnLoaded;
+			SceneManager.sceneUnloaded -= OnUnloaded;
+			SceneManager.sceneUnloaded += OnUnloaded;
+			ProjectContext.DefaultInstallers.Clear();
+			var appInstaller = (ScriptableObjectInstaller)ScriptableObject.CreateInstance(T("TalreLin.Algebra.App.Installers.AppContextScriptableInstaller"));
+			Fill(appInstaller);
+			var layerField = appInstaller.GetType().GetField("serviceLayer", BindingFlags.Instance | BindingFlags.NonPublic);
+			layerField.SetValue(appInstaller, Enum.Parse(layerField.FieldType, layer));
+			ProjectContext.DefaultInstallers.Add(ScriptableObject.CreateInstance<SceneContextLoaderInstaller>());
+			ProjectContext.DefaultInstallers.Add(appInstaller);
+			if (layer == "Ralvania")
+				SceneManager.LoadScene("RalvaniaFamilyIntro");
+			var root = ProjectContext.Instance.Container.Resolve<ISceneContextLoader>();
+			Run(async () => await (await root.LoadSceneAsync(ProfileScene, LoadSceneMode.Single, LoadSceneRelationship.None))
+				.LoadSceneAsync("Intro", LoadSceneMode.Single, LoadSceneRelationship.Child));
+		}
+
+		/// <summary>Runs frames until the task ends (at most the given seconds of game time).</summary>
+		public static void Run(Func<UniTask> work, float seconds = 10f)
+		{
+			bool done = false;
+			Exception error = null;
+			async UniTask Guard() { try { await work(); } catch (Exception e) { error = e; } finally { done = true; } }
+			Guard().Forget();
+			for (int i = 0; !done && i < seconds / EngineHost.FrameStep; i++)
+				EngineHost.Frame();
+			if (error != null)
+				throw error;
+		}
+
+		static void OnLoaded(Scene scene, LoadSceneMode mode) => LoadedScenes.Add(scene.name);
+
+		static void OnUnloaded(Scene scene) => LoadedScenes.Remove(scene.name);
+
+		static Type T(string name) => Game.GetType(name) ?? throw new InvalidOperationException("the build holds no class " + name);
+
+		static void RegisterScenes()
+		{
+			SceneManager.Builders.Clear();
+			SceneManager.Builders[ProfileScene] = () =>
+			{
+				var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+				context.ContractNames.Add("Profile");
+				context.Installers.Add((MonoInstaller)new GameObject("ProfileContext").AddComponent(T("TalreLin.Algebra.App.ProfileContext")));
+			};
+			SceneManager.Builders["RalvaniaFamilyIntro"] = () => Add(new GameObject("RalvaniaFamilyManager"), T("Ralvania.Family.RalvaniaFamilyManager"));
+			foreach (var scene in Scenes)
+			{
+				SceneManager.Builders[scene.Key] = () =>
+				{
+					var context = new GameObject("SceneContext").AddComponent<SceneContext>();
+					context.ParentContractNames.Add("Profile");
+					var camera = new GameObject("Main Camera").AddComponent<Camera>();
+					camera.orthographic = true;
+					camera.orthographicSize = 384;
+					Add(new GameObject("FontManager"), T("TalreLin.Algebra.App.FontManager"));
+					Add(new GameObject("AudioManager"), T("TalreLin.Algebra.Audio.AudioManager"));
+					foreach (var name in scene.Value.objects)
+						new GameObject(name);
+					foreach (var component in scene.Value.components)
+					{
+						var type = Game.GetType(component);
+						if (type == null)
+						{
+							Debug.LogError("scene " + scene.Key + ": the build holds no class " + component);
+							continue;
+						}
+						Add(new GameObject(type.Name), type);
+					}
+				};
+			}
+		}
+
+		static Component Add(GameObject go, Type type)
+		{
+			var component = go.AddComponent(type);
+			Fill(component);
+			return component;
+		}
+
+		/// <summary>
+		/// Fills what the missing scene would have serialized, as Unity's loader does: strings empty, lists and
+		/// serializable classes created, art and assets as blank placeholders, referenced components on objects of
+		/// their own.
+		/// </summary>
+		public static void Fill(object target, int depth = 0)
+		{
+			for (var type = target.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+			{
+				foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null))
+						continue;
+					var value = field.GetValue(target);
+					var ft = field.FieldType;
+					if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()) && value is Array array)
+					{
+						for (int i = 0; i < array.Length; i++)
+							if (array.GetValue(i) == null || (array.GetValue(i) is Object o && !o))
+								array.SetValue(Placeholder(ft.GetElementType(), field.Name + i, depth), i);
+						continue;
+					}
+					if (value != null && !(value is Object uo && !uo))
+						continue;
+					if (ft == typeof(string)) field.SetValue(target, "");
+					else if (ft.IsArray) field.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) field.SetValue(target, Activator.CreateInstance(ft));
+					else if (typeof(Object).IsAssignableFrom(ft)) field.SetValue(target, Placeholder(ft, field.Name, depth));
+					else if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null && depth < 3)
+					{
+						var inner = Activator.CreateInstance(ft);
+						Fill(inner, depth + 1);
+						field.SetValue(target, inner);
+					}
+				}
+			}
+		}
+
+		static Object Placeholder(Type type, string name, int depth)
+		{
+			if (type.IsAbstract && !typeof(Texture).IsAssignableFrom(type))
+				return null;
+			if (type == typeof(GameObject))
+				return new GameObject(name);
+			if (typeof(Component).IsAssignableFrom(type))
+				return depth < 2 && type != typeof(Component) && type != typeof(Transform) ? (Object)AddDeep(new GameObject(name), type, depth + 1) : null;
+			if (typeof(ScriptableObject).IsAssignableFrom(type))
+			{
+				var so = ScriptableObject.CreateInstance(type);
+				so.name = name;
+				if (type.Assembly == Game) Fill(so, depth + 1);
+				return so;
+			}
+			var asset = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type);
+			asset.name = name;
+			return asset;
+		}
+
+		static Component AddDeep(GameObject go, Type type, int depth)
+		{
+			var component = go.AddComponent(type);
+			if (type.Assembly == Game) Fill(component, depth);
+			return component;
+		}
+
+		// ---- input commands (screen coordinates: pixels, top-left origin, as the screen listing prints them) ----
+
+		static float Y(float y) => Screen.height - y;
+
+		public static void Wait(float seconds)
+		{
+			for (float t = 0; t < seconds; t += EngineHost.FrameStep)
+				EngineHost.Frame();
+		}
+
+		public static void Click(float x, float y)
+		{
+			EngineHost.SetMouse(x, Y(y), false);
+			EngineHost.Frame();
+			EngineHost.SetMouse(x, Y(y), true);
+			EngineHost.Frame();
+			EngineHost.SetMouse(x, Y(y), false);
+			var button = VisibleButtons().FirstOrDefault(b => b.rect.Contains(new Vector2(x, y))).button;
+			EngineHost.Frame();
+			button?.onClick.Invoke();
+			EngineHost.Frame();
+		}
+
+		/// <summary>A finger drag: press, move over half a second, release.</summary>
+		public static void Drag(float x1, float y1, float x2, float y2, int steps = 30)
+		{
+			EngineHost.SetMouse(x1, Y(y1), false);
+			EngineHost.Frame();
+			for (int i = 0; i <= steps; i++)
+			{
+				EngineHost.SetMouse(x1 + (x2 - x1) * i / steps, Y(y1 + (y2 - y1) * i / steps), true);
+				EngineHost.Frame();
+			}
+			EngineHost.SetMouse(x2, Y(y2), false);
+			EngineHost.Frame();
+		}
+
+		public static void Key(KeyCode key)
+		{
+			EngineHost.PressKey(key);
+			EngineHost.Frame();
+		}
+
+		public static IEnumerable<(Button button, Rect rect)> VisibleButtons()
+		{
+			int i = 0;
+			foreach (var b in Object.FindObjectsOfType<Button>().Where(b => b.gameObject.activeInHierarchy))
+			{
+				if (!ButtonRects.TryGetValue(b, out var r))
+					ButtonRects[b] = r = new Rect(412, 420 + 80 * i, 200, 60);
+				i++;
+				yield return (b, r);
+			}
+		}
+
+		/// <summary>What the current frame holds: scenes, the IMGUI calls of the last frame, uGUI buttons and texts.</summary>
+		public static string ScreenText()
+		{
+			var lines = new List<string> { "scenes: " + string.Join(", ", LoadedScenes) };
+			lines.AddRange(GUI.Drawn.Select(d => "  " + d));
+			foreach (var (button, rect) in VisibleButtons())
+			{
+				var label = button.GetComponentInChildren<Text>();
+				lines.Add("  UIButton " + rect + " \"" + (label != null ? label.text : button.name) + "\"");
+			}
+			lines.AddRange(Object.FindObjectsOfType<TextMesh>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => "  TextMesh \"" + t.text + "\""));
+			return string.Join(Environment.NewLine, lines);
+		}
+	}
+}

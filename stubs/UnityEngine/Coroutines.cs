@@ -1,0 +1,76 @@
+// Stand-in for UnityEngine's yield instructions, Coroutine and AsyncOperation (Unity engine, not served here); the
+// runner is in Engine.cs.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal readonly float m_Seconds;
+		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
+	}
+
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
+		internal MonoBehaviour m_Owner;
+		internal bool m_Done;
+		internal object m_Wait;
+		internal int m_Frame;
+		internal double m_Until;
+	}
+
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current => null;
+		public bool MoveNext() => keepWaiting;
+		public virtual void Reset() { }
+	}
+
+	public sealed class WaitUntil : CustomYieldInstruction
+	{
+		readonly Func<bool> m_Predicate;
+		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
+		public override bool keepWaiting => !m_Predicate();
+	}
+
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		readonly Func<bool> m_Predicate;
+		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
+		public override bool keepWaiting => m_Predicate();
+	}
+
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		readonly float m_Until;
+		public WaitForSecondsRealtime(float time) { m_Until = Time.realtimeSinceStartup + time; }
+		public override bool keepWaiting => Time.realtimeSinceStartup < m_Until;
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		Action<AsyncOperation> m_Completed;
+		public bool isDone { get; private set; }
+		public event Action<AsyncOperation> completed
+		{
+			add { if (isDone) value(this); else m_Completed += value; }
+			remove => m_Completed -= value;
+		}
+		internal void Complete()
+		{
+			isDone = true;
+			var handlers = m_Completed;
+			m_Completed = null;
+			handlers?.Invoke(this);
+		}
+	}
+}
