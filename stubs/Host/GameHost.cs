@@ -20,6 +20,7 @@ namespace TalreLin.Host
 	public static class GameHost
 	{
 		public const string ProfileScene = "ProfileContext";
+		const string GUITexture = "TalreLin.LegacyGUIElements.GUITexture";
 		static readonly Assembly Game = Assembly.Load("TalreLinAlgebra");
 		// uGUI buttons have no layout here: the host gives each active one a rect, in a column, so a click can reach it.
 		public static readonly Dictionary<Button, Rect> ButtonRects = new Dictionary<Button, Rect>();
@@ -27,7 +28,7 @@ namespace TalreLin.Host
 		// Root components of each scene the game loads, by full type name; named objects the scene code looks up.
 		static readonly Dictionary<string, (string[] components, string[] objects)> Scenes = new Dictionary<string, (string[], string[])>
 		{
-			["Intro"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroMenu" }, new[] { "Fond", "ButQuit", "ButEditor", "ButWeb", "PlaneCacheY" }),
+			["Intro"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroMenu" }, new[] { "Fond:" + GUITexture, "ButQuit:" + GUITexture, "ButEditor:" + GUITexture, "ButWeb:" + GUITexture, "PlaneCacheY", "Island1:" + GUITexture, "Island2:" + GUITexture, "Island3:" + GUITexture, "Island4:" + GUITexture, "Island5:" + GUITexture }),
 			["IntroLevel1"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroLevel1Menu" }, new string[0]),
 			["ScMenuChap"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuChap" }, new[] { "Fond" }),
 			["ScMenuLevel"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuLevel2" }, new[] { "Fond" }),
@@ -114,8 +115,13 @@ namespace TalreLin.Host
 					camera.orthographicSize = 384;
 					Add(new GameObject("FontManager"), T("TalreLin.Algebra.App.FontManager"));
 					Add(new GameObject("AudioManager"), T("TalreLin.Algebra.Audio.AudioManager"));
-					foreach (var name in scene.Value.objects)
-						new GameObject(name);
+					foreach (var named in scene.Value.objects)
+					{
+						var parts = named.Split(':');
+						var go = Object3D(parts[0]);
+						foreach (var component in parts.Skip(1))
+							Add(go, T(component));
+					}
 					foreach (var component in scene.Value.components)
 					{
 						var type = Game.GetType(component);
@@ -128,6 +134,17 @@ namespace TalreLin.Host
 					}
 				};
 			}
+		}
+
+		// A scene object as the editor makes it: with a renderer (and, for the game's own behaviours, a collider).
+		static GameObject Object3D(string name, Type type = null)
+		{
+			var go = new GameObject(name);
+			if (type == null || !typeof(Renderer).IsAssignableFrom(type))
+				go.AddComponent<MeshRenderer>();
+			if (type != null && type.Assembly == Game)
+				go.AddComponent<BoxCollider>();
+			return go;
 		}
 
 		static Component Add(GameObject go, Type type)
@@ -182,7 +199,7 @@ namespace TalreLin.Host
 			if (type == typeof(GameObject))
 				return new GameObject(name);
 			if (typeof(Component).IsAssignableFrom(type))
-				return depth < 2 && type != typeof(Component) && type != typeof(Transform) ? (Object)AddDeep(new GameObject(name), type, depth + 1) : null;
+				return depth < 2 && type != typeof(Component) && type != typeof(Transform) ? (Object)AddDeep(Object3D(name, type), type, depth + 1) : null;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
 			{
 				var so = ScriptableObject.CreateInstance(type);
@@ -267,6 +284,11 @@ namespace TalreLin.Host
 				var label = button.GetComponentInChildren<Text>();
 				lines.Add("  UIButton " + rect + " \"" + (label != null ? label.text : button.name) + "\"");
 			}
+			lines.AddRange(Object.FindObjectsOfType<Text>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => "  UIText \"" + t.text + "\""));
+			var guiTexture = T(GUITexture);
+			foreach (Behaviour g in Object.FindObjectsOfType(guiTexture))
+				if (g.enabled && g.gameObject.activeInHierarchy)
+					lines.Add("  GUITexture " + guiTexture.GetMethod("GetScreenRect").Invoke(g, null) + " " + g.name + " [" + (guiTexture.GetField("texture").GetValue(g) as Object)?.name + "]");
 			lines.AddRange(Object.FindObjectsOfType<TextMesh>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => "  TextMesh \"" + t.text + "\""));
 			return string.Join(Environment.NewLine, lines);
 		}
