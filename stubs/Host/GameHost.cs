@@ -17,10 +17,11 @@ using Object = UnityEngine.Object;
 
 namespace TalreLin.Host
 {
-	public static class GameHost
+	public static partial class GameHost
 	{
 		public const string ProfileScene = "ProfileContext";
 		const string GUITexture = "TalreLin.LegacyGUIElements.GUITexture";
+		const string GUIText = "TalreLin.LegacyGUIElements.GUIText";
 		static readonly Assembly Game = Assembly.Load("TalreLinAlgebra");
 		// uGUI buttons have no layout here: the host gives each active one a rect, in a column, so a click can reach it.
 		public static readonly Dictionary<Button, Rect> ButtonRects = new Dictionary<Button, Rect>();
@@ -28,33 +29,41 @@ namespace TalreLin.Host
 		// Root components of each scene the game loads, by full type name; named objects the scene code looks up.
 		static readonly Dictionary<string, (string[] components, string[] objects)> Scenes = new Dictionary<string, (string[], string[])>
 		{
-			["Intro"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroMenu" }, new[] { "Fond:" + GUITexture, "ButQuit:" + GUITexture, "ButEditor:" + GUITexture, "ButWeb:" + GUITexture, "PlaneCacheY", "Island1:" + GUITexture, "Island2:" + GUITexture, "Island3:" + GUITexture, "Island4:" + GUITexture, "Island5:" + GUITexture }),
-			["IntroLevel1"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroLevel1Menu" }, new string[0]),
+			["Intro"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroMenu" }, new[] { "Fond:" + GUITexture, "ButQuit:" + GUITexture + "@944,10,64,64", "ButEditor:" + GUITexture + "@784,10,64,64", "ButWeb:" + GUITexture + "@864,10,64,64", "PlaneCacheY", "Island1:" + GUITexture + "@32,300,160,120", "Island2:" + GUITexture + "@232,340,160,120", "Island3:" + GUITexture + "@432,300,160,120", "Island4:" + GUITexture + "@632,340,160,120", "Island5:" + GUITexture + "@832,300,160,120" }),
+			["IntroLevel1"] = (new[] { "TalreLin.Algebra.Menus.Intro.IntroLevel1Menu" }, new[] { "images", "images/Background:" + GUITexture, "images/BoxEyes:" + GUITexture, "images/Halo:" + GUITexture, "images/FadeToBlack:" + GUITexture, "Forest:" + GUITexture }),
 			["ScMenuChap"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuChap" }, new[] { "Fond" }),
-			["ScMenuLevel"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuLevel2" }, new[] { "Fond" }),
+			["ScMenuLevel"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuLevel2" }, new[] { "Fond:" + GUITexture + "@-512,-384,1024,768" }),
 			["ScMenuChapPractice"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuChapPractice" }, new[] { "Fond" }),
-			["ScMenuLevelPractice"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuLevelPractice" }, new[] { "Fondall" }),
-			["MathPlay"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScPlayableSelection" }, new[] { "Fond" }),
-			["ScOption"] = (new[] { "TalreLin.Algebra.Menus.Options.OptionMenu" }, new string[0]),
-			["ScAbout"] = (new[] { "TalreLin.Algebra.Menus.About.AboutMenu" }, new string[0]),
-			["ScVictory"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWin1" }, new[] { "Fond" }),
+			["ScMenuLevelPractice"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScMenuLevelPractice" }, new[] { "Fondall:" + GUITexture + "@0,0,1024,768" }),
+			["MathPlay"] = (new[] { "TalreLin.Algebra.Menus.Levels.ScPlayableSelection" }, new[] { "Fond:" + GUITexture, "FondFade:" + GUITexture, "ButOK:" + GUITexture, "ButReplay:" + GUITexture, "ParticleCaisseAll", "ParticleCaisseSeule:UnityEngine.ParticleSystem" }),
+			["ScOption"] = (new[] { "TalreLin.Algebra.Menus.Options.OptionMenu" }, new[] { "LanguageTxt", "LanguageVal", "LevelDesignTxt", "LevelDesignVal", "LevelDesignVal2", "OptionTutoTxt", "OptionTutoVal", "MusicTxt", "SoundTxt", "MusicVal", "SoundVal", "EditorModeTxt", "EditorModeVal" }.Select(n => n + ":" + GUIText).Concat(new[] { "Background@0,0,1024,768", "MusicMinus@380,182,48,48", "MusicPlus@560,182,48,48", "SoundMinus@380,67,48,48", "SoundPlus@560,67,48,48" }.Select(n => n.Replace("@", ":" + GUITexture + "@"))).ToArray()),
+			["ScAbout"] = (new[] { "TalreLin.Algebra.Menus.About.AboutMenu" }, new[] { "Background@0,0,1024,768", "Privacy@60,560,240,60", "Credits@60,460,240,60", "EULA@60,360,240,60", "DBA@60,260,240,60", "VALROVIA@60,160,240,60", "Version@780,20,220,40" }.Select(n => n.Replace("@", ":" + GUITexture + "@")).ToArray()),
+			["ScVictory"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWin1" }, new[] { "Halo:" + GUITexture, "Dragon:" + GUITexture }),
 			["ScVictoryAll"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWinAll" }, new[] { "Fond" }),
 			["ScTest2"] = (new[] { "TalreLin.Algebra.Menus.Tests.ScTest2" }, new string[0]),
-			["RalvaniaFamilyGameMenu"] = (new[] { "Ralvania.Family.RalvaniaFamilySubscriptionController" }, new string[0]),
+		};
+
+		// Prefabs the game loads from Resources: their named children, as for scenes.
+		static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
+		{
+			["Anims/FxBox/FxBoxPrefab"] = new[] { "FxBoxPrefab:TalreLin.Algebra.Fx.FxBox" },
+			["Anims/FxBoxTrail/FxBoxTrailPrefab"] = new[] { "FxBoxTrailPrefab:TalreLin.Algebra.Fx.FxBoxTrail:UnityEngine.MeshFilter" },
+			["Prefab/MenuWin"] = new[] { "EtoileM1_1@480,420,64,64", "EtoileM2_1@440,420,64,64", "EtoileM2_2@520,420,64,64", "EtoileM3_1@400,420,64,64", "EtoileM3_2@480,440,64,64", "EtoileM3_3@560,420,64,64", "ButPlay@462,140,100,100", "BetterThanBest@700,520,128,64", "Medal1@432,280,160,160", "Medal2@432,280,160,160", "Medal3@432,280,160,160", "VictoryHaloOpen@312,184,400,400" }.Select(n => n.Replace("@", ":" + GUITexture + "@")).ToArray(),
 		};
 
 		public static string Layer { get; private set; }
 		public static readonly List<string> LoadedScenes = new List<string>();
 
 		/// <summary>Starts the game: ProjectContext with the app installer, the profile context, then Intro as its child.</summary>
-		public static void Start(string dataDir, string layer = "Default")
+		public static void Start(string dataDir, string layer = "Default", int width = 1024, int height = 768)
 		{
 			EngineHost.Reset();
+			FreshStatics();
 			ButtonRects.Clear();
 			Layer = layer;
 			Directory.CreateDirectory(dataDir);
 			EngineHost.PersistentDataPath = Path.GetFullPath(dataDir);
-			EngineHost.SetScreen(1024, 768);
+			EngineHost.SetScreen(width, height);
 			RegisterScenes();
 			LoadedScenes.Clear();
 			SceneManager.sceneLoaded -= OnLoaded;
@@ -68,8 +77,11 @@ namespace TalreLin.Host
 			layerField.SetValue(appInstaller, Enum.Parse(layerField.FieldType, layer));
 			ProjectContext.DefaultInstallers.Add(ScriptableObject.CreateInstance<SceneContextLoaderInstaller>());
 			ProjectContext.DefaultInstallers.Add(appInstaller);
-			if (layer == "Ralvania")
-				SceneManager.LoadScene("RalvaniaFamilyIntro");
+			if (layer != "Default")
+			{
+				FamilyHost.Start(layer, appInstaller);
+				return;
+			}
 			var root = ProjectContext.Instance.Container.Resolve<ISceneContextLoader>();
 			Run(async () => await (await root.LoadSceneAsync(ProfileScene, LoadSceneMode.Single, LoadSceneRelationship.None))
 				.LoadSceneAsync("Intro", LoadSceneMode.Single, LoadSceneRelationship.Child));
@@ -92,7 +104,7 @@ namespace TalreLin.Host
 
 		static void OnUnloaded(Scene scene) => LoadedScenes.Remove(scene.name);
 
-		static Type T(string name) => Game.GetType(name) ?? throw new InvalidOperationException("the build holds no class " + name);
+		static Type T(string name) => Game.GetType(name) ?? typeof(Object).Assembly.GetType(name) ?? throw new InvalidOperationException("the build holds no class " + name);
 
 		static void RegisterScenes()
 		{
@@ -101,9 +113,21 @@ namespace TalreLin.Host
 			{
 				var context = new GameObject("SceneContext").AddComponent<SceneContext>();
 				context.ContractNames.Add("Profile");
+				context.NormalInstallers.Add(new FamilyHost.PlayedProfileInstaller());
 				context.Installers.Add((MonoInstaller)new GameObject("ProfileContext").AddComponent(T("TalreLin.Algebra.App.ProfileContext")));
 			};
-			SceneManager.Builders["RalvaniaFamilyIntro"] = () => Add(new GameObject("RalvaniaFamilyManager"), T("Ralvania.Family.RalvaniaFamilyManager"));
+			foreach (var prefab in Prefabs)
+				EngineHost.Assets[prefab.Key] = () =>
+				{
+					var name = prefab.Key.Substring(prefab.Key.LastIndexOf('/') + 1);
+					var made = MakeObjects(prefab.Value);
+					if (made.Count == 1 && made[0].name == name)
+						return made[0];  // listed under its own name: the prefab's root with its components
+					var root = new GameObject(name);
+					foreach (var go in made)
+						go.transform.SetParent(root.transform);
+					return root;
+				};
 			foreach (var scene in Scenes)
 			{
 				SceneManager.Builders[scene.Key] = () =>
@@ -115,13 +139,7 @@ namespace TalreLin.Host
 					camera.orthographicSize = 384;
 					Add(new GameObject("FontManager"), T("TalreLin.Algebra.App.FontManager"));
 					Add(new GameObject("AudioManager"), T("TalreLin.Algebra.Audio.AudioManager"));
-					foreach (var named in scene.Value.objects)
-					{
-						var parts = named.Split(':');
-						var go = Object3D(parts[0]);
-						foreach (var component in parts.Skip(1))
-							Add(go, T(component));
-					}
+					MakeObjects(scene.Value.objects);
 					foreach (var component in scene.Value.components)
 					{
 						var type = Game.GetType(component);
@@ -132,8 +150,35 @@ namespace TalreLin.Host
 						}
 						Add(new GameObject(type.Name), type);
 					}
+					if (Layouts.TryGetValue(scene.Key, out var layout))
+						layout();
 				};
 			}
+		}
+
+		// Named objects ("Name:Component:..."; "Parent/Child" for a child of an object listed before it; "...@x,y,w,h"
+		// for the pixel inset of a GUITexture, bottom-left screen pixels, scale 0 as the editor makes a GUI Texture).
+		static List<GameObject> MakeObjects(string[] objects)
+		{
+			var made = new Dictionary<string, GameObject>();
+			foreach (var named in objects)
+			{
+				var inset = named.Split('@');
+				var parts = inset[0].Split(':');
+				int slash = parts[0].LastIndexOf('/');
+				var go = made[parts[0]] = Object3D(parts[0].Substring(slash + 1));
+				if (slash > 0)
+					go.transform.SetParent(made[parts[0].Substring(0, slash)].transform);
+				foreach (var component in parts.Skip(1))
+					Add(go, T(component));
+				if (inset.Length > 1)
+				{
+					var v = inset[1].Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+					go.transform.localScale = new Vector3(0, 0, 1);
+					T(GUITexture).GetField("pixelInset").SetValue(go.GetComponent(T(GUITexture)), new Rect(v[0], v[1], v[2], v[3]));
+				}
+			}
+			return made.Values.Where(go => go.transform.parent == null).ToList();
 		}
 
 		// A scene object as the editor makes it: with a renderer (and, for the game's own behaviours, a collider).
@@ -198,6 +243,9 @@ namespace TalreLin.Host
 				return null;
 			if (type == typeof(GameObject))
 				return new GameObject(name);
+			// A Transform field refers to the scene object of its name (e.g. a parent of named images), if there is one.
+			if (type == typeof(Transform))
+				return GameObject.Find(name)?.transform;
 			if (typeof(Component).IsAssignableFrom(type))
 				return depth < 2 && type != typeof(Component) && type != typeof(Transform) ? (Object)AddDeep(Object3D(name, type), type, depth + 1) : null;
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -205,9 +253,10 @@ namespace TalreLin.Host
 				var so = ScriptableObject.CreateInstance(type);
 				so.name = name;
 				if (type.Assembly == Game) Fill(so, depth + 1);
+				if (so is GUISkin skin) skin.font = new Font { name = name };
 				return so;
 			}
-			var asset = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type);
+			var asset = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
 			asset.name = name;
 			return asset;
 		}
@@ -256,6 +305,15 @@ namespace TalreLin.Host
 			EngineHost.Frame();
 		}
 
+		/// <summary>A press held in place for the given seconds, then released.</summary>
+		public static void Hold(float x, float y, float seconds)
+		{
+			EngineHost.SetMouse(x, Y(y), true);
+			Wait(seconds);
+			EngineHost.SetMouse(x, Y(y), false);
+			EngineHost.Frame();
+		}
+
 		public static void Key(KeyCode key)
 		{
 			EngineHost.PressKey(key);
@@ -288,7 +346,10 @@ namespace TalreLin.Host
 			var guiTexture = T(GUITexture);
 			foreach (Behaviour g in Object.FindObjectsOfType(guiTexture))
 				if (g.enabled && g.gameObject.activeInHierarchy)
-					lines.Add("  GUITexture " + guiTexture.GetMethod("GetScreenRect").Invoke(g, null) + " " + g.name + " [" + (guiTexture.GetField("texture").GetValue(g) as Object)?.name + "]");
+				{
+					var r = (Rect)guiTexture.GetMethod("GetScreenRect").Invoke(g, null);  // bottom-left origin: listed top-left like the rest
+					lines.Add("  GUITexture " + new Rect(r.x, Screen.height - r.yMax, r.width, r.height) + " " + g.name + " [" + (guiTexture.GetField("texture").GetValue(g) as Object)?.name + "]");
+				}
 			lines.AddRange(Object.FindObjectsOfType<TextMesh>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => "  TextMesh \"" + t.text + "\""));
 			return string.Join(Environment.NewLine, lines);
 		}

@@ -72,12 +72,14 @@ namespace UnityEngine
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+		// A material asset from Resources: its authored textures are blank placeholders named after the property.
+		internal bool m_Asset;
 
 		Material() { }
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source)
 		{
-			shader = source.shader; renderQueue = source.renderQueue; name = source.name;
+			shader = source.shader; renderQueue = source.renderQueue; name = source.name; m_Asset = source.m_Asset;
 			m_Colors = new Dictionary<string, Color>(source.m_Colors);
 			m_Floats = new Dictionary<string, float>(source.m_Floats);
 			m_Textures = new Dictionary<string, Texture>(source.m_Textures);
@@ -91,7 +93,7 @@ namespace UnityEngine
 		public Color GetColor(string name) => m_Colors.TryGetValue(name, out var c) ? c : Color.white;
 		public void SetColor(string name, Color value) => m_Colors[name] = value;
 		public void SetFloat(string name, float value) => m_Floats[name] = value;
-		public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out var t) ? t : null;
+		public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out var t) ? t : m_Asset ? m_Textures[name] = new Texture2D { name = name } : null;
 		public void SetTexture(string name, Texture value) => m_Textures[name] = value;
 	}
 

@@ -88,6 +88,7 @@ namespace UnityEngine
 			var p = path.ToLowerInvariant();
 			if (p.StartsWith("sons/") || p.StartsWith("music/")) return typeof(AudioClip);
 			if (p.Contains("prefab")) return typeof(GameObject);
+			if (p.StartsWith("anims/") && Path.GetFileName(p).StartsWith("mat")) return typeof(Material);
 			return typeof(Texture2D);
 		}
 
@@ -106,6 +107,7 @@ namespace UnityEngine
 			{
 				try { o = (Object)Activator.CreateInstance(type, true); }
 				catch (MissingMethodException) { o = (Object)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type); }
+				if (o is Material m) m.m_Asset = true;
 				EngineHost.Register(o);
 			}
 			o.name = name;

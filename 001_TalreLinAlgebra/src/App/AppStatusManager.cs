@@ -143,8 +143,7 @@ namespace TalreLin.Algebra.App
 
 		public void ToggleShowTutorial()
 		{
-			// This flips only the in-memory flag. appStatus.showTutorials is not updated, so Save
-			// will not persist this change.
+			// This flips only the in-memory flag; Save copies it into appStatus.
 			showTutorials = !showTutorials;
 		}
 
@@ -281,8 +280,10 @@ namespace TalreLin.Algebra.App
 
 		public void Save()
 		{
-			// Writes appStatus as it was loaded. Changes to the language and the tutorial flag are
-			// not copied into it first.
+			appStatus.language = currentLanguage.ToString();
+			appStatus.showTutorials = showTutorials;
+			appStatus.musicVol = AudioManager.m_MusicVol;
+			appStatus.soundEffectVol = AudioManager.m_SoundEffectVol;
 			storage.Set(StorageKey, appStatus);
 		}
 

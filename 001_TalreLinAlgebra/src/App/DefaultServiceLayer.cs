@@ -22,8 +22,8 @@ namespace TalreLin.Algebra.App
 
         public void GoToParentArea()
         {
-            // Must not be reached: callers should check CanShowParentArea first, although that
-            // returns true here.
+            // Not reached: without an external profile the intro sends the web button to the age
+            // gate instead.
             throw new NotSupportedException();
         }
 

@@ -402,12 +402,12 @@ namespace TalreLin.Algebra.Menus.Intro
 			{
 				return;
 			}
-			// Parent area opens directly when allowed; otherwise it goes behind the age gate,
-			// which then loads ScAbout.
+			// A layer with an external profile opens its own parent area; otherwise the button goes
+			// behind the age gate, which then loads ScAbout.
 			if (m_ActionFirstPage.webButton.activeSelf && MouseFinger.TestButtonDown(m_ActionFirstPage.webButtonRect))
 			{
 				PlayClickButtonSound();
-				if (appContextServiceLayer.CanShowParentArea())
+				if (appContextServiceLayer.UsesExternalProfile())
 				{
 					appContextServiceLayer.GoToParentArea();
 				}

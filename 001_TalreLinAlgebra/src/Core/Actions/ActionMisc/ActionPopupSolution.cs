@@ -94,7 +94,9 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 			if(m_Result != 0)
 			{
 				// Exactly one callback fires, then m_DoAction clears so the next step ends the
-				// action.
+				// action. The popup is ended first, because a callback that restarts the level
+				// clears the action list and no next step comes to release the input.
+				EndAction();
 				if(m_Result > 0)
 				{
 					if(m_FuncValide != null)

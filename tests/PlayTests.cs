@@ -1,0 +1,182 @@
+using System.IO;
+using TalreLin.Algebra.App;
+using TalreLin.Algebra.Core.Equations;
+using TalreLin.Algebra.Core.Levels;
+using TalreLin.Algebra.Menus.Intro;
+using TalreLin.Algebra.Menus.Levels;
+using TalreLin.Host;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace TalreLin.Tests
+{
+	/// <summary>Plays the shipped levels from the start: Intro, cut-scene, menus, drags on the board, win screen, chapter win.</summary>
+	public class PlayTests : GameTest
+	{
+		static CardLine Line => LevelController.instance.GetEqtLine();
+
+		// Centre of a board card (the standard space is the screen at 1024x768); i = term of the side, as written.
+		static Vector2 Card(bool left, int i) => (left ? Line.m_LeftSide : Line.m_RightSide).Get(i).m_WG2.center;
+
+		static void Drag(Vector2 from, Vector2 to)
+		{
+			GameHost.Drag(from.x, from.y, to.x, to.y);
+			GameHost.Wait(3);
+		}
+
+		string Saved => File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json"));
+
+		// First Play: the intro cut-scene runs (its skip button shows after ~9 s), then the first level of chapter 1 loads.
+		void PlayFirstTime()
+		{
+			Start();
+			GameHost.Click(512, 450);
+			GameHost.Wait(2);
+			Assert.Contains("scenes: ProfileContext, IntroLevel1", Screen());
+			GameHost.Wait(8);
+			Assert.Contains("[BtnSuivant]", Screen());
+			GameHost.Click(870, 614);
+			GameHost.Wait(3);
+			Assert.Contains("scenes: ProfileContext, MathPlay", Screen());
+			Assert.Equal("00", LevelController.instance.levelPrototype.m_LevelId);
+		}
+
+		// The win screen's play-next button (ButPlay of the win menu).
+		static void Next()
+		{
+			GameHost.Wait(3);
+			GameHost.Click(512, 578);
+			GameHost.Wait(3);
+		}
+
+		[Fact]
+		public void PlayFromIntroAndMenusWinsLevelsByDragsAndSavesProgress()
+		{
+			PlayFirstTime();
+			Drag(Card(false, 1), Card(true, 0));   // 7 = x + 4: the 4 onto the 7
+			GameHost.Wait(3);
+			Assert.Contains("Medal3", Screen());
+			Assert.Contains("{\\\"name\\\":\\\"00\\\",\\\"stars\\\":3,\\\"lockState\\\":0}", Saved);
+
+			// Started again: Play now opens the chapter menu, then the level menu of chapter 1.
+			GameHost.Start(Data);
+			GameHost.Wait(0.5f);
+			GameHost.Click(512, 450);
+			GameHost.Wait(2);
+			Assert.Contains("scenes: ProfileContext, ScMenuChap", Screen());
+			GameHost.Click(312, 170);
+			GameHost.Wait(2);
+			Assert.Contains("scenes: ProfileContext, ScMenuLevel", Screen());
+			GameHost.Click(280, 140);
+			GameHost.Wait(2);
+			Assert.Equal("01", LevelController.instance.levelPrototype.m_LevelId);
+			Drag(Card(true, 1), Card(false, 0));   // x + 3 = 5: the 3 onto the 5
+			GameHost.Wait(3);
+			Assert.Contains("Medal3", Screen());
+			Assert.Contains("{\\\"name\\\":\\\"01\\\",\\\"stars\\\":3,\\\"lockState\\\":0}", Saved);
+			NoErrors();
+		}
+
+		[Fact]
+		public void DragAcrossEqualsMovesTheTermToTheOtherSide()
+		{
+			PlayFirstTime();
+			Assert.Equal("7=x+4", Line.Print());
+			Drag(Card(false, 1), new Vector2(200, 312));   // the 4 to free space of the left side
+			Assert.Equal("7+-4=x", Line.Print());
+			Assert.Equal(1, LevelController.GetNbMove());
+			NoErrors();
+		}
+
+		[Fact]
+		public void FinishingTheLastLevelOfAChapterShowsTheChapterWin()
+		{
+			PlayFirstTime();
+			Drag(Card(false, 1), Card(true, 0));
+			Next();
+			Drag(Card(true, 1), Card(false, 0));
+			Next();
+			GameHost.Click(Card(true, 1).x, Card(true, 1).y);   // x + 0 = 4: tap the 0
+			GameHost.Wait(3);
+			Next();
+			var screen = Screen();
+			Assert.Contains("scenes: ProfileContext, ScVictory", screen);
+			Assert.Contains("\"Chapter 1 finished!\"", screen);
+			Assert.Contains("\"9\"", screen);   // stars of the bundle
+			NoErrors();
+		}
+	}
+
+	/// <summary>The shipped level data (issue 9), read by the game's own loaders.</summary>
+	public class LevelDataTests : GameTest
+	{
+		// Switches the level bundle as the Intro's Practice button does.
+		static void UseBundle(string bundle)
+		{
+			if (bundle != "Practice")
+				return;
+			ProjectContext.Instance.Container.Resolve<ILevelBundleManager>().SwitchToPractice();
+			var chapters = ProjectContext.Instance.Container.Resolve<ChapterBank>();
+			chapters.Clear();
+			chapters.Initialize();
+		}
+
+		[Theory]
+		[InlineData("AppDB2", "LevelDB2")]
+		[InlineData("Practice", "LevelPractice")]
+		public void EveryLevelOfTheBundleDecodesAndHasItsRecordedSolution(string bundle, string folder)
+		{
+			Start();
+			UseBundle(bundle);
+			int chapters = ProjectContext.Instance.Container.Resolve<ChapterBank>().GetNbChapter();
+			Assert.NotEqual(0, chapters);
+			for (int c = 0; c < chapters; c++)
+			{
+				ScMenuChap.StartChapter_LL(c);
+				Assert.NotEqual(0, LevelBank.Instance.NbLevels());
+				for (int l = 0; l < LevelBank.Instance.NbLevels(); l++)
+				{
+					string equation = LevelBank.Instance.LoadLevelById(LevelBank.Instance.FindLevelId(l)).m_EqtLine.Print();
+					Assert.Matches("^[^=]+=[^=]+$", equation);
+					Assert.Contains("x", equation);
+					Assert.NotNull(Resources.Load<TextAsset>(folder + "/Records/Ch" + (c + 1).ToString("00") + "-Lvl" + l));
+				}
+			}
+			NoErrors();
+		}
+
+		[Theory]
+		[InlineData("AppDB2", 0, 0)]
+		[InlineData("AppDB2", 0, 1)]
+		[InlineData("AppDB2", 0, 2)]
+		[InlineData("AppDB2", 1, 0)]
+		[InlineData("AppDB2", 1, 1)]
+		[InlineData("AppDB2", 1, 2)]
+		[InlineData("Practice", 0, 0)]
+		[InlineData("Practice", 0, 1)]
+		public void ShowSolutionReplaysTheRecordingToAWin(string bundle, int chapter, int level)
+		{
+			Start();
+			UseBundle(bundle);
+			// The level as the level menus load it.
+			ScMenuChap.StartChapter_LL(chapter);
+			ProfileContext.Instance.LevelToLoad = LevelBank.Instance.FindLevelId(level);
+			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
+			IntroMenu.instance.LoadScene("MathPlay");
+			GameHost.Wait(3);
+			Assert.False(LevelFunc.IsWon());
+			GameHost.Click(992, 32);   // restart, which offers the solution button
+			GameHost.Wait(2);
+			GameHost.Click(832, 20);   // show the solution
+			GameHost.Wait(1);
+			GameHost.Click(512, 394);  // OK on the popup
+			GameHost.Wait(20);
+			bool won = LevelFunc.IsWon();
+			string line = LevelController.instance.GetEqtLine().Print();
+			GameHost.Click(581, 506);  // "No" on the replay popup ends the showing
+			Assert.True(won, line);
+			NoErrors();
+		}
+	}
+}

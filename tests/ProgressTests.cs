@@ -1,0 +1,72 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using TalreLin.Algebra.Analytics;
+using TalreLin.Algebra.App;
+using TalreLin.Algebra.Core.Levels;
+using TalreLin.Algebra.Core.Progression;
+using TalreLin.Algebra.Menus.Intro;
+using TalreLin.Algebra.Menus.Levels;
+using TalreLin.Algebra.Utilities;
+using TalreLin.Host;
+using Xunit;
+using Zenject;
+
+namespace TalreLin.Tests
+{
+	/// <summary>Progress kept from one start to the next; statistics of play.</summary>
+	public class ProgressTests : GameTest
+	{
+		[Fact]
+		public void ProgressSavedByOneStartIsBackOnTheNext()
+		{
+			Start();
+			CommandTests.WinLevel("00", 3);
+			Start();
+			Assert.Equal(3, CommandTests.ProfileContainer.Resolve<ProgressionManager>().Progression.GetOrCreateBundle().GetOrCreateChapter(0).GetOrCreateLevel("00").stars);
+			// With stars in the first chapter, Play leads to the chapter menu rather than the introductory level.
+			GameHost.Click(512, 450);
+			GameHost.Wait(1f);
+			Assert.Contains("scenes: ProfileContext, ScMenuChap", Screen());
+			NoErrors();
+		}
+
+		[Fact]
+		public void LevelStatisticsGoThroughTheCompositeServiceOnly()
+		{
+			Start();
+			var stats = ProjectContext.Instance.Container.Resolve<GamingStatsManager>();
+			var composite = (CompositeStatisticsService)Field(stats, "service");
+			var components = (IList)Field(composite, "components");
+			// Outside the editor no statistics service is bound: the composite passes the events to nobody.
+			Assert.Empty(components);
+			var recorder = new Recorder();
+			components.Add(recorder);
+
+			ScMenuChap.StartChapter_LL(0);
+			ProfileContext.Instance.LevelToLoad = "00";
+			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
+			IntroMenu.instance.LoadScene("MathPlay");
+			GameHost.Wait(2);
+			Assert.Contains("custom Level:AppDB2/" + LevelController.instance.levelPrototype.FullLevelName() + ":Start ", recorder.Calls);
+		}
+
+		static object Field(object target, string name) => target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+
+		class Recorder : IStatisticService
+		{
+			public readonly List<string> Calls = new List<string>();
+			public void Initialize() { }
+			public void NotifyGamePlay() => Calls.Add("play");
+			public void NotifyGameQuit() => Calls.Add("quit");
+			public void NotifyCustomMetric(string metric, string group, bool unique) => Calls.Add("custom " + metric + " " + group);
+			public void NotifyCustomMetric(string metric, string group) => Calls.Add("custom " + metric + " " + group);
+			public void NotifyCustomMetricValue(string metric, string group, float value) => Calls.Add("value " + metric + " " + group + " " + value);
+			public void NotifyBuyEvent(string currency, int amount, string itemId) => Calls.Add("buy " + itemId);
+			public void NotifyLevelCounterMetric(string metric, string levelId, bool unique) => Calls.Add("counter " + metric + " " + levelId);
+			public void NotifyLevelAverageMetric(string metric, string levelId, int value, bool unique) => Calls.Add("average " + metric + " " + levelId + " " + value);
+			public void NotifyLevelRangedMetric(string metric, string levelId, int value, bool unique) => Calls.Add("range " + metric + " " + levelId + " " + value);
+			public void NotifyLevelAverageAndRangedMetric(string metric, string levelId, int value, bool unique) => Calls.Add("avg+range " + metric + " " + levelId + " " + value);
+		}
+	}
+}
