@@ -104,6 +104,7 @@ namespace TalreLin.Tests
 			Assert.Contains("scenes: ProfileContext, ScVictory", screen);
 			Assert.Contains("\"Chapter 1 finished!\"", screen);
 			Assert.Contains("\"9\"", screen);   // stars of the bundle
+			Assert.Contains("\"lastLevelWon\":true", Saved.Replace("\\", ""));   // chapter 2 opens on the next start
 			NoErrors();
 		}
 	}

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Progression;
@@ -21,6 +22,17 @@ namespace TalreLin.Tests
 			bundle.GetOrCreateChapter(0).lastLevelWon = previousWon;
 			bundle.VerifyChapterUnlock(1, cheats);
 			Assert.Equal(after, bundle.GetOrCreateChapter(1).lockState);
+		}
+
+		[Fact]
+		public void TheFinalVictoryUnlocksPracticeAndSavesIt()
+		{
+			Start();
+			IntroMenu.instance.LoadScene("ScVictoryAll");
+			GameHost.Wait(2);
+			Assert.Contains("scenes: ProfileContext, ScVictoryAll", Screen());
+			Assert.Contains("\\\"practiceUnlocked\\\":true", File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json")));
+			NoErrors();
 		}
 
 		[Theory]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TalreLin.Algebra.App;
+using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.EquationDecoder;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Equations.Verification;
@@ -54,8 +55,10 @@ namespace TalreLin.Tests
 		protected void Play(string left, string right, string rules = "", string deck = "")
 		{
 			StartWithChapter(Level("00", left, right, rules, deck));
-			// The rule manager lives as long as the program (LevelController makes it once); a fresh program has none.
+			// As a fresh program has them: no rule manager yet (LevelController makes it once), no solution shown, input free.
 			RlRuleMgr.m_Inst = null;
+			ScPlayHelp.m_IsShowingSolution = false;
+			ActionBlockInput.ForceUnblockInput();
 			ProfileContext.Instance.LevelToLoad = "00";
 			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
 			IntroMenu.instance.LoadScene("MathPlay");

@@ -39,8 +39,9 @@ namespace TalreLin.Host
 			["ScOption"] = (new[] { "TalreLin.Algebra.Menus.Options.OptionMenu" }, new[] { "LanguageTxt", "LanguageVal", "LevelDesignTxt", "LevelDesignVal", "LevelDesignVal2", "OptionTutoTxt", "OptionTutoVal", "MusicTxt", "SoundTxt", "MusicVal", "SoundVal", "EditorModeTxt", "EditorModeVal" }.Select(n => n + ":" + GUIText).Concat(new[] { "Background@0,0,1024,768", "MusicMinus@380,182,48,48", "MusicPlus@560,182,48,48", "SoundMinus@380,67,48,48", "SoundPlus@560,67,48,48" }.Select(n => n.Replace("@", ":" + GUITexture + "@"))).ToArray()),
 			["ScAbout"] = (new[] { "TalreLin.Algebra.Menus.About.AboutMenu" }, new[] { "Background@0,0,1024,768", "Privacy@60,560,240,60", "Credits@60,460,240,60", "EULA@60,360,240,60", "DBA@60,260,240,60", "VALROVIA@60,160,240,60", "Version@780,20,220,40" }.Select(n => n.Replace("@", ":" + GUITexture + "@")).ToArray()),
 			["ScVictory"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWin1" }, new[] { "Halo:" + GUITexture, "Dragon:" + GUITexture }),
-			["ScVictoryAll"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWinAll" }, new[] { "Fond" }),
+			["ScVictoryAll"] = (new[] { "TalreLin.Algebra.Menus.Victory.ScWinAll" }, new[] { "Fond", "Halo:" + GUITexture }),
 			["ScTest2"] = (new[] { "TalreLin.Algebra.Menus.Tests.ScTest2" }, new string[0]),
+			["ScTest"] = (new[] { "TalreLin.Algebra.Menus.Tests.ScTest" }, new string[0]),   // a developer scene named by no code: after its class
 		};
 
 		// Prefabs the game loads from Resources: their named children, as for scenes.
@@ -128,6 +129,15 @@ namespace TalreLin.Host
 						go.transform.SetParent(root.transform);
 					return root;
 				};
+			// The win menu's pictures stay hidden while the level is played; WinMenuWin3 shows them.
+			var menuWin = EngineHost.Assets["Prefab/MenuWin"];
+			EngineHost.Assets["Prefab/MenuWin"] = () =>
+			{
+				var go = (GameObject)menuWin();
+				foreach (var picture in go.GetComponentsInChildren<TalreLin.LegacyGUIElements.GUITexture>(true))
+					picture.enabled = false;
+				return go;
+			};
 			foreach (var scene in Scenes)
 			{
 				SceneManager.Builders[scene.Key] = () =>

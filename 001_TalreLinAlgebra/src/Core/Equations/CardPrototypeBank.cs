@@ -149,6 +149,8 @@ namespace TalreLin.Algebra.Core.Equations
 			m_CardHole				= new CardHole();
 			m_CardCreateCard		= new CardCreateCard();
 			m_CardGauffre			= new CardElementString("Gauffre", CardPrototype.CardType.Pokemon);
+			// The shared cards last the whole run: off the list of cards a level scene kills when it ends.
+			Levels.LevelController.m_LTxtToKill.Clear();
 			
 			// Create all portable variable new CardPrototypes ...
 			if (m_TexButtonEqual == null) {

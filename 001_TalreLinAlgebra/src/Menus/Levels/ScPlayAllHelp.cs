@@ -187,6 +187,9 @@ namespace TalreLin.Algebra.Menus.Levels
             if (Time.time > m_StartTime + m_WaitDelay)
             {
                 AdvanceToNextStateInSequence();
+                // The practice chapters, read again as the Intro's practice button does, once the menu leaves.
+                chapterBank.Clear();
+                chapterBank.Initialize();
                 ScMenuChapPractice.instance.StartChapter(m_StartChapter);
                 m_CurrentChapter = m_StartChapter;
 

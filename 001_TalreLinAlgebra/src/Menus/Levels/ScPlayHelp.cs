@@ -431,6 +431,7 @@ namespace TalreLin.Algebra.Menus.Levels
             progressionManager.Progression.GetOrCreateBundle().GetOrCreateChapter(chapter).lastLevelWon = true;
             progressionManager.Progression.GetOrCreateBundle().VerifyChapterUnlock(chapter + 1);
             progressionManager.Save();
+            dataStorageManager.PersistChanges();
             ScMenuChapBase.SetCurrentIsland(chapter + 1, levelBundleManager.GetCurrentLevelBundleKey());
         }
         

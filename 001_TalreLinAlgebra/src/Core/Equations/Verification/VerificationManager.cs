@@ -82,7 +82,7 @@ namespace TalreLin.Algebra.Core.Equations.Verification
 			CardLine _pleq = _PlayerEquation.Clone() as CardLine;
 			CardGroupAdd _PlayerSolSide = null;
 			Card.ComparedAbsoluteValue _comparevalue ;
-			if (FuncVerification.IsAnyHoleCArd(_pleq) || FuncVerification.IsAnyHoleCArd(_pleq))
+			if (FuncVerification.IsAnyHoleCArd(_eq) || FuncVerification.IsAnyHoleCArd(_pleq))
 			{
 			    return Card.ComparedAbsoluteValue.DifferentValue;
 			}

@@ -75,7 +75,8 @@ namespace TalreLin.Zenject.SceneContextHierarchy
 			LoadSceneRelationship sceneRelationship = LoadSceneRelationship.Sibling, Action<DiContainer> extraBindings = null,
 			Action<DiContainer> extraBindingsLate = null)
 		{
-			var parent = sceneContext == null || sceneRelationship == LoadSceneRelationship.None ? null
+			// "is null": a loader whose scene has been unloaded since keeps its place (a driver kept across loads).
+			var parent = sceneContext is null || sceneRelationship == LoadSceneRelationship.None ? null
 				: sceneRelationship == LoadSceneRelationship.Child ? sceneContext.Container
 				: sceneContext.Container.ParentContainers.FirstOrDefault(container => container != ProjectContext.Instance.Container);
 
