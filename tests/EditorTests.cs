@@ -25,14 +25,12 @@ namespace TalreLin.Tests
 	public class EditorTests : GameTest, IDisposable
 	{
 		readonly string dataPath = EngineHost.DataPath;
-		readonly float music = AudioManager.m_MusicVol, sound = AudioManager.m_SoundEffectVol;
 		static string Dev(string path) => Path.GetFullPath(Path.Combine(FileUtility.GetExternDataPath(), path));
 		static string Chapter => Dev("../Target/ChaptersData/Chapter01");
 		static CardLine Line => LevelController.instance.GetEqtLine();
 
 		public EditorTests()
 		{
-			Fresh();
 			EngineHost.DataPath = Path.Combine(Data, "Assets");
 			Directory.CreateDirectory(Dev("../Target/Records"));
 			Directory.CreateDirectory(Dev("Target"));
@@ -41,24 +39,7 @@ namespace TalreLin.Tests
 		void IDisposable.Dispose()
 		{
 			Dispose();
-			Fresh();
 			EngineHost.DataPath = dataPath;
-			AudioManager.AddMusicVol(music - AudioManager.m_MusicVol);
-			AudioManager.AddSoundEffectVol(sound - AudioManager.m_SoundEffectVol);
-		}
-
-		static void Fresh()
-		{
-			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
-			ActionBlockInput.ForceUnblockInput();
-			ScPlayEditor2.m_once = ScPlayEditor2.m_StartScreen = true;
-			ScPlayEditor2.m_BtFinder = null;
-			ScPlayEditor2.m_EditorMode = ScPlayEditor2.EditorMode.Edition;
-			BtFinder.m_LPto.Clear();
-			BtFinder.m_IndexSelected = -1;
-			ScTest2.TestSolutions = LevelRecorder.InputInfoReader.m_SolutionTester = ScPlayHelp.m_IsShowingSolution = ScreenManager.forceIpadScreen = false;
-			ScTest2.m_ActualIndex = 0;
-			ScTest2.m_TestResult.m_ResultTestInfo.Clear();
 		}
 
 		// Runs the frames of the given seconds and returns what the game logged meanwhile.

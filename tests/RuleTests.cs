@@ -55,10 +55,6 @@ namespace TalreLin.Tests
 		protected void Play(string left, string right, string rules = "", string deck = "")
 		{
 			StartWithChapter(Level("00", left, right, rules, deck));
-			// As a fresh program has them: no rule manager yet (LevelController makes it once), no solution shown, input free.
-			RlRuleMgr.m_Inst = null;
-			ScPlayHelp.m_IsShowingSolution = false;
-			ActionBlockInput.ForceUnblockInput();
 			ProfileContext.Instance.LevelToLoad = "00";
 			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
 			IntroMenu.instance.LoadScene("MathPlay");

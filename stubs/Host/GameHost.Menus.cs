@@ -4,11 +4,15 @@ using System;
 using System.Collections.Generic;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Audio;
+using TalreLin.Algebra.Core.Actions.ActionMisc;
+using TalreLin.Algebra.Core.Levels;
+using TalreLin.Algebra.Core.Rules;
 using TalreLin.Algebra.Localization;
 using TalreLin.Algebra.Menus.AgeGate;
 using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Menus.Intro.ExtrasMenu;
 using TalreLin.Algebra.Menus.Levels;
+using TalreLin.Algebra.Menus.Tests;
 using TalreLin.Algebra.Utilities;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -34,7 +38,8 @@ namespace TalreLin.Host
 			},
 		};
 
-		// What the game keeps in statics for the life of the process starts fresh, as in a new process.
+		// What the game keeps in statics for the life of the process starts fresh, as in a new process (Unity reloads
+		// the scripts at each start).
 		static void FreshStatics()
 		{
 			ButtonManager.Instance.ClearAllButtons();
@@ -44,6 +49,17 @@ namespace TalreLin.Host
 			ExtrasPopup.m_IsOpen = false;
 			DebugManager.m_ShowDebug = DebugManager.ShowDebugStatus.Nothing;
 			ScreenManager.forceIpadScreen = false;
+			RlRuleMgr.m_Inst = null;
+			ActionBlockInput.ForceUnblockInput();
+			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
+			ScPlayEditor2.m_once = ScPlayEditor2.m_StartScreen = true;
+			ScPlayEditor2.m_BtFinder = null;
+			ScPlayEditor2.m_EditorMode = ScPlayEditor2.EditorMode.Edition;
+			BtFinder.m_LPto.Clear();
+			BtFinder.m_IndexSelected = -1;
+			ScTest2.TestSolutions = LevelRecorder.InputInfoReader.m_SolutionTester = ScPlayHelp.m_IsShowingSolution = false;
+			ScTest2.m_ActualIndex = 0;
+			ScTest2.m_TestResult.m_ResultTestInfo.Clear();
 			AudioManager.AddMusicVol(-AudioManager.m_MusicVol);
 			AudioManager.AddSoundEffectVol(-AudioManager.m_SoundEffectVol);
 		}
