@@ -1,23 +1,23 @@
-using System.IO;
+using System.Linq;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Equations;
+using TalreLin.Algebra.Core.Equations.History;
 using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Host;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace TalreLin.Tests
 {
+	/// <summary>The level tools of MathPlay: undo, restart, back, the intro tutorial and the equation history.</summary>
 	public class PlayToolTests : GameTest
 	{
-		readonly ITestOutputHelper o;
-		public PlayToolTests(ITestOutputHelper o) { this.o = o; }
 		static CardLine Line => LevelController.instance.GetEqtLine();
 		static Vector2 Card(bool left, int i) => (left ? Line.m_LeftSide : Line.m_RightSide).Get(i).m_WG2.center;
 
+		// First Play: the intro cut-scene, its skip button, then level 00 of chapter 1 (the tutorial level).
 		void PlayFirstTime()
 		{
 			Start();
@@ -28,16 +28,95 @@ namespace TalreLin.Tests
 			Assert.Contains("scenes: ProfileContext, MathPlay", Screen());
 		}
 
+		// Chapter 2, level 02 (x + 0 + 2 = 9, history on), loaded as the level menu does; then the 2 is dragged to the right.
+		void PlayHistoryLevelAndMoveTheTwo()
+		{
+			Start();
+			ScMenuChap.StartChapter_LL(1);
+			ProfileContext.Instance.LevelToLoad = "02";
+			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
+			IntroMenu.instance.LoadScene("MathPlay");
+			GameHost.Wait(3);
+			Assert.Equal("x+0+2=9", Line.Print());
+			GameHost.Drag(Card(true, 2).x, Card(true, 2).y, 800, 450);
+			GameHost.Wait(3);
+			Assert.Equal("x+0=9+-2", Line.Print());
+		}
+
 		[Fact]
-		public void Probe()
+		public void UndoButtonBringsBackThePreviousEquation()
+		{
+			PlayHistoryLevelAndMoveTheTwo();
+			Assert.Contains("[UndoBtnU]", Screen());
+			GameHost.Click(928, 32);
+			GameHost.Wait(3);
+			Assert.Equal("x+0+2=9", Line.Print());
+			Assert.Equal(0, LevelController.GetNbMove());
+			Assert.DoesNotContain("[UndoBtnU]", Screen());
+			NoErrors();
+		}
+
+		[Fact]
+		public void RestartButtonGoesBackToTheFirstEquation()
+		{
+			PlayHistoryLevelAndMoveTheTwo();
+			GameHost.Click(Card(true, 1).x, Card(true, 1).y);   // a second move: tap the 0
+			GameHost.Wait(3);
+			Assert.Equal("x=9+-2", Line.Print());
+			GameHost.Click(992, 32);
+			GameHost.Wait(3);
+			Assert.Equal("x+0+2=9", Line.Print());
+			Assert.Equal(0, LevelController.GetNbMove());
+			NoErrors();
+		}
+
+		[Fact]
+		public void HistoryKeepsThePreviousLine()
+		{
+			PlayHistoryLevelAndMoveTheTwo();
+			Assert.Equal(new[] { "x+0+2=9", "x+0=9+-2" }, CardLineHistory.m_LEqtTile.Where(t => t.m_Eqt != null).Select(t => t.m_Eqt.Print()));
+			Assert.Contains("[Tick64]", Screen());   // the new line checked against the previous one
+			NoErrors();
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void BackButtonOrEscapeLeavesTheLevelForTheLevelMenu(bool escape)
 		{
 			PlayFirstTime();
-			o.WriteLine(Screen());
-			o.WriteLine(Line.Print());
-			GameHost.Drag(Card(false, 1).x, Card(false, 1).y, 200, 312);
+			if (escape)
+				GameHost.Key(KeyCode.Escape);
+			else
+				GameHost.Click(32, 32);
 			GameHost.Wait(3);
-			o.WriteLine(Line.Print());
-			o.WriteLine(Screen());
+			Assert.Contains("scenes: ProfileContext, ScMenuLevel", Screen());
+			NoErrors();
+		}
+
+		// Level 00 has introTuto MthTutoChangeSide: a hand shows the 4 and drags it across; the player's move ends it.
+		[Fact]
+		public void TutorialHandShowsTheMoveUntilThePlayerMakesIt()
+		{
+			PlayFirstTime();
+			string seen = "";
+			for (int i = 0; i < 6; i++)
+			{
+				GameHost.Wait(0.5f);
+				seen += Screen();
+			}
+			Assert.Contains("DrawTexture (x:690.00, y:274.64, width:64.00, height:64.00) [HandPoint]", seen);   // on the 4 (x 680)
+			Assert.Contains("[HandDrag]", seen);
+			GameHost.Drag(Card(false, 1).x, Card(false, 1).y, 200, 312);
+			seen = "";
+			for (int i = 0; i < 6; i++)
+			{
+				GameHost.Wait(0.5f);
+				seen += Screen();
+			}
+			Assert.Equal("7+-4=x", Line.Print());
+			Assert.DoesNotContain("[Hand", seen);
+			NoErrors();
 		}
 	}
 }

@@ -127,12 +127,8 @@ namespace Cysharp.Threading.Tasks
 		public UniTaskStatus Status => m_Source?.Status ?? UniTaskStatus.Succeeded;
 		public Awaiter GetAwaiter() => new Awaiter(m_Source);
 
-		public static UniTask<T> FromResult<T>(T value) { var s = new UniTaskCompletionSource<T>(); s.TrySetResult(value); return s.Task; }
 
 		public static UniTask WaitUntil(Func<bool> predicate, CancellationToken cancellationToken = default) => Wait(predicate, cancellationToken);
-		public static UniTask WaitWhile(Func<bool> predicate, CancellationToken cancellationToken = default) => Wait(() => !predicate(), cancellationToken);
-		public static UniTask Yield() => DelayFrame(1);
-		public static UniTask NextFrame(CancellationToken cancellationToken = default) => DelayFrame(1, cancellationToken);
 		public static UniTask DelayFrame(int delayFrameCount, CancellationToken cancellationToken = default) => Wait(() => --delayFrameCount <= 0, cancellationToken);
 		public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, CancellationToken cancellationToken = default) =>
 			Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale, cancellationToken);
@@ -241,7 +237,6 @@ namespace Cysharp.Threading.Tasks
 			awaiter.OnCompletedOrNow(() => { try { awaiter.GetResult(); } catch (OperationCanceledException) { } catch (Exception e) { FrameLoop.Report(e); } });
 		}
 
-		public static void Forget<T>(this UniTask<T> task) => ((UniTask)task).Forget();
 
 		static void OnCompletedOrNow(this UniTask.Awaiter awaiter, Action action)
 		{

@@ -3,7 +3,7 @@
 //
 // Host-facing API (not Unity's) - static class UnityEngine.EngineHost:
 //   float FrameStep {get;set;}              seconds per frame, default 1/60
-//   void Frame() / void Frames(int count)   one frame: Time advances; pending async scene loads complete; FixedUpdate
+//   void Frame()                            one frame: Time advances; pending async scene loads complete; FixedUpdate
 //                                           (+WaitForFixedUpdate) per fixed step due; OnMouseEnter/Exit/Down/Up/
 //                                           UpAsButton; Start; Update; Invoke timers; coroutines; event Updating;
 //                                           LateUpdate; GUI.BeginFrame() then OnGUI; WaitForEndOfFrame; due Destroys;
@@ -62,8 +62,6 @@ namespace UnityEngine
 		internal static bool s_MakingAsset;
 		static double s_Time, s_FixedTime, s_Unscaled;
 		static GameObject s_MouseOver, s_MousePressed;
-
-		public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }
 
 		public static void Frame()
 		{

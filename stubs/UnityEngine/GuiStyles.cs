@@ -5,10 +5,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+	public enum TextAnchor { UpperLeft, UpperCenter, MiddleCenter, MiddleRight }
+	public enum TextAlignment { Left }
+	public enum FontStyle { Normal }
+	public enum ScaleMode { ScaleToFit }
 
 	public class GUIContent
 	{

@@ -12,7 +12,6 @@ namespace UnityEngine
 
 		// Unity order: z, then x, then y (degrees).
 		public static Quaternion Euler(float x, float y, float z) => Axis(0f, 1f, 0f, y) * Axis(1f, 0f, 0f, x) * Axis(0f, 0f, 1f, z);
-		public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 		static Quaternion Axis(float ax, float ay, float az, float deg)
 		{
 			double h = deg * Math.PI / 360.0; float s = (float)Math.Sin(h);

@@ -27,7 +27,6 @@ namespace UnityEngine
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		public static void Destroy(Object obj, float t = 0f) => EngineHost.ScheduleDestroy(obj, t);
-		public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) => EngineHost.MarkDontDestroy(target);
 
 		public static Object Instantiate(Object original) => EngineHost.Clone(original, null);
@@ -40,7 +39,6 @@ namespace UnityEngine
 			return clone;
 		}
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -56,9 +54,7 @@ namespace UnityEngine
 		public Transform transform => m_GameObject?.transform;
 
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 		public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-		public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 	}
@@ -71,7 +67,6 @@ namespace UnityEngine
 			get => m_Enabled;
 			set { if (m_Enabled == value) return; m_Enabled = value; if (this is MonoBehaviour mb) EngineHost.Refresh(mb); }
 		}
-		public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -79,11 +74,8 @@ namespace UnityEngine
 		internal bool m_Awoken, m_Started, m_Live;
 
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
-		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(this, c => c == routine);
-		public void StopAllCoroutines() => EngineHost.StopCoroutines(this, c => true);
 
 		public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time);
-		public void CancelInvoke() => EngineHost.CancelInvoke(this);
 
 		public static void print(object message) => Debug.Log(message);
 	}

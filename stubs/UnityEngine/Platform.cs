@@ -101,7 +101,7 @@ namespace UnityEngine
 	{
 		Basque = 2, Chinese = 6, Czech = 7, Danish = 8, Dutch = 9, English = 10, Estonian = 11, Finnish = 13, French = 14,
 		German = 15, Hungarian = 18, Italian = 21, Japanese = 22, Korean = 23, Lithuanian = 25, Norwegian = 26, Polish = 27,
-		Portuguese = 28, Russian = 30, SerboCroatian = 31, Spanish = 34, Swedish = 35, Turkish = 37, Ukrainian = 38, Unknown = 42
+		Portuguese = 28, Russian = 30, SerboCroatian = 31, Spanish = 34, Swedish = 35, Turkish = 37, Ukrainian = 38
 	}
 
 	public static class Application

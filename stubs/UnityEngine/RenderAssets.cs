@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+	public enum FilterMode { Point, Bilinear }
+	public enum TextureWrapMode { Repeat, Clamp }
 	public enum RenderTextureFormat { ARGB32 }
-	public enum RenderTextureReadWrite { Default, Linear, sRGB }
+	public enum RenderTextureReadWrite { Default }
 
 	public class Texture : Object
 	{

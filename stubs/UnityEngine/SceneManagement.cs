@@ -13,7 +13,6 @@ namespace UnityEngine.SceneManagement
 	public struct LoadSceneParameters
 	{
 		public LoadSceneMode loadSceneMode;
-		public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
 	}
 
 	public struct Scene : IEquatable<Scene>
@@ -22,8 +21,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(int handle) { m_Handle = handle; }
 		public string name => SceneManager.Info(m_Handle)?.name;
 		public bool isLoaded => SceneManager.Info(m_Handle)?.loaded == true;
-		public int buildIndex => SceneManager.Info(m_Handle)?.buildIndex ?? -1;
-		public bool IsValid() => SceneManager.Info(m_Handle) != null;
 		public GameObject[] GetRootGameObjects()
 		{
 			int handle = m_Handle;
@@ -88,7 +85,6 @@ namespace UnityEngine.SceneManagement
 		}
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters parameters) => LoadSceneAsync(sceneName, parameters.loadSceneMode);
 
-		public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
 			if (!scene.isLoaded) return null;

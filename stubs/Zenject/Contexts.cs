@@ -27,7 +27,6 @@ namespace Zenject
 		public abstract void InstallBindings();
 	}
 
-	public abstract class Installer<TDerived> : InstallerBase where TDerived : Installer<TDerived> { }
 
 	public abstract class MonoInstallerBase : MonoBehaviour, IInstaller
 	{

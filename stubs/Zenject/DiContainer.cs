@@ -32,7 +32,6 @@ namespace Zenject
 
 	public interface IInstantiator
 	{
-		T Instantiate<T>(IEnumerable<object> extraArgs = null);
 		T InstantiateComponent<T>(GameObject gameObject, IEnumerable<object> extraArgs = null) where T : Component;
 	}
 
@@ -64,11 +63,7 @@ namespace Zenject
 		public BindStatement To<TConcrete>() => To(typeof(TConcrete));
 		public BindStatement To(Type concrete) { Concrete = concrete; return this; }
 		public BindStatement FromInstance(object instance) { Instance = instance; HasInstance = true; return this; }
-		public BindStatement FromNew() => this;
 		public BindStatement AsSingle() { Cached = true; return this; }
-		public BindStatement AsCached() { Cached = true; return this; }
-		public BindStatement AsTransient() { Cached = false; return this; }
-		public BindStatement WithId(object id) { Id = id; return this; }
 		public BindStatement WithArguments<TParam>(TParam param) { Args.Add((typeof(TParam), param)); return this; }
 		public BindStatement WhenInjectedInto<T>() => WhenInjectedInto(typeof(T));
 		public BindStatement WhenInjectedInto(params Type[] targets) { Condition = into => into != null && targets.Any(t => t.IsAssignableFrom(into)); return this; }
@@ -130,19 +125,15 @@ namespace Zenject
 			foreach (var b in m_Bindings.Where(b => b.Eager).ToList()) b.Get();
 		}
 
-		public bool HasBinding<TContract>() => HasBinding(typeof(TContract));
 		public bool HasBinding(Type contract) => Matches(contract, null, null, false).Any();
 
 		// ---- resolving ----
 		public TContract Resolve<TContract>() => (TContract)Resolve(typeof(TContract));
 		public object Resolve(Type contract) => ResolveId(contract, null);
-		public TContract ResolveId<TContract>(object id) => (TContract)ResolveId(typeof(TContract), id);
 		public object ResolveId(Type contract, object id) =>
 			TryResolve(contract, id, null, out var value) ? value : throw new ZenjectException("Unable to resolve '" + contract + "'" + (id != null ? " with id '" + id + "'" : ""));
 		public TContract TryResolve<TContract>() where TContract : class => (TContract)TryResolve(typeof(TContract));
 		public object TryResolve(Type contract) => TryResolve(contract, null, null, out var value) ? value : null;
-		public List<TContract> ResolveAll<TContract>() => ResolveAll(typeof(TContract), null, null, false).Cast<TContract>().ToList();
-		public IList ResolveAll(Type contract) => ToList(contract, ResolveAll(contract, null, null, false));
 
 		/// <summary>Every match in this container only, in binding order (what a context initializes, ticks, disposes).</summary>
 		internal List<T> ResolveAllLocal<T>() => ResolveAll(typeof(T), null, null, true).Cast<T>().ToList();
@@ -189,7 +180,6 @@ namespace Zenject
 		}
 
 		// ---- creating and injecting ----
-		public T Instantiate<T>(IEnumerable<object> extraArgs = null) => (T)Instantiate(typeof(T), extraArgs);
 		public object Instantiate(Type concrete, IEnumerable<object> extraArgs = null) => Create(concrete, Untyped(extraArgs), null);
 
 		public T InstantiateComponent<T>(GameObject gameObject, IEnumerable<object> extraArgs = null) where T : Component
