@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.Core.Equations;
@@ -116,6 +117,52 @@ namespace TalreLin.Tests
 			}
 			Assert.Equal("7+-4=x", Line.Print());
 			Assert.DoesNotContain("[Hand", seen);
+			NoErrors();
+		}
+	}
+
+	/// <summary>Play jobs on levels of their own: the end of the game and the create-card tool.</summary>
+	public class PlayLevelToolTests : LevelTest
+	{
+		// Chapter 10's level (x + 0 = 5, tap the 0) won, then the win screen's play-next and the chapter win's next button.
+		[Fact]
+		public void WinningChapter10ShowsTheFinalVictoryAndUnlocksPractice()
+		{
+			StartWithChapter(Level("00", "Key N0", "N5", "Kill0"));
+			string bank = string.Join(",", Enumerable.Range(1, 10).Select(c => "{\"chapterId\":\"" + c + "\",\"name\":\"Chapter." + c + "\",\"backgroundImage\":\"Fond1b\",\"nbMaxStars\":3,\"nbStarsToUnlock\":0,\"file\":\"Chapter01\"}"));
+			File.WriteAllText(Path.Combine(EngineHost.ResourcesRoot, "LevelDB2", "ChapterBk.json"), "[" + bank + "]");
+			Start();   // started again: the bank now has 10 chapters
+			ScMenuChap.StartChapter_LL(9);
+			ProfileContext.Instance.LevelToLoad = "00";
+			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
+			IntroMenu.instance.LoadScene("MathPlay");
+			GameHost.Wait(2);
+			Tap("L1");
+			GameHost.Wait(3);
+			GameHost.Click(512, 578);
+			GameHost.Wait(3);
+			Assert.Contains("\"Chapter 10 finished!\"", Screen());
+			GameHost.Click(870, 576);
+			GameHost.Wait(3);
+			Assert.Contains("scenes: ProfileContext, ScVictoryAll", Screen());
+			Assert.Contains("\"practiceUnlocked\":true", File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json")).Replace("\\", ""));
+			NoErrors();
+		}
+
+		// The tool bar shows when the level has a rule of the normal tool too (with CreateCard alone it is the only tool and no bar is drawn).
+		[Fact]
+		public void CreateCardToolMakesOneCardOfTheSelectedTerms()
+		{
+			Play("Key N2 N3", "N9", "ChangeSide CreateCard");
+			Assert.Contains("[ToolCreateCardOff]", Screen());
+			GameHost.Click(56, 651);   // the tool button
+			GameHost.Wait(2);
+			Tap("L1");
+			Tap("L2");
+			GameHost.Click(56, 651);   // the button again validates the selection
+			GameHost.Wait(3);
+			Assert.Equal("x+(2+3)=9", Board());
+			Assert.IsType<CardElementComplex>(Assert.Single(LevelController.instance.m_CardGroupDeck.GetLCardDeck()));
 			NoErrors();
 		}
 	}

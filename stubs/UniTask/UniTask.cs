@@ -124,19 +124,9 @@ namespace Cysharp.Threading.Tasks
 		internal UniTask(IPromise source) { m_Source = source; }
 
 		public static readonly UniTask CompletedTask = default;
-		public UniTaskStatus Status => m_Source?.Status ?? UniTaskStatus.Succeeded;
 		public Awaiter GetAwaiter() => new Awaiter(m_Source);
 
-
 		public static UniTask WaitUntil(Func<bool> predicate, CancellationToken cancellationToken = default) => Wait(predicate, cancellationToken);
-		public static UniTask DelayFrame(int delayFrameCount, CancellationToken cancellationToken = default) => Wait(() => --delayFrameCount <= 0, cancellationToken);
-		public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, CancellationToken cancellationToken = default) =>
-			Delay(TimeSpan.FromMilliseconds(millisecondsDelay), ignoreTimeScale, cancellationToken);
-		public static UniTask Delay(TimeSpan delayTimeSpan, bool ignoreTimeScale = false, CancellationToken cancellationToken = default)
-		{
-			double left = delayTimeSpan.TotalSeconds;
-			return Wait(() => (left -= ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime) <= 1e-6, cancellationToken);
-		}
 
 		static UniTask Wait(Func<bool> done, CancellationToken cancellationToken)
 		{
@@ -169,7 +159,6 @@ namespace Cysharp.Threading.Tasks
 		readonly UniTaskCompletionSource<T> m_Source;
 		internal UniTask(UniTaskCompletionSource<T> source) { m_Source = source; }
 
-		public UniTaskStatus Status => m_Source?.Status ?? UniTaskStatus.Succeeded;
 		public Awaiter GetAwaiter() => new Awaiter(m_Source);
 		public static implicit operator UniTask(UniTask<T> task) => new UniTask(task.m_Source);
 

@@ -1,5 +1,5 @@
 // Stand-in for the UnityEngine attributes the scripts carry (Unity engine, not served here): SerializeField (read by
-// JsonUtility and Instantiate), CreateAssetMenu, UnityEngine.Scripting.Preserve, UnityEngine.Serialization.FormerlySerializedAs.
+// JsonUtility and Instantiate), CreateAssetMenu, UnityEngine.Serialization.FormerlySerializedAs.
 using System;
 
 namespace UnityEngine
@@ -14,11 +14,6 @@ namespace UnityEngine
 		public string fileName { get; set; }
 		public int order { get; set; }
 	}
-}
-
-namespace UnityEngine.Scripting
-{
-	public class PreserveAttribute : Attribute { }
 }
 
 namespace UnityEngine.Serialization

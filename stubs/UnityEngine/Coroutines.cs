@@ -27,14 +27,6 @@ namespace UnityEngine
 		internal double m_Until;
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		Action<AsyncOperation> m_Completed;

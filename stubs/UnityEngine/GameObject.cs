@@ -50,7 +50,6 @@ namespace UnityEngine
 		public T GetComponent<T>() => m_Components.OfType<T>().FirstOrDefault();
 		public Component GetComponent(Type type) => m_Components.FirstOrDefault(type.IsInstanceOfType);
 		public Component GetComponent(string type) => m_Components.FirstOrDefault(c => c.GetType().Name == type);
-		public T[] GetComponents<T>() => m_Components.OfType<T>().ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{

@@ -30,7 +30,6 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target) => EngineHost.MarkDontDestroy(target);
 
 		public static Object Instantiate(Object original) => EngineHost.Clone(original, null);
-		public static Object Instantiate(Object original, Transform parent) => EngineHost.Clone(original, parent);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			var clone = EngineHost.Clone(original, null);

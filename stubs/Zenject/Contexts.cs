@@ -1,13 +1,12 @@
-// Stand-in for Zenject's installers, contexts, SceneContextRegistry and ZenjectSceneLoader (Zenject dependency-injection
+// Stand-in for Zenject's installers, contexts and SceneContextRegistry (Zenject dependency-injection
 // library, not served here). Host-facing:
 //   ProjectContext.DefaultInstallers (static List<IInstaller>) run, in list order, when ProjectContext.Instance is
 //   first read; the instance lives on a "ProjectContext" GameObject kept across scene loads.
 //   SceneContext: a component; fill Installers / ScriptableObjectInstallers / NormalInstallers, ContractNames and
 //   ParentContractNames before its Awake (in a scene builder: add it to the first root object, so it awakes before
-//   the scene's other objects), and it runs on Awake. RunnableContext.CreateComponent<SceneContext>(go) adds one that
-//   waits for Run(). Run: parent = the running SceneContexts whose ContractNames meet ParentContractNames, else the
-//   containers ZenjectSceneLoader left for the next scene, else ProjectContext; installs (each installer is injected
-//   first); injects every MonoBehaviour of its scene; initializes.
+//   the scene's other objects), and it runs on Awake. Run: parent = the running SceneContexts whose ContractNames
+//   meet ParentContractNames, else the containers SceneContext.ParentContainers names for the next scene, else
+//   ProjectContext; installs (each installer is injected first); injects every MonoBehaviour of its scene; initializes.
 // Every context calls Initialize on its IInitializable bindings in binding order, Tick on its ITickable ones from
 // EngineHost.Updating, and Dispose on its IDisposable ones in reverse order when its GameObject is destroyed.
 using System;
@@ -93,14 +92,11 @@ namespace Zenject
 
 	public abstract class RunnableContext : Context
 	{
-		static bool s_Creating;
-		bool m_WaitForRun;
-
 		public bool Initialized { get; private set; }
 
 		void Awake()
 		{
-			if (!s_Creating && !m_WaitForRun) Run();
+			Run();
 		}
 
 		public void Run()
@@ -111,18 +107,6 @@ namespace Zenject
 		}
 
 		protected abstract void RunInternal();
-
-		public static T CreateComponent<T>(GameObject gameObject) where T : RunnableContext
-		{
-			s_Creating = true;
-			try
-			{
-				var context = gameObject.AddComponent<T>();
-				context.m_WaitForRun = true;
-				return context;
-			}
-			finally { s_Creating = false; }
-		}
 	}
 
 	public class ProjectContext : Context
@@ -154,7 +138,6 @@ namespace Zenject
 			m_Container = new DiContainer();
 			Container.Bind(typeof(Context), typeof(ProjectContext)).FromInstance(this);
 			Container.Bind<SceneContextRegistry>().AsSingle();
-			Container.Bind<ZenjectSceneLoader>().AsSingle();
 			InstallInstallers(DefaultInstallers);
 			StartKernel();
 		}
@@ -189,7 +172,6 @@ namespace Zenject
 			if (parents.Count == 0) parents = (given ?? new[] { ProjectContext.Instance.Container }).ToList();
 			m_Container = new DiContainer(parents);
 			Container.Bind(typeof(Context), typeof(SceneContext)).FromInstance(this);
-			Container.Bind<ZenjectSceneLoader>().AsSingle();
 			m_Registry.Add(this);
 			foreach (var root in SceneOf(this).GetRootGameObjects())
 				foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(true))
@@ -221,23 +203,4 @@ namespace Zenject
 	}
 
 	public enum LoadSceneRelationship { None, Child, Sibling }
-
-	public class ZenjectSceneLoader
-	{
-		readonly DiContainer m_SceneContainer;
-
-		public ZenjectSceneLoader([InjectOptional] SceneContext sceneRoot)
-		{
-			m_SceneContainer = sceneRoot == null ? null : sceneRoot.Container;
-		}
-
-		/// <summary>Child: the new scene's context gets this scene's container as parent; Sibling: this scene's parents.</summary>
-		public AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode loadMode = LoadSceneMode.Single, Action<DiContainer> extraBindings = null, LoadSceneRelationship containerMode = LoadSceneRelationship.None)
-		{
-			SceneContext.ParentContainers = containerMode == LoadSceneRelationship.Child && m_SceneContainer != null ? new[] { m_SceneContainer }
-				: containerMode == LoadSceneRelationship.Sibling ? m_SceneContainer?.ParentContainers : null;
-			SceneContext.ExtraBindingsInstallMethod = extraBindings;
-			return SceneManager.LoadSceneAsync(sceneName, loadMode);
-		}
-	}
 }

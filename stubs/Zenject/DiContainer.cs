@@ -1,8 +1,7 @@
 // Stand-in for Zenject's DiContainer, its binding syntax, [Inject]/[InjectOptional] and the kernel interfaces
 // (Zenject dependency-injection library, not served here): a reflection container with parent containers. Bindings:
-// Bind/BindInstance/BindInterfacesTo/BindInterfacesAndSelfTo, To, FromInstance, FromNew, AsSingle/AsCached (one
-// instance per bind statement, whatever its contracts), AsTransient (default), WithArguments, WithId,
-// WhenInjectedInto, NonLazy. A single resolve prefers conditional bindings, then the nearest container; two equal
+// Bind/BindInstance/BindInterfacesTo/BindInterfacesAndSelfTo, To, FromInstance, AsSingle (one instance per bind
+// statement, whatever its contracts; else transient), WithArguments, WhenInjectedInto. A single resolve prefers conditional bindings, then the nearest container; two equal
 // candidates are an error. List<T>/IEnumerable<T>/T[] members get every match of this and the parent containers.
 // Injection: the [Inject] constructor, else the single public one, else the one with fewest parameters; then
 // [Inject] fields and properties, then [Inject] methods, base classes first, private ones included.
@@ -46,7 +45,7 @@ namespace Zenject
 		internal readonly List<Type> Contracts;
 		internal Type Concrete;
 		internal object Id, Instance;
-		internal bool HasInstance, Cached, Eager;
+		internal bool HasInstance, Cached;
 		internal Func<Type, bool> Condition;
 		internal readonly List<(Type type, object value)> Args = new List<(Type, object)>();
 		readonly DiContainer m_Container;
@@ -67,7 +66,6 @@ namespace Zenject
 		public BindStatement WithArguments<TParam>(TParam param) { Args.Add((typeof(TParam), param)); return this; }
 		public BindStatement WhenInjectedInto<T>() => WhenInjectedInto(typeof(T));
 		public BindStatement WhenInjectedInto(params Type[] targets) { Condition = into => into != null && targets.Any(t => t.IsAssignableFrom(into)); return this; }
-		public void NonLazy() => Eager = true;
 
 		internal object Get()
 		{
@@ -113,7 +111,7 @@ namespace Zenject
 
 		public void QueueForInject(object instance) => m_InjectQueue.Add(instance);
 
-		/// <summary>Injects the queued objects, then creates the NonLazy bindings (a context does this after installing).</summary>
+		/// <summary>Injects the queued objects (a context does this after installing).</summary>
 		public void ResolveRoots()
 		{
 			while (m_InjectQueue.Count > 0)
@@ -122,10 +120,8 @@ namespace Zenject
 				m_InjectQueue.RemoveAt(0);
 				Inject(o);
 			}
-			foreach (var b in m_Bindings.Where(b => b.Eager).ToList()) b.Get();
 		}
 
-		public bool HasBinding(Type contract) => Matches(contract, null, null, false).Any();
 
 		// ---- resolving ----
 		public TContract Resolve<TContract>() => (TContract)Resolve(typeof(TContract));
@@ -180,7 +176,6 @@ namespace Zenject
 		}
 
 		// ---- creating and injecting ----
-		public object Instantiate(Type concrete, IEnumerable<object> extraArgs = null) => Create(concrete, Untyped(extraArgs), null);
 
 		public T InstantiateComponent<T>(GameObject gameObject, IEnumerable<object> extraArgs = null) where T : Component
 		{

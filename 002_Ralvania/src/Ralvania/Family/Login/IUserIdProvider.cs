@@ -1,11 +1,10 @@
 namespace Ralvania.Family.Login
 {
     /// <summary>
-    /// The signed-in family account's id; null when nobody is signed in.
+    /// Gives the signed-in family account's id.
     /// </summary>
     public interface IUserIdProvider
     {
-        string UserId { get; }
     }
 
     /// <summary>

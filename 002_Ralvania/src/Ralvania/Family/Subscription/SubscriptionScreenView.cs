@@ -14,8 +14,6 @@ namespace Ralvania.Family.Subscription
         [SerializeField] AlreadyPurchasedView alreadyPurchasedView;
         [SerializeField] List<AppIcon> appIcons = new List<AppIcon>();
 
-        LoggedInStatusProvider loggedInStatus;
-
         public event Action<string> OnSkipPayment;
         public event Action OnLoginSelected;
         public event Action OnAlreadyPurchasedSelected;
@@ -23,13 +21,11 @@ namespace Ralvania.Family.Subscription
 
         public bool SpinnerVisible { get; private set; }
         public bool SkipButtonVisible { get; private set; }
-        public bool LoginButtonVisible => loggedInStatus == null || !loggedInStatus.IsLoggedIn;
         public string Email { get; private set; }
 
         public void Initialize(LegacyAppsInstallInstructions legacyAppsInstallInstructions, FreeplayType freeplayType, LoggedInStatusProvider loggedInStatusProvider)
         {
             SkipButtonVisible = freeplayType != FreeplayType.None;
-            loggedInStatus = loggedInStatusProvider;
         }
 
         public void InitializeButtonWithEmail(string email)

@@ -18,9 +18,6 @@ namespace Ralvania.Profiles.Synchronization.State
     {
         public ProfileStateSynchronizationException(IProfile profile, string message) : base("Profile " + profile + ": " + message)
         {
-            Profile = profile;
         }
-
-        public IProfile Profile { get; }
     }
 }
