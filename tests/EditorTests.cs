@@ -27,7 +27,6 @@ namespace TalreLin.Tests
 		readonly string dataPath = EngineHost.DataPath;
 		static string Dev(string path) => Path.GetFullPath(Path.Combine(FileUtility.GetExternDataPath(), path));
 		static string Chapter => Dev("../Target/ChaptersData/Chapter01");
-		static CardLine Line => LevelController.instance.GetEqtLine();
 
 		public EditorTests()
 		{

@@ -14,11 +14,6 @@ namespace TalreLin.Tests
 	/// <summary>Plays the shipped levels from the start: Intro, cut-scene, menus, drags on the board, win screen, chapter win.</summary>
 	public class PlayTests : GameTest
 	{
-		static CardLine Line => LevelController.instance.GetEqtLine();
-
-		// Centre of a board card (the standard space is the screen at 1024x768); i = term of the side, as written.
-		static Vector2 Card(bool left, int i) => (left ? Line.m_LeftSide : Line.m_RightSide).Get(i).m_WG2.center;
-
 		static void Drag(Vector2 from, Vector2 to)
 		{
 			GameHost.Drag(from.x, from.y, to.x, to.y);
@@ -160,12 +155,8 @@ namespace TalreLin.Tests
 		{
 			Start();
 			UseBundle(bundle);
-			// The level as the level menus load it.
-			ScMenuChap.StartChapter_LL(chapter);
-			ProfileContext.Instance.LevelToLoad = LevelBank.Instance.FindLevelId(level);
-			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
-			IntroMenu.instance.LoadScene("MathPlay");
-			GameHost.Wait(3);
+			ScMenuChap.StartChapter_LL(chapter);   // the chapter's levels, to name the level
+			PlayLevel(chapter, LevelBank.Instance.FindLevelId(level));
 			Assert.False(LevelFunc.IsWon());
 			GameHost.Click(992, 32);   // restart, which offers the solution button
 			GameHost.Wait(2);

@@ -15,9 +15,6 @@ namespace TalreLin.Tests
 	/// <summary>The level tools of MathPlay: undo, restart, back, the intro tutorial and the equation history.</summary>
 	public class PlayToolTests : GameTest
 	{
-		static CardLine Line => LevelController.instance.GetEqtLine();
-		static Vector2 Card(bool left, int i) => (left ? Line.m_LeftSide : Line.m_RightSide).Get(i).m_WG2.center;
-
 		// First Play: the intro cut-scene, its skip button, then level 00 of chapter 1 (the tutorial level).
 		void PlayFirstTime()
 		{
@@ -33,11 +30,7 @@ namespace TalreLin.Tests
 		void PlayHistoryLevelAndMoveTheTwo()
 		{
 			Start();
-			ScMenuChap.StartChapter_LL(1);
-			ProfileContext.Instance.LevelToLoad = "02";
-			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
-			IntroMenu.instance.LoadScene("MathPlay");
-			GameHost.Wait(3);
+			PlayLevel(1, "02");
 			Assert.Equal("x+0+2=9", Line.Print());
 			GameHost.Drag(Card(true, 2).x, Card(true, 2).y, 800, 450);
 			GameHost.Wait(3);
@@ -132,11 +125,7 @@ namespace TalreLin.Tests
 			string bank = string.Join(",", Enumerable.Range(1, 10).Select(c => "{\"chapterId\":\"" + c + "\",\"name\":\"Chapter." + c + "\",\"backgroundImage\":\"Fond1b\",\"nbMaxStars\":3,\"nbStarsToUnlock\":0,\"file\":\"Chapter01\"}"));
 			File.WriteAllText(Path.Combine(EngineHost.ResourcesRoot, "LevelDB2", "ChapterBk.json"), "[" + bank + "]");
 			Start();   // started again: the bank now has 10 chapters
-			ScMenuChap.StartChapter_LL(9);
-			ProfileContext.Instance.LevelToLoad = "00";
-			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
-			IntroMenu.instance.LoadScene("MathPlay");
-			GameHost.Wait(2);
+			PlayLevel(9, "00", 2);
 			Tap("L1");
 			GameHost.Wait(3);
 			GameHost.Click(512, 578);

@@ -43,11 +43,7 @@ namespace TalreLin.Tests
 			var recorder = new Recorder();
 			components.Add(recorder);
 
-			ScMenuChap.StartChapter_LL(0);
-			ProfileContext.Instance.LevelToLoad = "00";
-			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
-			IntroMenu.instance.LoadScene("MathPlay");
-			GameHost.Wait(2);
+			PlayLevel(0, "00", 2);
 			Assert.Contains("custom Level:AppDB2/" + LevelController.instance.levelPrototype.FullLevelName() + ":Start ", recorder.Calls);
 		}
 

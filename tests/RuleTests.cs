@@ -55,10 +55,7 @@ namespace TalreLin.Tests
 		protected void Play(string left, string right, string rules = "", string deck = "")
 		{
 			StartWithChapter(Level("00", left, right, rules, deck));
-			ProfileContext.Instance.LevelToLoad = "00";
-			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
-			IntroMenu.instance.LoadScene("MathPlay");
-			GameHost.Wait(2);
+			PlayLevel(0, "00", 2);
 		}
 
 		protected static string Board() => LevelController.instance.GetEqtLine().Print();
@@ -133,7 +130,7 @@ namespace TalreLin.Tests
 		{
 			Start();
 			var verification = new VerificationManager();
-			Assert.Equal(same, verification.ProcessVerif(Line(source), Line(player)) == Card.ComparedAbsoluteValue.SameValue);
+			Assert.Equal(same, verification.ProcessVerif(Line(source), Line(player)) == TalreLin.Algebra.Core.Equations.Card.ComparedAbsoluteValue.SameValue);
 			Assert.Equal(marked, verification.m_LErrorRect.Count);
 			Assert.Equal(markedInHistory, verification.m_LErrorRectInHist.Count);
 		}

@@ -1,6 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using TalreLin.Algebra.App;
+using TalreLin.Algebra.Core.Equations;
+using TalreLin.Algebra.Core.Levels;
+using TalreLin.Algebra.Menus.Intro;
+using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Host;
 using UnityEngine;
 using Xunit;
@@ -21,6 +26,21 @@ namespace TalreLin.Tests
 		}
 
 		protected static string Screen() => GameHost.ScreenText();
+
+		protected static CardLine Line => LevelController.instance.GetEqtLine();
+
+		// Centre of a board card (the standard space is the screen at 1024x768); i = term of the side, as written.
+		protected static Vector2 Card(bool left, int i) => (left ? Line.m_LeftSide : Line.m_RightSide).Get(i).m_WG2.center;
+
+		/// <summary>Loads a level of a chapter into MathPlay as the level menus do.</summary>
+		protected static void PlayLevel(int chapter, string level, float seconds = 3)
+		{
+			ScMenuChap.StartChapter_LL(chapter);
+			ProfileContext.Instance.LevelToLoad = level;
+			LevelTypeUtility.levelType = LevelTypeUtility.LevelType.Game;
+			IntroMenu.instance.LoadScene("MathPlay");
+			GameHost.Wait(seconds);
+		}
 
 		/// <summary>Engine-caught exceptions (Unity logs them and goes on); a job must end without one.</summary>
 		protected static void NoErrors() => Assert.Equal("", string.Join("\n", EngineHost.Exceptions.Select(e => e.ToString())));
