@@ -22,21 +22,6 @@ namespace TalreLin.Tests
 
 		string Saved => File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json"));
 
-		// First Play: the intro cut-scene runs (its skip button shows after ~9 s), then the first level of chapter 1 loads.
-		void PlayFirstTime()
-		{
-			Start();
-			GameHost.Click(512, 450);
-			GameHost.Wait(2);
-			Assert.Contains("scenes: ProfileContext, IntroLevel1", Screen());
-			GameHost.Wait(8);
-			Assert.Contains("[BtnSuivant]", Screen());
-			GameHost.Click(870, 614);
-			GameHost.Wait(3);
-			Assert.Contains("scenes: ProfileContext, MathPlay", Screen());
-			Assert.Equal("00", LevelController.instance.levelPrototype.m_LevelId);
-		}
-
 		// The win screen's play-next button (ButPlay of the win menu).
 		static void Next()
 		{

@@ -15,17 +15,6 @@ namespace TalreLin.Tests
 	/// <summary>The level tools of MathPlay: undo, restart, back, the intro tutorial and the equation history.</summary>
 	public class PlayToolTests : GameTest
 	{
-		// First Play: the intro cut-scene, its skip button, then level 00 of chapter 1 (the tutorial level).
-		void PlayFirstTime()
-		{
-			Start();
-			GameHost.Click(512, 450);
-			GameHost.Wait(10);
-			GameHost.Click(870, 614);
-			GameHost.Wait(3);
-			Assert.Contains("scenes: ProfileContext, MathPlay", Screen());
-		}
-
 		// Chapter 2, level 02 (x + 0 + 2 = 9, history on), loaded as the level menu does; then the 2 is dragged to the right.
 		void PlayHistoryLevelAndMoveTheTwo()
 		{

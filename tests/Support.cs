@@ -32,6 +32,21 @@ namespace TalreLin.Tests
 		// Centre of a board card (the standard space is the screen at 1024x768); i = term of the side, as written.
 		protected static Vector2 Card(bool left, int i) => (left ? Line.m_LeftSide : Line.m_RightSide).Get(i).m_WG2.center;
 
+		// First Play: the intro cut-scene runs (its skip button shows after ~9 s), then the first level of chapter 1 loads.
+		protected void PlayFirstTime()
+		{
+			Start();
+			GameHost.Click(512, 450);
+			GameHost.Wait(2);
+			Assert.Contains("scenes: ProfileContext, IntroLevel1", Screen());
+			GameHost.Wait(8);
+			Assert.Contains("[BtnSuivant]", Screen());
+			GameHost.Click(870, 614);
+			GameHost.Wait(3);
+			Assert.Contains("scenes: ProfileContext, MathPlay", Screen());
+			Assert.Equal("00", LevelController.instance.levelPrototype.m_LevelId);
+		}
+
 		/// <summary>Loads a level of a chapter into MathPlay as the level menus do.</summary>
 		protected static void PlayLevel(int chapter, string level, float seconds = 3)
 		{
