@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ralvania.Family;
 using Ralvania.Family.DeepLink;
-using Ralvania.Family.Subscription;
 using Ralvania.Family.UserDialogSystem;
 using TalreLin.Analytics;
 using TalreLin.Host;
@@ -18,17 +17,17 @@ namespace TalreLin.Tests
 		static readonly string Monthly = Application.identifier + ".monthly", OneTime = Application.identifier + ".one_time_app_purchase";
 
 		static RalvaniaFamilyManager Manager => RalvaniaFamilyManager.Instance;
-		static SubscriptionScreenView View => Object.FindObjectOfType<SubscriptionScreenView>();
 		static IEnumerable<string> Events => ((DebugLogAnalytics)Manager.Analytics).Events.Select(e => e.Key);
+		static IEnumerable<string> Labels => Screen().Split('\n').Where(l => l.Contains("FamilyButton")).Select(l => l.Split('"')[1]);
 
-		// The player's answer to the popup on top (parent gate: passed; alert: its button).
+		// The player's answer to the popup on top, by its buttons (parent gate: ok passes, cancel fails; alert: its button).
 		static string Answer(UserDialogManager.DialogType type, bool choice)
 		{
-			var dialog = Manager.UserDialogManager.Open.Last();
-			Assert.Equal(type, dialog.Type);
-			dialog.Close(choice);
+			var dialog = Screen().Split('\n').Last(l => l.Contains("Dialog "));
+			Assert.Contains("Dialog " + type, dialog);
+			GameHost.Click(type == UserDialogManager.DialogType.Alert ? 512 : choice ? 392 : 632, 484);
 			GameHost.Wait(1f);
-			return dialog.Message;
+			return dialog;
 		}
 
 		void AssertUnpaid()
@@ -45,9 +44,8 @@ namespace TalreLin.Tests
 			Start("Ralvania");
 			NoErrors();
 			Assert.Equal("scenes: RalvaniaFamilyGameMenu", Screen().Split('\n')[0].Trim());
-			Assert.False(View.SpinnerVisible);
-			Assert.Equal(new[] { Monthly, Application.identifier + ".yearly" }, View.SubscriptionPlans.Select(p => p.planCode));
-			Assert.Equal(new[] { OneTime }, View.NonConsumables.Select(p => p.planCode));
+			Assert.DoesNotContain("Spinner", Screen());
+			Assert.Equal(new[] { Monthly + " every 1 MONTHS", Application.identifier + ".yearly every 1 YEARS", OneTime, "already purchased", "log in" }, Labels);
 			AssertUnpaid();
 		}
 
@@ -55,11 +53,11 @@ namespace TalreLin.Tests
 		public void PurchaseEndsUnpaidAndReEnablesTheButtons()
 		{
 			Start("Ralvania");
-			View.OnPlanClicked(Monthly);
-			Assert.False(View.ButtonsEnabled);
+			GameHost.Click(512, 155);
+			Assert.Contains("SubscriptionScreen buttons disabled", Screen());
 			Answer(UserDialogManager.DialogType.ParentGate, true);
 			Assert.Contains("PurchasingUnavailable", Answer(UserDialogManager.DialogType.Alert, true));
-			Assert.True(View.ButtonsEnabled);
+			Assert.Contains("SubscriptionScreen buttons enabled", Screen());
 			Assert.Contains("New Subscription Error", Events);
 			AssertUnpaid();
 			NoErrors();
@@ -69,24 +67,26 @@ namespace TalreLin.Tests
 		public void FailedParentGateBuysNothing()
 		{
 			Start("Ralvania");
-			View.OnPlanClicked(Monthly);
+			GameHost.Click(512, 155);
 			Answer(UserDialogManager.DialogType.ParentGate, false);
-			Assert.True(View.ButtonsEnabled);
+			Assert.Contains("SubscriptionScreen buttons enabled", Screen());
 			Assert.Contains("Failed Age Verification Buying Subscriptions", Events);
 			Assert.DoesNotContain("New Subscription Error", Events);
 			AssertUnpaid();
 		}
 
 		[Fact]
-		public void RestoreWithNothingToRestoreGoesBackToTheSubscriptionMenu()
+		public void RestoreWithNothingToRestoreShowsTheAlreadyPurchasedView()
 		{
 			Start("Ralvania");
-			var before = View;
-			View.OnAlreadyPurchasedClicked();
+			GameHost.Click(292, 630);
 			GameHost.Wait(1f);
 			Assert.Contains("No Purchases to Restore", Events);
-			Assert.Empty(Manager.UserDialogManager.Open);
-			Assert.NotSame(before, View);
+			Assert.Contains("AlreadyPurchasedView (x:0.00, y:0.00, width:1024.00, height:768.00) [AppIcon]", Screen());
+			Assert.Equal(new[] { "back", "log in" }, Labels.Skip(5));
+			GameHost.Click(32, 32);
+			Assert.DoesNotContain("AlreadyPurchasedView", Screen());
+			Assert.Contains("SubscriptionScreen buttons enabled", Screen());
 			AssertUnpaid();
 			NoErrors();
 		}
@@ -96,7 +96,7 @@ namespace TalreLin.Tests
 		{
 			Start("Ralvania");
 			UnityPurchasing.TestReceipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"GPA.1\",\"Payload\":\"{}\"}";
-			View.OnNonConsumableClicked(OneTime);
+			GameHost.Click(512, 335);
 			Answer(UserDialogManager.DialogType.ParentGate, true);
 			Assert.Contains("receipt for " + OneTime + " is not valid", Answer(UserDialogManager.DialogType.Alert, true));
 			Assert.Contains("New OneTime Purchase Error", Events);

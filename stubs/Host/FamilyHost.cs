@@ -81,6 +81,9 @@ namespace TalreLin.Host
 				new IapProduct { planCode = SubscriptionUtility.PrependPrefixToPlanName("yearly"), productType = IAPProductType.Subscription, planIntervalUnit = "YEARS", planIntervalLength = 1 },
 				new IapProduct { planCode = SubscriptionUtility.PrependPrefixToPlanName("one_time_app_purchase"), productType = IAPProductType.NonConsumable }
 			});
+			// Owners of the older stand-alone app are told how to get it back when nothing is restored.
+			var legacy = manager.Settings.LegacyAppsInstallInstructions;
+			(legacy.ShowInstructionsOnRestorePurchases, legacy.LegacyAppName, legacy.LegacyCompanyName, legacy.LegacyAppIconResourcePath) = (true, "TalreLin Algebra", "TalreLin", "RalvaniaFamily/LegacyAppIcon");
 		}
 
 		static void BuildGameMenu()
@@ -88,6 +91,7 @@ namespace TalreLin.Host
 			var controller = new GameObject("RalvaniaFamilySubscriptionController").AddComponent<RalvaniaFamilySubscriptionController>();
 			var screen = new GameObject("SubscriptionScreen").AddComponent<SubscriptionScreenViewController>();
 			GameHost.Fill(screen);
+			FamilyScreens.Build((SubscriptionScreenView)Get(screen, "screen"));
 			Set(controller, "subscriptionScreen", screen);
 		}
 
@@ -116,7 +120,7 @@ namespace TalreLin.Host
 			throw new MissingFieldException(target.GetType().Name, name);
 		}
 
-		static object Get(object target, string field) => Field(target, field).GetValue(target);
+		internal static object Get(object target, string field) => Field(target, field).GetValue(target);
 
 		static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 

@@ -298,6 +298,7 @@ namespace TalreLin.Host
 			var button = VisibleButtons().FirstOrDefault(b => b.rect.Contains(new Vector2(x, y))).button;
 			EngineHost.Frame();
 			button?.onClick.Invoke();
+			FamilyScreens.Click(x, y);
 			EngineHost.Frame();
 		}
 
@@ -347,6 +348,7 @@ namespace TalreLin.Host
 		{
 			var lines = new List<string> { "scenes: " + string.Join(", ", LoadedScenes) };
 			lines.AddRange(GUI.Drawn.Select(d => "  " + d));
+			lines.AddRange(FamilyScreens.Lines());
 			foreach (var (button, rect) in VisibleButtons())
 			{
 				var label = button.GetComponentInChildren<Text>();
