@@ -77,6 +77,25 @@ namespace TalreLin.Tests
 			NoErrors();
 		}
 
+		// Chapter 10's level of the shipped bank (x + 0 = 5, tap the 0) won, then the win screen's play-next and the chapter win's next button.
+		[Fact]
+		public void WinningChapter10ShowsTheFinalVictoryAndUnlocksPractice()
+		{
+			Start();
+			PlayLevel(9, "00");
+			Assert.Equal("x+0=5", Line.Print());
+			GameHost.Click(Card(true, 1).x, Card(true, 1).y);
+			GameHost.Wait(6);
+			GameHost.Click(512, 578);
+			GameHost.Wait(3);
+			Assert.Contains("\"Chapter 10 finished!\"", Screen());
+			GameHost.Click(870, 576);
+			GameHost.Wait(3);
+			Assert.Contains("scenes: ProfileContext, ScVictoryAll", Screen());
+			Assert.Contains("\"practiceUnlocked\":true", File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json")).Replace("\\", ""));
+			NoErrors();
+		}
+
 		// Level 00 has introTuto MthTutoChangeSide: a hand shows the 4 and drags it across; the player's move ends it.
 		[Fact]
 		public void TutorialHandShowsTheMoveUntilThePlayerMakesIt()
@@ -103,30 +122,9 @@ namespace TalreLin.Tests
 		}
 	}
 
-	/// <summary>Play jobs on levels of their own: the end of the game and the create-card tool.</summary>
+	/// <summary>Play jobs on levels of their own: the create-card tool.</summary>
 	public class PlayLevelToolTests : LevelTest
 	{
-		// Chapter 10's level (x + 0 = 5, tap the 0) won, then the win screen's play-next and the chapter win's next button.
-		[Fact]
-		public void WinningChapter10ShowsTheFinalVictoryAndUnlocksPractice()
-		{
-			StartWithChapter(Level("00", "Key N0", "N5", "Kill0"));
-			string bank = string.Join(",", Enumerable.Range(1, 10).Select(c => "{\"chapterId\":\"" + c + "\",\"name\":\"Chapter." + c + "\",\"backgroundImage\":\"Fond1b\",\"nbMaxStars\":3,\"nbStarsToUnlock\":0,\"file\":\"Chapter01\"}"));
-			File.WriteAllText(Path.Combine(EngineHost.ResourcesRoot, "LevelDB2", "ChapterBk.json"), "[" + bank + "]");
-			Start();   // started again: the bank now has 10 chapters
-			PlayLevel(9, "00", 2);
-			Tap("L1");
-			GameHost.Wait(3);
-			GameHost.Click(512, 578);
-			GameHost.Wait(3);
-			Assert.Contains("\"Chapter 10 finished!\"", Screen());
-			GameHost.Click(870, 576);
-			GameHost.Wait(3);
-			Assert.Contains("scenes: ProfileContext, ScVictoryAll", Screen());
-			Assert.Contains("\"practiceUnlocked\":true", File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json")).Replace("\\", ""));
-			NoErrors();
-		}
-
 		// The tool bar shows when the level has a rule of the normal tool too (with CreateCard alone it is the only tool and no bar is drawn).
 		[Fact]
 		public void CreateCardToolMakesOneCardOfTheSelectedTerms()
