@@ -1,15 +1,13 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using Ralvania.Family;
 using TalreLin.AccountServices.Storage;
 using TalreLin.Algebra.App;
 using TalreLin.Algebra.App.Services.RalvaniaFamily;
-using TalreLin.Algebra.App.Services.TalreLinAccount;
 using TalreLin.Algebra.Core.Progression;
-using TalreLin.Commands;
 using TalreLin.Host;
-using TalreLin.SceneFieldUtility;
-using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
@@ -38,8 +36,6 @@ namespace TalreLin.Tests
 			Start("Ralvania");
 		}
 
-		static void Run(CommandScriptableObject command) => GameHost.Run(() => command.Execute());
-
 		[Fact]
 		public void StartGameCommandTakesAnAccountWithAccessIntoTheGame()
 		{
@@ -55,7 +51,7 @@ namespace TalreLin.Tests
 		public void ClearGameDataForgetsTheFreePlayChoice()
 		{
 			StartWithFreePlay();
-			Run(ScriptableObject.CreateInstance<ClearGameDataCommandScriptableObject>());
+			FamilyHost.Command("ClearGameData");
 			Start("Ralvania");
 			Assert.Contains("scenes: RalvaniaFamilyGameMenu", Screen());
 		}
@@ -83,15 +79,13 @@ namespace TalreLin.Tests
 		[Fact]
 		public void ResetProgressionEmptiesTheProfileFileAndReloadsIt()
 		{
-			Start("TalreLin");
+			Start();
 			WinLevel("00", 3);
 			// The profile file keeps the progression as a JSON string.
 			string File() => System.IO.File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json")).Replace("\\\"", "\"");
 			Assert.Contains("\"stars\":3", File());
 
-			var reset = ScriptableObject.CreateInstance<Algebra12ResetProgressionCommand>();
-			ProfileContainer.Inject(reset);
-			Run(reset);
+			FamilyHost.Command("ResetProgression");
 			GameHost.Wait(0.5f);
 
 			Assert.DoesNotContain("\"stars\":3", File());
@@ -104,15 +98,21 @@ namespace TalreLin.Tests
 		}
 
 		[Fact]
-		public void SceneLoaderLoadsItsSceneWhenItStarts()
+		public void FamilyStartGoesThroughTheSceneLoaderOfItsFirstScene()
 		{
-			Start("Ralvania");
-			var loader = new GameObject("SceneLoader").AddComponent<SceneLoader>();
-			var scene = new SceneField();
-			typeof(SceneField).GetField("sceneName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(scene, FamilyHost.Intro);
-			typeof(SceneLoader).GetField("scene", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(loader, scene);
-			GameHost.Wait(0.1f);
-			Assert.Contains("scenes: " + FamilyHost.Intro, Screen());
+			var loaded = new List<string>();
+			void Record(Scene scene, LoadSceneMode mode) => loaded.Add(scene.name);
+			SceneManager.sceneLoaded += Record;
+			try
+			{
+				Start("Ralvania");
+			}
+			finally
+			{
+				SceneManager.sceneLoaded -= Record;
+			}
+			Assert.Equal(new[] { FamilyHost.Bootstrap, FamilyHost.Intro, FamilyHost.GameMenu }, loaded);
+			NoErrors();
 		}
 
 		[Fact]
@@ -123,13 +123,13 @@ namespace TalreLin.Tests
 			GameHost.Wait(2f);
 			Assert.Contains("scenes: ProfileContext, IntroLevel1", Screen());
 
-			Run(ScriptableObject.CreateInstance<BeforeShowUIModalCommand>());
+			FamilyHost.Command("BeforeShowUIModal");
 			GameHost.Wait(0.5f);
 			Assert.Contains("scenes: ProfileContext, Intro\n", Screen().Replace("\r", ""));
 			GameHost.Click(976, 726);
 			Assert.DoesNotContain("Do you want to quit?", Screen());
 
-			Run(ScriptableObject.CreateInstance<AfterCloseUIModalCommand>());
+			FamilyHost.Command("AfterCloseUIModal");
 			GameHost.Click(976, 726);
 			Assert.Contains("Do you want to quit?", Screen());
 			NoErrors();

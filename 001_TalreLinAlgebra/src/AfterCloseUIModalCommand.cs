@@ -25,7 +25,7 @@ public class AfterCloseUIModalCommand : CommandScriptableObject
 
     public override async UniTask Execute(CancellationToken cancellationToken = default, IProgress<float> progress = null)
     {
-        Debug.Log("BeforeShowUIModalCommand");
+        Debug.Log("AfterCloseUIModalCommand");
         // Re-enables the intro menu GUI that the paired before-show command turned off while the
         // modal dialog was up.
         IntroMenu.DisableGUI = false;

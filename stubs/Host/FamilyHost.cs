@@ -1,20 +1,23 @@
 // The start of the "Ralvania" (family host) and "TalreLin" (account) layers (stand-in for those host apps and their
-// scenes, not in this repository). Family: the "RalvaniaFamilyIntro" scene holds the RalvaniaFamilyManager with the
+// scenes, not in this repository). Family: a first scene's SceneLoader loads "RalvaniaFamilyIntro", holding the RalvaniaFamilyManager with the
 // assets the family app gives it (commands, this app's plans, the profile system installer); after its intro the
 // family host goes to the game for an account with access to it, else to the subscription menu
 // ("RalvaniaFamilyGameMenu": the subscription controller and its screen). Account: the played profile is started
 // through the game's ProfileSessionStartCommand. Both give the profile context the played profile's session.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using Ralvania.Family;
 using Ralvania.Family.Service;
 using Ralvania.Family.Subscription;
 using Ralvania.Profiles;
 using Ralvania.Profiles.Session;
+using TalreLin.Algebra.App.Services.RalvaniaFamily;
 using TalreLin.Algebra.App.Services.RalvaniaFamily.Commands;
 using TalreLin.Algebra.App.Services.TalreLinAccount;
 using TalreLin.Algebra.Localization;
+using TalreLin.Commands;
 using TalreLin.SceneFieldUtility;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,7 +29,7 @@ namespace TalreLin.Host
 {
 	public static class FamilyHost
 	{
-		public const string Intro = "RalvaniaFamilyIntro", GameMenu = "RalvaniaFamilyGameMenu";
+		public const string Bootstrap = "RalvaniaFamilyBootstrap", Intro = "RalvaniaFamilyIntro", GameMenu = "RalvaniaFamilyGameMenu";
 
 		/// <summary>The profile every start plays (the hosts' profile menus are not in this repository).</summary>
 		public static IProfile Profile => new Profile("auto", "auto");
@@ -35,9 +38,11 @@ namespace TalreLin.Host
 		{
 			if (layer == "Ralvania")
 			{
+				SceneManager.Builders[Bootstrap] = () => Set(new GameObject("SceneLoader").AddComponent<SceneLoader>(), "scene", Scene(Intro));
 				SceneManager.Builders[Intro] = () => BuildManager(Get(appInstaller, "dataStorageManagerScriptableProxy"));
 				SceneManager.Builders[GameMenu] = BuildGameMenu;
-				SceneManager.LoadScene(Intro);
+				SceneManager.LoadScene(Bootstrap);
+				GameHost.Wait(0.1f);
 				var manager = RalvaniaFamilyManager.Instance;
 				_ = ProjectContext.Instance;
 				// As after the family's intro (and after a skipped login): the game with access, else the subscription menu.
@@ -62,6 +67,17 @@ namespace TalreLin.Host
 			if (CultureInfo.CurrentUICulture.Name == "")
 				CultureInfo.CurrentUICulture = new CultureInfo("en-US");
 			GameHost.Run(() => sessions.Play(Profile));
+		}
+
+		/// <summary>Runs a command asset of the family app (named as its asset menu names it) in the running game.</summary>
+		public static void Command(string name)
+		{
+			var type = new[] { typeof(Algebra12ResetProgressionCommand), typeof(ClearGameDataCommandScriptableObject), typeof(BeforeShowUIModalCommand), typeof(AfterCloseUIModalCommand) }
+				.Single(t => t.GetCustomAttribute<CreateAssetMenuAttribute>().fileName == name + "Command");
+			var command = (CommandScriptableObject)ScriptableObject.CreateInstance(type);
+			// Injected in the played profile's context, when there is one.
+			ProjectContext.Instance.Container.Resolve<SceneContextRegistry>().TryGetSceneContextForScene(SceneManager.GetSceneByName(GameHost.ProfileScene))?.Container.Inject(command);
+			GameHost.Run(() => command.Execute());
 		}
 
 		static void BuildManager(object dataStorageProxy)
@@ -133,7 +149,7 @@ namespace TalreLin.Host
 			}
 		}
 
-		class Bindings : InstallerBase
+		internal class Bindings : InstallerBase
 		{
 			readonly Action<DiContainer> install;
 

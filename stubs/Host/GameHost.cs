@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Cysharp.Threading.Tasks;
+using Ralvania.Profiles.Session;
 using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -83,9 +84,11 @@ namespace TalreLin.Host
 				FamilyHost.Start(layer, appInstaller);
 				return;
 			}
-			var root = ProjectContext.Instance.Container.Resolve<ISceneContextLoader>();
-			Run(async () => await (await root.LoadSceneAsync(ProfileScene, LoadSceneMode.Single, LoadSceneRelationship.None))
-				.LoadSceneAsync("Intro", LoadSceneMode.Single, LoadSceneRelationship.Child));
+			// Offline too the profile is played in a session, which the account commands reload.
+			var sessions = new ProfileSessionManager(async profile => await (await ProjectContext.Instance.Container.Resolve<ISceneContextLoader>()
+				.LoadSceneAsync(ProfileScene, LoadSceneMode.Single, LoadSceneRelationship.None)).LoadSceneAsync("Intro", LoadSceneMode.Single, LoadSceneRelationship.Child));
+			ProjectContext.DefaultInstallers.Insert(0, new FamilyHost.Bindings(container => container.BindInterfacesTo<ProfileSessionManager>().FromInstance(sessions)));
+			Run(() => sessions.Play(FamilyHost.Profile));
 		}
 
 		/// <summary>Runs frames until the task ends (at most the given seconds of game time).</summary>

@@ -1,6 +1,6 @@
 // The start's command line (part of the stand-in for the Unity player): starts the game, then reads commands from
 // a script file or typed lines until "quit" or the end of input.
-//   click X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS | key K | wait SECONDS | screen | quit      (pixels, top-left origin)
+//   click X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS | key K | wait SECONDS | command NAME | screen | quit      (pixels, top-left origin)
 using System;
 using System.IO;
 using System.Linq;
@@ -36,9 +36,10 @@ namespace TalreLin.Host
 					case "hold": GameHost.Hold(n[0], n[1], n[2]); break;
 					case "key": GameHost.Key(Enum.Parse<KeyCode>(w[1], true)); break;
 					case "wait": GameHost.Wait(n[0]); break;
+					case "command": FamilyHost.Command(w[1]); break;
 					case "screen": Console.WriteLine(GameHost.ScreenText()); break;
 					case "quit": return 0;
-					default: Console.WriteLine("commands: click X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS | key K | wait SECONDS | screen | quit"); break;
+					default: Console.WriteLine("commands: click X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS | key K | wait SECONDS | command NAME | screen | quit"); break;
 				}
 			}
 			return 0;
