@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Ralvania.Family;
 using Ralvania.Family.DeepLink;
@@ -105,6 +106,36 @@ namespace TalreLin.Tests
 			// The refused purchase gives no access on the next start either.
 			Start("Ralvania");
 			AssertUnpaid();
+		}
+
+		[Fact]
+		public void ProfileWonOnOneDeviceReachesAnotherThroughTheBackEnd()
+		{
+			string first = Path.Combine(Data, "first"), second = Path.Combine(Data, "second"), backend = Path.Combine(Data, "backend");
+			foreach (var device in new[] { first, second })
+			{
+				// Each device has saved the free play chosen after the family's intro.
+				Directory.CreateDirectory(device);
+				File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), "{\"RalvaniaFamilySession\":\"{\\\"accessType\\\":3}\"}");
+			}
+			GameHost.Start(first, "Ralvania", backendDir: backend);
+			PlayLevel(0, "00", 2);
+			GameHost.Drag(Card(false, 1).x, Card(false, 1).y, Card(true, 0).x, Card(true, 0).y);
+			GameHost.Wait(6);
+			EngineHost.SendApplicationPause(true);
+			EngineHost.SendApplicationPause(false);
+			GameHost.Wait(1);
+			Assert.Contains("\"levelsComplete\":1", File.ReadAllText(Path.Combine(backend, "auto.metadata.json")).Replace("\\", ""));
+
+			// The second device plays at once, so the copy waits for the end of the play session (the parent area).
+			GameHost.Start(second, "Ralvania", backendDir: backend);
+			GameHost.Wait(0.5f);
+			var save = Path.Combine(second, "data", "profile_auto.json");
+			Assert.False(File.Exists(save));
+			GameHost.Click(896, 720);
+			GameHost.Wait(1);
+			Assert.Contains("{\"name\":\"00\",\"stars\":3", File.ReadAllText(save).Replace("\\", ""));
+			NoErrors();
 		}
 
 		[Fact]

@@ -55,10 +55,12 @@ namespace TalreLin.Host
 		public static string Layer { get; private set; }
 		public static readonly List<string> LoadedScenes = new List<string>();
 
-		/// <summary>Starts the game: ProjectContext with the app installer, the profile context, then Intro as its child.</summary>
-		public static void Start(string dataDir, string layer = "Default", int width = 1024, int height = 768)
+		/// <summary>Starts the game: ProjectContext with the app installer, the profile context, then Intro as its child.
+		/// The family back end keeps its profile copies in backendDir (by default DIR/backend).</summary>
+		public static void Start(string dataDir, string layer = "Default", int width = 1024, int height = 768, string backendDir = null)
 		{
 			EngineHost.Reset();
+			FamilyBackend.ProfileStorage.Folder = Path.GetFullPath(backendDir ?? Path.Combine(dataDir, "backend"));
 			FreshStatics();
 			ButtonRects.Clear();
 			Layer = layer;

@@ -12,16 +12,17 @@ namespace TalreLin.Host
 	{
 		public static int Main(string[] args)
 		{
-			string data = "data", layer = "Default", script = null;
+			string data = "data", layer = "Default", script = null, backend = null;
 			int[] size = { 1024, 768 };
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--data") data = args[++i];
 				else if (args[i] == "--layer") layer = args[++i];
+				else if (args[i] == "--backend") backend = args[++i];
 				else if (args[i] == "--size") size = args[++i].Split('x').Select(int.Parse).ToArray();
 				else script = args[i];
 			}
-			GameHost.Start(data, layer, size[0], size[1]);
+			GameHost.Start(data, layer, size[0], size[1], backend);
 			Console.WriteLine(GameHost.ScreenText());
 			var input = script != null ? new StreamReader(script) : Console.In;
 			for (string line; (line = input.ReadLine()) != null && !EngineHost.QuitRequested;)

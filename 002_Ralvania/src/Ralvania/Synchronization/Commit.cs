@@ -4,12 +4,14 @@ using System.Collections.Generic;
 namespace Ralvania.Synchronization
 {
     /// <summary>
-    /// One saved state: its bytes and the metadata that describe it.
+    /// One saved state: its bytes and the metadata that describe it. CompareTo is negative when this commit is the
+    /// more advanced one.
     /// </summary>
     public interface ICommit
     {
         byte[] Data { get; }
         IDictionary<string, string> Metadata { get; }
+        int CompareTo(ICommit other);
     }
 
     public class Commit : ICommit
@@ -22,6 +24,15 @@ namespace Ralvania.Synchronization
 
         public byte[] Data { get; }
         public IDictionary<string, string> Metadata { get; }
+
+        /// <summary>
+        /// A plain commit knows no order of its own: it takes the other commit's order, reversed; two plain commits
+        /// rank equal.
+        /// </summary>
+        public int CompareTo(ICommit other)
+        {
+            return other is Commit ? 0 : -other.CompareTo(this);
+        }
     }
 
     public interface IFactory<TParam, TValue>

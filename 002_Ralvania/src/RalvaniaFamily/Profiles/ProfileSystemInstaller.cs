@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Ralvania.Family;
 using Ralvania.Family.Backend;
 using Ralvania.Family.Login;
@@ -14,10 +13,8 @@ using VALROVIA.Persistence;
 namespace RalvaniaFamily.Profiles
 {
     /// <summary>
-    /// Sets up an app's part of the family profile system: a state manager keeps each profile's saved state, and the
-    /// triggers say when a profile is synchronized. The partners a profile is synchronized with, the family back end
-    /// and its cloud copy of the profile, are not part of this build, so a profile's synchronizer has no partner and
-    /// only its triggers are attached.
+    /// Sets up an app's part of the family profile system: a state manager keeps each profile's saved state, which is
+    /// synchronized with the family back end's copy of it whenever one of the triggers says so.
     /// </summary>
     public abstract class ProfileSystemInstaller : ScriptableObject
     {
@@ -30,7 +27,7 @@ namespace RalvaniaFamily.Profiles
             RalvaniaFamilyProductSettings productSettings, BackendSettings backendSettings)
         {
             this.manager = manager;
-            ProfileSynchronizers = new ProfileSynchronizerFactory(Enumerable.Empty<IFactory<IProfile, ISynchronizer<IProfile>>>(), ResolveProfileStateSynchronizerTriggers());
+            ProfileSynchronizers = new ProfileSynchronizerFactory(new[] { new ProfileBackendSynchronizer.Factory(ResolveProfileStateManagerFactory()) }, ResolveProfileStateSynchronizerTriggers());
         }
 
         protected IProfileSessionManager ResolveProfileSessionManager()
@@ -38,7 +35,6 @@ namespace RalvaniaFamily.Profiles
             return manager.ProfileSessionManager;
         }
 
-        // For the synchronizers with the back end's copy (not part of this build).
         protected abstract IFactory<IProfile, IProfileStateManager> ResolveProfileStateManagerFactory();
 
         protected abstract IEnumerable<ISynchronizationTrigger> ResolveProfileStateSynchronizerTriggers();
