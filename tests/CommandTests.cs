@@ -100,18 +100,8 @@ namespace TalreLin.Tests
 		[Fact]
 		public void FamilyStartGoesThroughTheSceneLoaderOfItsFirstScene()
 		{
-			var loaded = new List<string>();
-			void Record(Scene scene, LoadSceneMode mode) => loaded.Add(scene.name);
-			SceneManager.sceneLoaded += Record;
-			try
-			{
-				Start("Ralvania");
-			}
-			finally
-			{
-				SceneManager.sceneLoaded -= Record;
-			}
-			Assert.Equal(new[] { FamilyHost.Bootstrap, FamilyHost.Intro, FamilyHost.GameMenu }, loaded);
+			Start("Ralvania");
+			Assert.Equal(new[] { FamilyHost.Bootstrap, FamilyHost.Intro, FamilyHost.GameMenu }, GameHost.SceneLoads);
 			NoErrors();
 		}
 

@@ -122,6 +122,15 @@ namespace TalreLin.Tests
 			PlayLevel(0, "00", 2);
 			GameHost.Drag(Card(false, 1).x, Card(false, 1).y, Card(true, 0).x, Card(true, 0).y);
 			GameHost.Wait(6);
+			// Back on the Intro, Play and chapter 1: its level menu (the played profile's view data).
+			GameHost.Key(KeyCode.Escape);
+			GameHost.Wait(3);
+			GameHost.Click(512, 450);
+			GameHost.Wait(3);
+			GameHost.Click(312, 170);
+			GameHost.Wait(3);
+			Assert.Contains("scenes: ProfileContext, ScMenuLevel", Screen());
+			NoErrors();
 			EngineHost.SendApplicationPause(true);
 			EngineHost.SendApplicationPause(false);
 			GameHost.Wait(1);

@@ -16,6 +16,7 @@ using Ralvania.Profiles.Session;
 using TalreLin.Algebra.App.Services.RalvaniaFamily;
 using TalreLin.Algebra.App.Services.RalvaniaFamily.Commands;
 using TalreLin.Algebra.App.Services.TalreLinAccount;
+using TalreLin.AccountServices.Profiles.Views;
 using TalreLin.Algebra.Localization;
 using TalreLin.Commands;
 using TalreLin.SceneFieldUtility;
@@ -140,7 +141,10 @@ namespace TalreLin.Host
 
 		static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
-		/// <summary>In the profile context: the played profile's session and profile, when the layer has sessions.</summary>
+		/// <summary>
+		/// In the profile context: the played profile's session, profile and view data (the hosts' profiles have no
+		/// avatar here), when the layer has sessions.
+		/// </summary>
 		public class PlayedProfileInstaller : InstallerBase
 		{
 			public override void InstallBindings()
@@ -150,6 +154,7 @@ namespace TalreLin.Host
 					return;
 				Container.BindInstance(session);
 				Container.BindInstance(session.Profile);
+				Container.BindInstance(new ProfileViewData());
 			}
 		}
 

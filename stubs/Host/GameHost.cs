@@ -55,6 +55,8 @@ namespace TalreLin.Host
 
 		public static string Layer { get; private set; }
 		public static readonly List<string> LoadedScenes = new List<string>();
+		/// <summary>Every scene loaded since the start, in order (the start line prints them).</summary>
+		public static readonly List<string> SceneLoads = new List<string>();
 
 		/// <summary>Starts the game: ProjectContext with the app installer, the profile context, then Intro as its child.
 		/// The family back end keeps its profile copies in backendDir (by default DIR/backend).</summary>
@@ -70,6 +72,7 @@ namespace TalreLin.Host
 			EngineHost.SetScreen(width, height);
 			RegisterScenes();
 			LoadedScenes.Clear();
+			SceneLoads.Clear();
 			SceneManager.sceneLoaded -= OnLoaded;
 			SceneManager.sceneLoaded += OnLoaded;
 			SceneManager.sceneUnloaded -= OnUnloaded;
@@ -106,7 +109,11 @@ namespace TalreLin.Host
 				throw error;
 		}
 
-		static void OnLoaded(Scene scene, LoadSceneMode mode) => LoadedScenes.Add(scene.name);
+		static void OnLoaded(Scene scene, LoadSceneMode mode)
+		{
+			LoadedScenes.Add(scene.name);
+			SceneLoads.Add(scene.name);
+		}
 
 		static void OnUnloaded(Scene scene) => LoadedScenes.Remove(scene.name);
 

@@ -23,6 +23,7 @@ namespace TalreLin.Host
 				else script = args[i];
 			}
 			GameHost.Start(data, layer, size[0], size[1], backend);
+			Console.WriteLine("started through: " + string.Join(" > ", GameHost.SceneLoads));
 			Console.WriteLine(GameHost.ScreenText());
 			var input = script != null ? new StreamReader(script) : Console.In;
 			for (string line; (line = input.ReadLine()) != null && !EngineHost.QuitRequested;)
