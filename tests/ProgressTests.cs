@@ -9,6 +9,7 @@ using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Algebra.Menus.Levels;
 using TalreLin.Algebra.Utilities;
 using TalreLin.Host;
+using UnityEngine;
 using Xunit;
 using Zenject;
 
@@ -28,6 +29,35 @@ namespace TalreLin.Tests
 			GameHost.Click(512, 450);
 			GameHost.Wait(1f);
 			Assert.Contains("scenes: ProfileContext, ScMenuChap", Screen());
+			NoErrors();
+		}
+
+		// Issue 14: a practice win is kept under the practice bundle, the main chapters keep their own stars.
+		[Fact]
+		public void APracticeWinLeavesTheMainChaptersUntouched()
+		{
+			Start();
+			GameHost.Click(920, 77);   // Extras
+			GameHost.Wait(0.5f);
+			GameHost.Click(512, 384);  // Practice
+			GameHost.Wait(1);
+			GameHost.Click(300, 170);  // Practice 1
+			GameHost.Wait(1);
+			GameHost.Click(500, 270);  // level line 1: x + -2 = 5
+			GameHost.Wait(3);
+			GameHost.Drag(422, 313, 598, 309);
+			GameHost.Wait(6);
+			Assert.Contains("\"Yum!\"", Screen());
+			GameHost.Key(KeyCode.Escape);   // the practice level menu, with the practice stars
+			GameHost.Wait(3);
+			Assert.Contains("Stars [3Etoiles]", Screen());
+			Start();
+			var progression = CommandTests.ProfileContainer.Resolve<ProgressionManager>().Progression;
+			Assert.Equal(3, progression.GetOrCreateBundle("Practice").GetOrCreateChapter(0).GetOrCreateLevel("00").stars);
+			Assert.Equal(0, progression.GetOrCreateBundle("AppDB2").GetOrCreateChapter(0).Stars);
+			GameHost.Click(512, 450);   // Play
+			GameHost.Wait(1);
+			Assert.Contains("scenes: ProfileContext, IntroLevel1", Screen());
 			NoErrors();
 		}
 

@@ -76,11 +76,13 @@ namespace TalreLin.Algebra.Core.Levels
         public void SwitchToPractice()
         {
             useBonusBundle = true;
+            OnLevelBundleChange?.Invoke(GetCurrentLevelBundleKey());
         }
 
         public void SwitchToDefault()
         {
             useBonusBundle = false;
+            OnLevelBundleChange?.Invoke(GetCurrentLevelBundleKey());
         }
 
         private int FindIdx(IReadOnlyList<string> keys, string current)
