@@ -169,7 +169,23 @@ namespace TalreLin.Tests
 			NoErrors();
 		}
 
-		// The practice sequence (m_PlayPracticeLevel); the other one goes through ScProfile3, a scene with no class.
+		// The default sequence (its ScProfile3 has no class, so that step loads nothing): every chapter's recorded
+		// solutions replayed in a row, each replay releasing the input (issue 16); it ends with its report.
+		[Fact]
+		public void PlayAllHelpPlaysEveryLevelsRecordedSolution()
+		{
+			Start();
+			AddToIntro<ScPlayAllHelp>();
+			string log = "";
+			for (int minute = 0; minute < 30 && !log.Contains("PlayHelp: no error") && !log.Contains("PlayHelp: please"); minute++)
+				log += Log(60);
+			Assert.Contains("PlayHelp: no error found", log);
+			Assert.DoesNotContain("ERROR", log);
+			Assert.True(ChapterManager.instance.currentChapterId > 0);   // past chapter 1
+			NoErrors();
+		}
+
+		// The practice sequence (m_PlayPracticeLevel).
 		[Fact]
 		public void PlayAllHelpPlaysEveryPracticeLevelsRecordedSolution()
 		{

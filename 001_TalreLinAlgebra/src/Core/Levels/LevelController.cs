@@ -727,7 +727,7 @@ namespace TalreLin.Algebra.Core.Levels
 
 			ruleManager.m_ToolMgr.UpdateWaiting();
 
-			if( ScPlayBase.m_CurrentScene.decor.m_CineState == CinManager.CineState.AfterCine )
+			if( m_ReadMode && ScPlayBase.m_CurrentScene.decor.m_CineState == CinManager.CineState.AfterCine )
 				ActionBlockInput.ForceUnblockInput();
 
 			if( m_BlockInput == false )
