@@ -181,7 +181,7 @@ namespace TalreLin.Tests
 				log += Log(60);
 			Assert.Contains("PlayHelp: no error found", log);
 			Assert.DoesNotContain("ERROR", log);
-			Assert.True(ChapterManager.instance.currentChapterId > 0);   // past chapter 1
+			Assert.Equal(9, ChapterManager.instance.currentChapterId);   // through the last of the ten chapters
 			NoErrors();
 		}
 

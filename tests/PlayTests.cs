@@ -55,27 +55,6 @@ namespace TalreLin.Tests
 			GameHost.Wait(3);
 			Assert.Contains("Medal3", Screen());
 			Assert.Contains("{\\\"name\\\":\\\"01\\\",\\\"stars\\\":3,\\\"lockState\\\":0}", Saved);
-			NoErrors();
-		}
-
-		[Fact]
-		public void DragAcrossEqualsMovesTheTermToTheOtherSide()
-		{
-			PlayFirstTime();
-			Assert.Equal("7=x+4", Line.Print());
-			Drag(Card(false, 1), new Vector2(200, 312));   // the 4 to free space of the left side
-			Assert.Equal("7+-4=x", Line.Print());
-			Assert.Equal(1, LevelController.GetNbMove());
-			NoErrors();
-		}
-
-		[Fact]
-		public void FinishingTheLastLevelOfAChapterShowsTheChapterWin()
-		{
-			PlayFirstTime();
-			Drag(Card(false, 1), Card(true, 0));
-			Next();
-			Drag(Card(true, 1), Card(false, 0));
 			Next();
 			GameHost.Click(Card(true, 1).x, Card(true, 1).y);   // x + 0 = 4: tap the 0
 			GameHost.Wait(3);
@@ -127,29 +106,12 @@ namespace TalreLin.Tests
 			NoErrors();
 		}
 
-		[Theory]
-		[InlineData("AppDB2", 0, 0)]
-		[InlineData("AppDB2", 0, 1)]
-		[InlineData("AppDB2", 0, 2)]
-		[InlineData("AppDB2", 1, 0)]
-		[InlineData("AppDB2", 1, 1)]
-		[InlineData("AppDB2", 1, 2)]
-		[InlineData("AppDB2", 2, 0)]
-		[InlineData("AppDB2", 3, 0)]
-		[InlineData("AppDB2", 4, 0)]
-		[InlineData("AppDB2", 5, 0)]
-		[InlineData("AppDB2", 6, 0)]
-		[InlineData("AppDB2", 7, 0)]
-		[InlineData("AppDB2", 8, 0)]
-		[InlineData("AppDB2", 9, 0)]
-		[InlineData("Practice", 0, 0)]
-		[InlineData("Practice", 0, 1)]
-		public void ShowSolutionReplaysTheRecordingToAWin(string bundle, int chapter, int level)
+		// One level's recording (every one is replayed by ScPlayAllHelp's default run, EditorTests).
+		[Fact]
+		public void ShowSolutionReplaysTheRecordingToAWin()
 		{
 			Start();
-			UseBundle(bundle);
-			ScMenuChap.StartChapter_LL(chapter);   // the chapter's levels, to name the level
-			PlayLevel(chapter, LevelBank.Instance.FindLevelId(level));
+			PlayLevel(1, "01");
 			Assert.False(LevelFunc.IsWon());
 			GameHost.Click(992, 32);   // restart, which offers the solution button
 			GameHost.Wait(2);

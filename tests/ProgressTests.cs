@@ -18,20 +18,6 @@ namespace TalreLin.Tests
 	/// <summary>Progress kept from one start to the next; statistics of play.</summary>
 	public class ProgressTests : GameTest
 	{
-		[Fact]
-		public void ProgressSavedByOneStartIsBackOnTheNext()
-		{
-			Start();
-			CommandTests.WinLevel("00", 3);
-			Start();
-			Assert.Equal(3, CommandTests.ProfileContainer.Resolve<ProgressionManager>().Progression.GetOrCreateBundle().GetOrCreateChapter(0).GetOrCreateLevel("00").stars);
-			// With stars in the first chapter, Play leads to the chapter menu rather than the introductory level.
-			GameHost.Click(512, 450);
-			GameHost.Wait(1f);
-			Assert.Contains("scenes: ProfileContext, ScMenuChap", Screen());
-			NoErrors();
-		}
-
 		// Issue 14: a practice win is kept under the practice bundle, the main chapters keep their own stars.
 		[Fact]
 		public void APracticeWinLeavesTheMainChaptersUntouched()

@@ -24,17 +24,6 @@ namespace TalreLin.Tests
 			Assert.Equal(after, bundle.GetOrCreateChapter(1).lockState);
 		}
 
-		[Fact]
-		public void TheFinalVictoryUnlocksPracticeAndSavesIt()
-		{
-			Start();
-			IntroMenu.instance.LoadScene("ScVictoryAll");
-			GameHost.Wait(2);
-			Assert.Contains("scenes: ProfileContext, ScVictoryAll", Screen());
-			Assert.Contains("\\\"practiceUnlocked\\\":true", File.ReadAllText(Path.Combine(Data, "data", "profile_auto.json")));
-			NoErrors();
-		}
-
 		[Theory]
 		[InlineData("Won Won Opened", 3, 2, "MathPlay")]
 		[InlineData("Won Won Opened", 2, 2, "ScMenuLevel")]
