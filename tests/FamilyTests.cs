@@ -56,7 +56,9 @@ namespace TalreLin.Tests
 			Start("Ralvania");
 			GameHost.Click(512, 155);
 			Assert.Contains("SubscriptionScreen buttons disabled", Screen());
-			Answer(UserDialogManager.DialogType.ParentGate, true);
+			var gate = Answer(UserDialogManager.DialogType.ParentGate, true);
+			Assert.Contains("\"This part is for grown-ups. Ask a parent to go on.\"", gate);
+			Assert.DoesNotContain("parent_gate", gate);
 			Assert.Contains("PurchasingUnavailable", Answer(UserDialogManager.DialogType.Alert, true));
 			Assert.Contains("SubscriptionScreen buttons enabled", Screen());
 			Assert.Contains("New Subscription Error", Events);
