@@ -68,11 +68,12 @@ namespace TalreLin.Algebra.App.Installers
             prefsMigrator.TryMigrate();
 
             var ralvaniaRoot = FindObjectOfType<RalvaniaFamilyManager>();
+            var activeServiceLayer = serviceLayer;
             // The Ralvania layer is used whenever its manager is present, unless a scene selection
             // below overrides it.
             if (ralvaniaRoot)
             {
-                serviceLayer = ServiceLayer.Ralvania;
+                activeServiceLayer = ServiceLayer.Ralvania;
             }
 
             // Any build product id that contains "dev", in any letter case, switches the backend
@@ -97,8 +98,8 @@ namespace TalreLin.Algebra.App.Installers
             // The first selection whose scene list includes the active scene wins; with no match
             // the earlier value stays.
             var selection = serviceLayerSelections.FirstOrDefault(selection => selection.IsSelected(activeScene));
-            serviceLayer = selection != null ? selection.serviceLayer : serviceLayer;
-            switch (serviceLayer)
+            activeServiceLayer = selection != null ? selection.serviceLayer : activeServiceLayer;
+            switch (activeServiceLayer)
             {
                 case ServiceLayer.TalreLin:
                 {
