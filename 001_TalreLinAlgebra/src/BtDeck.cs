@@ -162,6 +162,7 @@ public class BtDeck : DBButton
 		}
 		else
 		{
+			bool applyPicks = m_Open2;
 			m_Open2 = false;
 			m_Texture = m_CloseTxt;
 
@@ -170,7 +171,17 @@ public class BtDeck : DBButton
 			// Rebuilt from scratch on each close, so the saved list mirrors the current deck
 			// exactly, including duplicates.
 			ScPlayEditor2.m_LvlPtoEdition.m_LDeckCardStr.Clear();
-			List<Card> listDeck = LevelController.instance.m_CardGroupDeck.GetLCardDeck();
+			List<Card> listDeck;
+			if (applyPicks)
+			{
+				// Closing the panel with the picker open applies the picks as the Choix button does.
+				listDeck = BuildSelectedDeck();
+				ScPlayBase.m_CurrentScene.actionManager.Add(new ActionChangeDeck(listDeck));
+			}
+			else
+			{
+				listDeck = LevelController.instance.m_CardGroupDeck.GetLCardDeck();
+			}
 			for (int i = 0; i < listDeck.Count; ++i)
 			{
 				if (listDeck[i] == null)
@@ -191,6 +202,22 @@ public class BtDeck : DBButton
 			}
 		}
 
+	}
+
+	private List<Card> BuildSelectedDeck()
+	{
+		List<Card> tmpList = new List<Card>();
+		for (int i = 0; i < m_SelectedCardsNegativ.Count; ++i)
+		{
+			Card card = m_SelectedCardsNegativ[i].Clone();
+			card.Turn();
+			tmpList.Add(card);
+		}
+		for (int i = 0; i < m_SelectedCardsPositiv.Count; ++i)
+		{
+			tmpList.Add(m_SelectedCardsPositiv[i].Clone());
+		}
+		return tmpList;
 	}
 
 	public override void Draw()
