@@ -81,7 +81,7 @@ public class BtPresetValue : DBButton
     }
     public bool setValueFromIndex(int _index)
     {
-        if (m_ActualIndex>=_index)
+        if (_index >= 0 && _index < m_LStrValue.Count)
         {
             m_ActualIndex = _index;
             return true;
