@@ -66,14 +66,15 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
 				{
 					for (int j = 0; j < m_GpMFinal.m_LEqtGroupElt.Count; j++)
 					{
-						// The inner loop keeps going after a match, so one clone may claim several
-						// still-free slots with the same absolute value.
+						// The inner loop stops at the first match, so each clone claims a single
+						// still-free slot with the same absolute value.
 						if (AlreadyBound[j] == false && m_LCardInGp[i].CompareAbsoluteValue(m_GpMFinal.m_LEqtGroupElt[j].m_Value)
 														!= Card.ComparedAbsoluteValue.DifferentValue)
 						{
 							AlreadyBound[j] = true;
 							m_ActPara.AddAction(new ActionCardZoom(m_LCardInGp[i], m_GpMFinal.m_LEqtGroupElt[j].m_Value.GetGlobalPos(
 							), m_GpMFinal.m_LEqtGroupElt[j].m_Value.m_ZG2, 1.0f));
+							break;
 						}
 					}
 				}
