@@ -116,6 +116,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
                                 all_card_old_reorder[j] = true;
                                 all_card_new_reorder[i] = true;
                                 m_ActPara.AddAction(new ActionCardZoom(m_LCardInGp[i], all_card_new[j].GetGlobalPos(), all_card_new[j].m_ZG2, m_Duration));
+                                break;
                             }
                         }
                     }
@@ -134,6 +135,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
                                 all_card_old_reorder[j] = true;
                                 m_ActPara.AddAction(new ActionCardZoom(m_LCardInGp[i], m_GpMFinal.m_LEqtGroupElt[j].m_Value.GetGlobalPos(), m_GpMFinal.m_LEqtGroupElt[j].m_Value.m_ZG2, m_Duration));
                                 m_GpMFinal.ReplaceChild(m_GpMFinal.m_LEqtGroupElt[j].m_Value, m_LCardInGp[i].Clone());
+                                break;
                             }
                         }
                     }
