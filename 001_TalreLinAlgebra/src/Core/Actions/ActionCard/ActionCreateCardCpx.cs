@@ -95,7 +95,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionCard
             // For a sum or product each child gets its own matched base card; otherwise the whole
             // value is the target of the first base card.
             if (parentCardCplx is CardGroupAdd || parentCardCplx is CardGroupMult
-                || m_CardCplx.parent is CardGroupMult)
+                || (parentCardCplx != null && m_CardCplx.parent is CardGroupMult))
             {
                 for (int i = 0; i < parentCardCplx.m_LEqtGroupElt.Count; i++)
                 {
