@@ -95,8 +95,8 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
                     m_ActionRadar.SetCenter( V );
                     m_ActionRadar.SetCardCenter(m_Card);
                     m_ActionRadar.StartAction();
-                    // Nothing else sets this flag true, so until EndAction the radar is drawn in
-                    // OnGUI but its DoAction is never called.
+                    // DoAction sets this flag true once the radar's ring (m_Duration, 1.5 s) is over;
+                    // until then OnGUI draws it.
                     m_ActionRadarIsFinished = false;
                 }
 
@@ -122,7 +122,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
                 m_ActionParticleWizz = null;
             }
 
-            if (m_ActionRadarIsFinished && m_ActionRadar  != null)
+            if (!m_ActionRadarIsFinished && m_ActionRadar  != null)
             {
                 m_ActionRadarIsFinished = !m_ActionRadar.DoAction();
             }
