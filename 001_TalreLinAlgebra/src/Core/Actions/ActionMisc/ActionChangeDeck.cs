@@ -35,6 +35,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
         public override void StartAction()
         {
             m_DoAction = true;
+            m_DeckChanged = false;
             LCard = ScPlayBase.m_CurrentScene.levelController.m_CardGroupDeck.m_LEqtGroupElt;
             if (LCard.Count != 0)
             {
@@ -66,6 +67,8 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
             }
             else
             {
+                m_DeckChanged = true;
+                if (m_NewDeck.Count == 0) m_DoAction = false;
                 CardGroupDeck.ChangeDeck(m_NewDeck);
                 LCard = ScPlayBase.m_CurrentScene.levelController.m_CardGroupDeck.m_LEqtGroupElt;
 
@@ -102,7 +105,6 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
                 }
             }
 
-            m_DeckChanged = false;
         }
 
         public override bool DoAction()
@@ -158,6 +160,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
                         }
                         else m_DoAction = false;
                     }
+                    if (m_NewDeck.Count == 0) m_DoAction = false;
                 }
 
                 // Waits only on the last card's grow. This needs m_Zoom2 to have been set, which
