@@ -210,6 +210,8 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
                 CardLineHistory.m_ScrollHist.y += 100 * UnityEngine.Time.deltaTime;
                 m_Timer = 0;
             }
+            else if( _index > CardLineHistory.m_LEqtTile.Count - 1 )
+                Checked = true;
             else
                 if( CardLineHistory.m_LEqtTile[m_index].m_Checked )
                 {
