@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace TalreLin.Algebra.Core.Actions.ActionStandard
 {
 	/// <summary>
@@ -9,6 +11,16 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 		public ActionLoop(int _NbLoop)
 		{
 			this.m_NbLoop = _NbLoop;
+		}
+
+		/// <summary>
+		/// Keeps its own list of the children, since the base series drops them at the end of
+		/// each pass.
+		/// </summary>
+		public new void AddAction(ActionBase AB)
+		{
+			this.m_LLoopAction.Add(AB);
+			base.AddAction(AB);
 		}
 
 		public override void StartAction()
@@ -33,7 +45,18 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 			if (!base.DoAction())
 			{
 				this.m_CurrentLoop++;
-				return this.m_CurrentLoop != this.m_NbLoop;
+				bool more = this.m_CurrentLoop != this.m_NbLoop;
+				if (more)
+				{
+					// The base series dropped its children when the pass ended; they are put back
+					// before it restarts.
+					foreach (ActionBase ab in this.m_LLoopAction)
+					{
+						base.AddAction(ab);
+					}
+					base.StartAction();
+				}
+				return more;
 			}
 			return true;
 		}
@@ -41,5 +64,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 		public int m_CurrentLoop;
 
 		public int m_NbLoop = 1;
+
+		private readonly List<ActionBase> m_LLoopAction = new List<ActionBase>();
 	}
 }
