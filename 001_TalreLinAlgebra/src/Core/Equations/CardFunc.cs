@@ -162,7 +162,7 @@ namespace TalreLin.Algebra.Core.Equations
 				CardGroupMult _mcgb = (CardGroupMult)_mcb;
 				if (_mcgb.m_LEqtGroupElt.Count==1){
 					CardGroup.EqtGroupElt _eltFirstChild=_mcgb.m_LEqtGroupElt[0];
-					if (_eltFirstChild.m_Positiv==true || _eltFirstChild.m_Positiv==false){
+					if (_eltFirstChild.m_Positiv==true){
 						CardGroup _parent=(CardGroup)_mcb.parent;
 						
 						// The child takes the group's local position and depth, so it appears
@@ -433,9 +433,9 @@ namespace TalreLin.Algebra.Core.Equations
 		{
 			for(int _ii=0;_ii<_mcgm.m_LEqtGroupElt.Count;_ii++)
 			{
-				// Divided factors are never expanded; only multiplied product children are
-				// searched before this group itself.
-				if (_mcgm.m_LEqtGroupElt[_ii].m_Positiv==true && _mcgm.m_LEqtGroupElt[_ii].m_Value is CardGroupMult)
+				// Divided factors are never expanded; product children of a sum, or multiplied
+				// product children of a product, are searched before this group itself.
+				if ((_mcgm.m_LEqtGroupElt[_ii].m_Positiv==true || _mcgm is CardGroupAdd) && _mcgm.m_LEqtGroupElt[_ii].m_Value is CardGroupMult)
 				{
 					CardGroup _mcgmSub=CardFunc.DeveloppOneStep((CardGroup)_mcgm.m_LEqtGroupElt[_ii].m_Value);
 					if (_mcgmSub!=null)
