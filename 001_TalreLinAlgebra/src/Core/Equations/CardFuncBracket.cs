@@ -100,8 +100,9 @@ namespace TalreLin.Algebra.Core.Equations
 				return null;
 			}
 			// Brackets are visited in list order. _DistMin is passed by ref, so a later bracket is
-			// returned only if it is at least as close as the closest rejected one. The first
-			// bracket that passes the filters wins.
+			// found only if it is at least as close as every bracket seen before it. The last
+			// bracket found that passes the filters is therefore the nearest one.
+			CardFuncBracket.Bracket result = null;
 			foreach (CardFuncBracket.Bracket candidate in this.m_BracketList)
 			{
 				CardFuncBracket.Bracket found = candidate.FindNearestBracketAtPos(_Pos, ref _DistMin);
@@ -113,10 +114,10 @@ namespace TalreLin.Algebra.Core.Equations
 				bool rejected = (_IgnoreArmored && found.IsArmored()) || (_MustBeEmpty && !LevelFunc.IsCardEmptyBubble(found.m_Mcga));
 				if (!rejected)
 				{
-					return found;
+					result = found;
 				}
 			}
-			return null;
+			return result;
 		}
 
 		public CardFuncBracket.Bracket GetClosestBracket()
@@ -775,6 +776,8 @@ namespace TalreLin.Algebra.Core.Equations
 
 			public void SetParams(Rect _Rect, Color _Color)
 			{
+				this.m_Where.width = _Rect.width;
+				this.m_Where.height = _Rect.height;
 				this.SetCenterPos(_Rect.center);
 				this.SetParams(_Rect.width, _Rect.height, _Color);
 			}
