@@ -88,9 +88,10 @@ namespace TalreLin.Algebra.Core.Equations
                 // fnd back to true after the first call failed, which keeps the loop going.
                 if (_grp is CardGroupMult)
                 {
-                    fnd = FindInGroup_LL(ref LLCard, ref LInvertMult, ref LFound, _grp, _src, false);
-                    if (fnd)
+                    bool fndInv = FindInGroup_LL(ref LLCard, ref LInvertMult, ref LFound, _grp, _src, false);
+                    if (fndInv)
                         nbFound++;
+                    fnd = fnd || fndInv;
                 }
 
             }
