@@ -917,11 +917,10 @@ namespace TalreLin.Algebra.Core.Equations
             if (number != 1)
             {
                 EqtGroupElt tmp = new EqtGroupElt();
-                tmp.m_Value = new CardElementNumber(Math.Abs(number), colorOfTheNumbers);
-                // Math.Abs is stored, and the sign is folded into m_Positiv. A negative product
-                // therefore lands in the denominator as its absolute value, not as a negated
-                // numerator.
-                tmp.m_Positiv = number > 0;
+                tmp.m_Value = new CardElementNumber(number, colorOfTheNumbers);
+                // The signed product is stored in the numerator, so a negative product stays a
+                // negated numerator.
+                tmp.m_Positiv = true;
 
                 m_LEqtGroupElt.Add(tmp);
             }
