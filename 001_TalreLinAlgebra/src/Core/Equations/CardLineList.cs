@@ -109,13 +109,18 @@ namespace TalreLin.Algebra.Core.Equations
                 }
 
                 l.Clear();
+                this.m_LPosCurrent.RemoveRange(this.m_LEqtLine.Count, this.m_LPosCurrent.Count - this.m_LEqtLine.Count);
+                this.m_LNbMove.RemoveRange(this.m_LEqtLine.Count, this.m_LNbMove.Count - this.m_LEqtLine.Count);
 
                 CardLineHistory.m_ActuEqList = false;
                 this.m_CurrentHasChanged = false;
                 CardLine newLine = (CardLine)this.GetEqtLine().Clone();
-                // Position and move-count lists are not extended on this path, unlike in
+                // Position and move-count lists are trimmed above and extended here, as in
                 // AddNewLine.
                 this.m_LEqtLine.Insert(this.m_LEqtLine.Count - 1, newLine);
+                this.ComputeLGoal();
+                this.m_LPosCurrent.Add(this.m_StartingPos);
+                this.m_LNbMove.Add(this.m_LNbMove[this.m_LNbMove.Count - 1]);
             }
             else
             {
