@@ -119,9 +119,9 @@ namespace TalreLin.Algebra.Core.Equations {
 				r.x = _RRight.x - m_TexButtonMultDecal.x * _ZoomGlobal.x;
 			}
 			else {
-				// From the left, the offset is taken inside the left card's width before zooming,
-				// so the width itself gets scaled by the zoom here.
-				r.x = _RLeft.x + ( _RLeft.width - m_TexButtonMultDecal.x ) * _ZoomGlobal.x;
+				// From the left, the offset is taken inside the left card's width, which already
+				// contains the zoom, so only the offset gets scaled by the zoom here.
+				r.x = _RLeft.x + _RLeft.width - m_TexButtonMultDecal.x * _ZoomGlobal.x;
 			}
 			// Vertically centred on the left card, then moved up by the offset (y is -13), scaled
 			// by the zoom.
