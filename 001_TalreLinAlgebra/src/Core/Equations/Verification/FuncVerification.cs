@@ -148,8 +148,8 @@ namespace TalreLin.Algebra.Core.Equations.Verification
 			cardGroupAdd3.CountCard(list, CardPrototypeBank.m_CardKey);
 			bool _State = true;
 			Card parent = list[0].parent;
-			// The key card's parent must be the side itself, so the key must not be nested.
-			if (parent != cardGroupAdd && parent != cardGroupAdd2)
+			// The key card must lie on the side chosen above, directly or nested in a term.
+			if (list[0].GetBoardParent() != cardGroupAdd3)
 			{
 				return false;
 			}
@@ -875,9 +875,9 @@ namespace TalreLin.Algebra.Core.Equations.Verification
 			}
 			card.Add(new CardElementString("x", RlRuleMgr.PreferedCardType));
 			card.Add(cardGroupAdd);
-			// A nested add group is replaced by the new product, while a board-level group just
-			// gains it as a term.
-			if (_GpAdd.CountLevel() > Card.m_BoardLevel)
+			// A nested add group left with no other terms is replaced by the new product, while
+			// any other group just gains it as a term.
+			if (_GpAdd.CountLevel() > Card.m_BoardLevel && _GpAdd.m_LEqtGroupElt.Count == 0)
 			{
 				((CardGroup)_GpAdd.parent).ReplaceChild(_GpAdd, card);
 			}
