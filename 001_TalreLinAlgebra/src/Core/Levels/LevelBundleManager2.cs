@@ -151,7 +151,7 @@ namespace TalreLin.Algebra.Core.Levels
 
         public bool IsPractice()
         {
-            return string.Equals(currentLevelBundle, "Practice");
+            return string.Equals(GetCurrentLevelBundleKey(), "Practice");
         }
     }
 }
