@@ -497,7 +497,7 @@ namespace TalreLin.Algebra.Core.Levels
 		{
 			timer.UpdateTime();
 
-			if( (UnityEngine.Object)root == null )
+			if( (UnityEngine.Object)root != null )
 				m_EqtLineList.FixedUpdate();
 
 			if( PrefMgr.m_Game == PrefMgr.Game.CaisseMagique )
