@@ -283,8 +283,8 @@ namespace TalreLin.Algebra.Core.Levels
 					case "Practice": _FolderName = "LevelPractice"; break;
 				}
                 string _Path = _FolderName + "/Records/" + _LvlNumberString;
-                // Load reads from Resources and dereferences the asset's text, so a missing file
-                // fails there and never reaches the null branch of Start.
+                // Load reads from Resources and returns null for a missing file, which reaches the
+                // null branch of Start.
                 return Start(levelController.m_Recoder.Load(_Path,false));
             }
             /// <summary>
@@ -446,18 +446,18 @@ namespace TalreLin.Algebra.Core.Levels
             }
 
             /// <summary>
-            /// Sets the current event to now and moves later record times earlier by how late it
-            /// was. Example: due at 5.0, now 5.3, so each later event moves 0.3 s earlier. Later
+            /// Sets the current event to now and moves later record times later by how late it
+            /// was. Example: due at 5.0, now 5.3, so each later event moves 0.3 s later. Later
             /// m_Time values are not shifted.
             /// </summary>
             public void ResetTime()
             {
-                float _CurrentDiff = Time.time - m_LEvt[m_CurrentIndex].m_Time;
+                float _CurrentDiff = Time.time - m_LEvt[m_CurrentIndex].m_RecordTime;
                 m_LEvt[m_CurrentIndex].m_Time =  Time.time;
                 m_LEvt[m_CurrentIndex].m_RecordTime = Time.time;
                 for (int i = m_CurrentIndex + 1; i < m_LEvt.Count; i++)
                 {
-                    m_LEvt[i].m_RecordTime -= _CurrentDiff;
+                    m_LEvt[i].m_RecordTime += _CurrentDiff;
                 }
             }
 
@@ -670,6 +670,10 @@ namespace TalreLin.Algebra.Core.Levels
         {
             
             TextAsset _RcFile = Resources.Load(_name) as TextAsset;
+            if (_RcFile == null)
+            {
+                return null;
+            }
             return Load_LL(_RcFile.text);
         }
 
