@@ -622,6 +622,7 @@ namespace TalreLin.Algebra.Core.Rules
 
                 if (IsCardTurned)
                 {
+                    CreateMinus1Card(NewDraggedCard);
                     NewDraggedCard = CreateInverseGroup(NewDraggedCard);
                 }
 
