@@ -209,7 +209,8 @@ namespace TalreLin.Algebra.Core.Rules
 				List<Card> cardList = new List<Card>();
 				// More than nine bracketed cards under the top-level parent blocks a new bracket,
 				// and then nothing is played or refreshed.
-				l_ParentOnBoard.CountCardWithBubbleBracket(cardList);
+				if (l_ParentOnBoard != null)
+					l_ParentOnBoard.CountCardWithBubbleBracket(cardList);
 
 				if( cardList.Count >= 10 )
 				{
