@@ -135,6 +135,22 @@ namespace TalreLin.Algebra.Core.Rules
             ExecuteClic(_Evt, _Card);
         }
 
+        private Card GetKillTarget(Card _card)
+        {
+            Card _target = _card;
+            if (_card.parent is CardGroupMult)
+            {
+                _target = _card.parent;
+                if (_target.parent is CardGroupAdd &&
+                    _target.parent.parent is CardGroupMult &&
+                    (_target.parent as CardGroupAdd).m_LEqtGroupElt.Count == 1)
+                {
+                    _target = _target.parent.parent;
+                }
+            }
+            return _target;
+        }
+
         /// <summary>
         /// Depth-first walk that appends every leaf whose string is "0"; every non-group element is
         /// assumed to be a CardElementString, otherwise the cast throws.
@@ -169,7 +185,7 @@ namespace TalreLin.Algebra.Core.Rules
             foreach (Card _card in _AllZeroRight)
             {
                 // not to mess up the KillCounter for the player we're doing the kill automatically
-                ActionCardDestroy _act = new ActionCardDestroy(_card);
+                ActionCardDestroy _act = new ActionCardDestroy(GetKillTarget(_card));
                 StartAction(_act);
                 // DoAction runs at once so the card is gone before the caller goes on inspecting
                 // the equation.
@@ -192,7 +208,7 @@ namespace TalreLin.Algebra.Core.Rules
             foreach (Card _card in _AllZeroRight)
             {
                 // not to mess up the KillCounter for the player we're doing the kill automatically
-                ActionCardDestroy _act = new ActionCardDestroy(_card);
+                ActionCardDestroy _act = new ActionCardDestroy(GetKillTarget(_card));
                 StartAction(_act);
                 _act.DoAction();
             }
