@@ -326,8 +326,9 @@ namespace TalreLin.Algebra.Core.Rules
                     if (_mcg.m_LEqtGroupElt.Count == 1)
                     {
                         Card temp = _mcg.m_LEqtGroupElt[0].m_Value.Clone();
-                        _Gp.RemoveChild(_mcg);
-                        _Gp.Add(temp);
+                        CardGroupAdd _owner = (_mcg.parent as CardGroupAdd) ?? _Gp;
+                        _owner.RemoveChild(_mcg);
+                        _owner.Add(temp);
                     }
                   
                     // Returns straight after changing the tree, because the collected list and the
