@@ -706,10 +706,6 @@ namespace TalreLin.Algebra.Core.Rules
                             {
                                 this.SetNonAutoMode(null);
                             }
-                            else
-                            {
-                                this.NonAutoRefuseAction(_Evt);
-                            }
                         }
                         else
                         {
