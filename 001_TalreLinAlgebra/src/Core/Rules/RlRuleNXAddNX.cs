@@ -465,6 +465,10 @@ namespace TalreLin.Algebra.Core.Rules
             // for the wrapper built for a bare unknown.
             if (parent == null)
                 parent = (_Gp2.parent) as CardGroupAdd;
+            // Only two terms of this one sum are merged; a term of another sum, nested in a
+            // bracket or a product, is left alone.
+            if (parent == null || (_Gp1.parent != null && _Gp1.parent != parent) || (_Gp2.parent != null && _Gp2.parent != parent))
+                return false;
             if (parent != null)
             {
                 if (sum == 0)
