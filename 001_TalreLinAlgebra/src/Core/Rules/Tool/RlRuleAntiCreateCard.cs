@@ -110,6 +110,10 @@ namespace TalreLin.Algebra.Core.Rules.Tool
 						card.CopyGraphicInfo(this.m_Card);
 						card.m_CanSimplify = canSimplify;
 					}
+					if (card is CardGroupAdd && eqCard[i].parent is CardGroupMult)
+					{
+						card.m_CanSimplify = false;
+					}
 					// Each unfolded card takes the rect of the card it replaces and recomputes its
 					// positions before the swap.
 					card.m_WG2 = eqCard[i].m_WG2;
