@@ -141,6 +141,7 @@ namespace TalreLin.Algebra.Core.Tutorials
                     AddArrow(new Vector2(724, 70), "Images/Fx/Arrows/fl01NE", 0);
                     base.StartAction();
                     m_HasDoneTheClassicError = true;
+                    m_ClassicErrorStartTime = -1;
                     return;
                 }
 
@@ -148,6 +149,10 @@ namespace TalreLin.Algebra.Core.Tutorials
                 {
                     m_ClassicErrorStartTime = Time.time;
                 }
+            }
+            else
+            {
+                m_ClassicErrorStartTime = -1;
             }
         }
 
