@@ -284,7 +284,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 			
 			if (m_ShowTex != null)
 			{
-				if (CheckMultDone() || IsBoardCardGauffre())
+				if (m_BoardCardFound == null || CheckMultDone() || IsBoardCardGauffre())
 				{
 					m_ShowTex.EndAction();
 					m_ShowTex = null;
