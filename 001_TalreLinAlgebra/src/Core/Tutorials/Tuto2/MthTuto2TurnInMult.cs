@@ -46,12 +46,11 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 			((CardGroupAdd)LevelController.instance.GetEqtLine().m_LeftSide).GetLGpMult(ref mults);
 			((CardGroupAdd)LevelController.instance.GetEqtLine().m_RightSide).GetLGpMult(ref mults);
 			
-			m_CardFound = null;
-			// This flag is not reset between products, so a variable seen in one product counts
-			// toward the check for the next.
-			bool hasVar = false;
 			foreach(CardGroupMult gp in mults)
 			{
+				// The card and this flag are reset for each product, so only its own cards count.
+				m_CardFound = null;
+				bool hasVar = false;
 				// first have only true natural numbers
 				bool ok = true;
 				foreach(var g in gp.m_LEqtGroupElt)
@@ -72,8 +71,6 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 							ok = false;
 							break;
 						}
-						// m_CardFound keeps the first -1 card even when its product is later ruled
-						// out, so it may point to a card in another product.
 						if(m_CardFound == null)
 							m_CardFound = c;
 					}
@@ -148,9 +145,8 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 		private	void StartDbleTapHand()
 		//----------------------------------------------
 		{
-			// With no card found, the state stays PointAndMove after the move animation has been
-			// set to null, so the next DoAction runs on a null animation.
-			if(m_CardFound == null) return;
+			// With no card found, the hint stops and the tutorial goes back to in-game mode.
+			if(m_CardFound == null) { SetInGameMode(); return; }
 			
 			m_State				= State.DbleTap;
 			m_TutoTapHand			= new MthTuto2ClickHandAnim();
@@ -162,6 +158,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
 		private	void StartFade()
 		//----------------------------------------------
 		{
+			if(m_CardFound == null) { SetInGameMode(); return; }
 			m_State				= State.FadeOut;
 			m_TutoFadeHand			= new MthTuto2FadePointingAnim();
 			// The hand stays still for half a second before it fades out.
