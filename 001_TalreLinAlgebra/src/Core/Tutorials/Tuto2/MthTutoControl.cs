@@ -39,6 +39,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
             // Rules start off while the hint runs; ComputeCanDoAction turns them back on once no
             // hint is possible.
             SetRules(false);
+            m_CanDoAction = true;
             if (m_ShowNewPowerMsg)
             {
                 m_ActionNewPower = new ActionNewPower();
