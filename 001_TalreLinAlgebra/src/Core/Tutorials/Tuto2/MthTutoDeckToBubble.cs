@@ -107,8 +107,8 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2 {
 
 			//find deck source 1
 			lstXFound = Levels.LevelController.instance.m_CardGroupDeck.GetLCardDeck();
-			// Indexes the deck without checking its count, so an empty deck would throw here.
-			m_StartCardFound = lstXFound[0];
+			// Takes the first deck card, or none when the deck is empty.
+			m_StartCardFound = lstXFound.Count > 0 ? lstXFound[0] : null;
 
 			if ( m_StartCardFound != null)
 				return true;
@@ -134,6 +134,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2 {
             if (!Levels.LevelFunc.CardsAreOnSameSide(lstXFound[0], lstXFound[1]))
                 return false;
             
+            m_StartCardFound = null;
             foreach( var xCard in lstXFound )
             {
                 if (!Levels.LevelFunc.IsCardInBubble(xCard))
