@@ -80,6 +80,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
                 return false;
             }
 
+            m_StartCardFound = null;
             // The last x found outside a bubble wins. The start is its parent card, and its
             // texture is drawn under the dragging hand.
             foreach (Card lCard in lLxs)
