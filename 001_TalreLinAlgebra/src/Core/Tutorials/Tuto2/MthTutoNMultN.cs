@@ -58,13 +58,14 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
                 if (ccc0 != null && ccc0.m_StrValue.Contains("x"))
                 {
                     {
+                        m_CardFound = null;
                         foreach (Equations.CardGroup.EqtGroupElt gpg in group.m_LEqtGroupElt)
                         {
                             Equations.CardElementString crt = gpg.m_Value as Equations.CardElementString;
                             if (gpg.m_Value != ccc0 && crt != null && gpg.m_Positiv == true)
                             {
-                                // The two cards found may come from different products, since
-                                // m_CardFound is kept from one group to the next.
+                                // Both cards found come from the same product, since
+                                // m_CardFound is reset for each group.
                                 if (m_CardFound == null)
                                     m_CardFound = crt;
                                 else if (m_OtherCardFound == null)
@@ -152,10 +153,14 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
         {
             if (base.DoAction() == false)
                 return false;
-            // Rechecked each frame. A failed search leaves the fields null, but only InGame then
-            // checks m_CardCanDoAction before starting a new hint.
+            // Rechecked each frame. A failed search leaves the fields null, so a running hint is
+            // aborted and InGame checks m_CardCanDoAction before starting a new hint.
             if (m_State != State.Intro)
+            {
                 m_CanDoAction = ComputeCanDoAction();
+                if (!m_CanDoAction && m_State != State.InGame)
+                    AbortAll();
+            }
 
             switch (m_State)
             {
