@@ -36,6 +36,10 @@ namespace TalreLin.Algebra.Fx
         public void ClearTrail()
         {
             m_ASection = null;
+            if (m_TheMesh != null)
+            {
+                m_TheMesh.Clear();
+            }
         }
 
         bool m_DoTrail;
