@@ -168,6 +168,7 @@ namespace TalreLin.Algebra.Menus.Intro
                 else if (m_Eyes.GetComponent<TalreLin.LegacyGUIElements.GUITexture>().enabled && Time.time > m_TimeStart + m_EyesBeforeAppearsDuration + m_EyesAppearsDuration)
                 {
                     m_Eyes.GetComponent<TalreLin.LegacyGUIElements.GUITexture>().enabled = false;
+                    m_FadeBoxCol = m_HaloGuiTex.color;
                     m_CurState = State.DisapearBox;
                     m_TimeStart = Time.time;
                 }
@@ -240,9 +241,10 @@ namespace TalreLin.Algebra.Menus.Intro
         private void DrawFadeToBlack ()
         {
             Color oldCol = GUI.color;
-            // Alpha grows by 1 / 1.0 = 1 per second for each call. The previous GUI.color is
-            // restored afterwards so other GUI drawing keeps its own tint.
-            m_FadeCol.a += (1.0f / m_FadeToBlackDuration) * Time.deltaTime;
+            // Alpha grows by 1 / 1.0 = 1 per second, once a frame on the repaint event. The
+            // previous GUI.color is restored afterwards so other GUI drawing keeps its own tint.
+            if (Event.current.type == EventType.Repaint)
+                m_FadeCol.a += (1.0f / m_FadeToBlackDuration) * Time.deltaTime;
             GUI.color = m_FadeCol;
             GUI.DrawTexture(new Rect(0,0, Screen.width, Screen.height), m_FadeGuiTex.texture);
             GUI.color = oldCol;
@@ -271,7 +273,8 @@ namespace TalreLin.Algebra.Menus.Intro
                 // The forest slides down by 30% of its texture height over the move duration. For
                 // example, a 400 px tall texture moves 400 * 0.3 / 1.2 = 100 px per second, so 120
                 // px in total.
-                m_ForestRect1.y += ((float) m_ForestTex1.height*0.3f/m_ForestMoveDuration)*Time.deltaTime;
+                if (Event.current.type == EventType.Repaint)
+                    m_ForestRect1.y += ((float) m_ForestTex1.height*0.3f/m_ForestMoveDuration)*Time.deltaTime;
                 break;
             case State.DisplayText:
                 // The text action is built in OnGUI because measuring the string needs the title
