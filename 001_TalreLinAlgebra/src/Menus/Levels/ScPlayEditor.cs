@@ -44,11 +44,10 @@ namespace TalreLin.Algebra.Menus.Levels
 		public CardPrototype.CardType m_EqtPtoCdType = CardPrototype.CardType.Transparent;
 
 		/// <summary>
-		/// Field initializers run in the constructor, so these Resources.Load calls run whenever
-		/// the component is created.
+		/// These textures are loaded in ScStart, before the rubber button is created.
 		/// </summary>
-		public Texture2D m_txtRubber = Resources.Load("Images/Fx/Rubber") as Texture2D;
-		public Texture2D m_txtRubberGreyed = Resources.Load("Images/Fx/RubberGrey") as Texture2D;
+		public Texture2D m_txtRubber;
+		public Texture2D m_txtRubberGreyed;
 
 		public DBButton m_BtRubber;
 		public float	m_TimerRubber;
@@ -157,6 +156,9 @@ namespace TalreLin.Algebra.Menus.Levels
 			// Static flag; history recording stays off after this screen until something sets it
 			// again.
 			CardLineHistory.m_Activated = false;
+
+			m_txtRubber = Resources.Load("Images/Fx/Rubber") as Texture2D;
+			m_txtRubberGreyed = Resources.Load("Images/Fx/RubberGrey") as Texture2D;
 
 			m_BtRubber = new DBButton("Rubber",
 									  new Vector2(0.1f,.85f),
