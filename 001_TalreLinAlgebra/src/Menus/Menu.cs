@@ -204,6 +204,15 @@ namespace TalreLin.Algebra.Menus
 				backButton.InputUp += OnButtonBackButtonClicked;
 				ButtonManager.Instance.AddButton(backButton);
 			}
+			else
+			{
+				backButton = ButtonManager.Instance.GetButton("Back") as DBButton;
+				if (backButton != null)
+				{
+					backButton.InputUp -= OnButtonBackButtonClicked;
+					backButton.InputUp += OnButtonBackButtonClicked;
+				}
+			}
 		}
 
 		protected void CreateOptionsButton()
