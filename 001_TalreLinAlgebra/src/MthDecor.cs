@@ -283,6 +283,9 @@ public class MthDecor
 		if (this.m_TheTexFrontL != (Texture2D)null)
 		{
 			this.m_TheTexFrontL.wrapMode = TextureWrapMode.Clamp;
+		}
+		if (this.m_TheTexFrontR != (Texture2D)null)
+		{
 			this.m_TheTexFrontR.wrapMode = TextureWrapMode.Clamp;
 		}
 	}
