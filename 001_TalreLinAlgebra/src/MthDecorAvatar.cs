@@ -176,6 +176,7 @@ public class MthDecorAvatar
 		float dialogPosY = _yOffset;
 		this.m_RectDialog = new Rect(this.m_DialogPosX, dialogPosY, 200f, 100f);
 		this.m_RectDialog = GUIUtility.AdaptToScreenRect(this.m_RectDialog, false);
+		this.m_DialogPosX = this.m_RectDialog.x;
 	}
 
 	public void SetPosOnCard(Card _card)
