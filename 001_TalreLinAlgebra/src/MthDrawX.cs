@@ -183,6 +183,7 @@ public class MthDrawX
 			}
 		}
 		m_DFxBox.Clear();
+		m_LXParticleEmitter.Clear();
 	}
 	/// <summary>
 	/// Update the FxBoxes of the cards on board.
@@ -269,6 +270,8 @@ public class MthDrawX
 		{
 			GameObject.Destroy(child.gameObject);
 		}
+		m_DFxBox.Clear();
+		m_LXParticleEmitter.Clear();
 	}
 
 	public void XParticleShow( bool _ShowON )
