@@ -85,7 +85,9 @@ namespace TalreLin.Algebra.Utilities
 
 			if(IsButtonPresent(_name) == true)
 			{
-				buttonsToRemove.Add(GetButton(_name));
+				DBButton bt = GetButton(_name);
+				buttonsToAdd.Remove(bt);
+				buttonsToRemove.Add(bt);
 				return true;
 			}
 			return false;
@@ -93,7 +95,7 @@ namespace TalreLin.Algebra.Utilities
 		
 		public bool RemoveButton(DBButton _bt)
 		{
-			if(buttons.Contains(_bt))
+			if(buttons.Contains(_bt) || buttonsToAdd.Remove(_bt))
 			{
 				buttonsToRemove.Add(_bt);
 				return true;
@@ -114,6 +116,7 @@ namespace TalreLin.Algebra.Utilities
 				{
 					buttonsToRemove.Remove(bt);
 				}
+				buttonsToAdd.Remove(bt);
 				// Skips the queue and destroys the button at once.
 				bt.DestroyBt();
 				return true;
