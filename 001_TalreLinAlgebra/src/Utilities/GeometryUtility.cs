@@ -138,8 +138,8 @@ namespace TalreLin.Algebra.Utilities
 		{
 			Rect _ReturnR = _ToSync;
 			
-			_ReturnR.x = _Center.x - Mathf.Abs(_ToSync.width - _Center.width) / 2;
-			_ReturnR.y = _Center.y + Mathf.Abs(_ToSync.height - _Center.height) / 2;
+			_ReturnR.x = _Center.x + (_Center.width - _ToSync.width) / 2;
+			_ReturnR.y = _Center.y + (_Center.height - _ToSync.height) / 2;
 			
 			return _ReturnR;
 		}
@@ -356,7 +356,7 @@ namespace TalreLin.Algebra.Utilities
 			Vector2 _VInit = _Lv[_indexS] * 2 - Vector2.zero - _Lv[_indexS];
 				
 			float _BaseAngle= -1;
-			for (int i = 1; i < _indexE-1; ++i)
+			for (int i = _indexS + 1; i < _indexE-1; ++i)
 			{
 				_VLL1 = _Lv[i] - _Lv[_indexS];
 				if (_BaseAngle == -1)
@@ -420,13 +420,13 @@ namespace TalreLin.Algebra.Utilities
 		{
 		
 			Vector2 _V = Vector2.zero;
-			int _Count = 1;
+			int _Count = 0;
 			for(int i=Mathf.Min(Mathf.Max(0, _indexS), _lPnt.Count-1); i<_lPnt.Count && i<=_indexE; ++i)
 			{	
 				_V+=_lPnt[i];
 				++_Count;
 			}
-			return _V/(float)_Count;
+			return _Count > 0 ? _V/(float)_Count : _V;
 
 		}
 	};
