@@ -224,12 +224,13 @@ namespace TalreLin.Algebra.Utilities
                 {
                     currentChapter++;
                     currentLevel = 0;
-                    // When the last chapter is done, state moves to ScVictory1, yet a chapter past
-                    // the end is still started below.
+                    // When the last chapter is done, state moves to ScVictory1 and no further
+                    // chapter is started.
                     if (currentChapter >= chapterBank.chapters.Count)
                     {
                         state++;
                         sceneContextLoader.LoadSceneAsync(state.ToString());
+                        return;
                     }
 
                     chapterManager.StartChapter(currentChapter);
