@@ -65,7 +65,11 @@ namespace TalreLin.Algebra.Utilities
                 builder.Append(_str[id]);
                 id++;
             }
-            // With no matching ')', id ends at Length + 1 and Substring throws.
+            // With no matching ')', the bloc is not closed and false is returned.
+            if (nbLevelIn != 0)
+            {
+                return false;
+            }
             id++;
             _inside = builder.ToString();
             _after = _str.Substring(id);
