@@ -47,7 +47,7 @@ namespace Ralvania.Family.Subscription
 			// query.
 			return localizedIaps
 				.Where(x => x.ProductType == productType && x.IsoCurrencyCodes.Contains(isoCurrencyCode))
-				.Select(y => y.ProductId)
+				.Select(y => SubscriptionUtility.PrependPrefixToPlanName(y.ProductId))
 				.ToList();
 		}
 	}
