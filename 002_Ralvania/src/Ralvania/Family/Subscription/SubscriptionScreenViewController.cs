@@ -72,9 +72,9 @@ namespace Ralvania.Family.Subscription
                 { "Shown" , true }
             });
 
-            // Only users already in intro-flow free play see the info popup; everyone else goes
+            // Only users not yet in intro-flow free play see the info popup; those already in it go
             // straight to the game.
-            if (Manager.Session.Data.accessType == SessionData.AccessType.FreePlayAfterIntroFlow)
+            if (Manager.Session.Data.accessType != SessionData.AccessType.FreePlayAfterIntroFlow)
             {
                 Manager.ShowFreeplayInfoPopup(
                     onClickBuyNow: () => OnFreeplayInfoPopupResultBuyNow(clickLocation),
