@@ -231,9 +231,10 @@ namespace TalreLin.Algebra.Menus.Victory
 			// stars have had time to land.
 			if (DT > (tempo * 8) && m_IsNewPowerUnlocked)
 			{
-				// The angle grows by 10 degrees per second, scaled by frame time, so the rotation
-				// speed does not depend on frame rate.
-				m_VictoryRaysRot += m_VictoryRaysRotSpeed * Time.deltaTime;
+				// The angle grows by 10 degrees per second, scaled by frame time and once a frame on
+				// the repaint event, so the rotation speed does not depend on frame rate.
+				if (Event.current.type == EventType.Repaint)
+					m_VictoryRaysRot += m_VictoryRaysRotSpeed * Time.deltaTime;
 				Rect rectGuiTexture = GUIUtility.AdaptToScreenRect(m_RVictoryRays, false);
 				// The rotation is applied around the centre of the rays, and the opposite rotation
 				// right after the draw undoes it. Without that, everything drawn later in this
