@@ -204,11 +204,12 @@ namespace TalreLin.Algebra.Core.Tutorials
                         AddArrow(new Vector2(724, 70), "Images/Fx/Arrows/fl01NE", 0);
                         base.StartAction();
                         m_HasDoneTheClassicError = true;
+                        m_ClassicErrorStartTime = -1;
                         return;
                     }
 
-                    // The timer is started once and never reset here, so a bad card that
-                    // disappears and returns still counts from the first sighting.
+                    // The timer starts at the first sighting and is reset once the bad card is
+                    // gone, so a bad card that returns counts from its new sighting.
                     if (m_ClassicErrorStartTime < 0)
                     {
                         m_ClassicErrorStartTime = Time.time;
@@ -216,6 +217,7 @@ namespace TalreLin.Algebra.Core.Tutorials
                 }
                 else
                 {
+                    m_ClassicErrorStartTime = -1;
                     CardGroupAdd CGR = (CardGroupAdd)(LevelController.instance.GetEqtLine().m_RightSide);
                     CardGroupAdd CGL = (CardGroupAdd)(LevelController.instance.GetEqtLine().m_LeftSide);
 
