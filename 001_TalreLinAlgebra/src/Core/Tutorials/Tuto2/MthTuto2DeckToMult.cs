@@ -348,7 +348,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
             // card even when the hand is not shown.
             if (m_ShowTex != null)
             {
-                if (CheckMultDone())
+                if (m_BoardCardFound == null || CheckMultDone())
                 {
                     m_ShowTex.EndAction();
                     m_ShowTex = null;
