@@ -199,8 +199,9 @@ namespace TalreLin.Algebra.Core.Rules
 											// number itself so the sum never holds an empty group.
 											if (cardGroupMult.m_LEqtGroupElt.Count == 0)
 											{
-												_Gp.RemoveChild(cardGroupMult);
-												_Gp.Add(new CardElementNumber((float)value, CardPrototype.CardType.Transparent));
+												CardGroupAdd _owner = (cardGroupMult.parent as CardGroupAdd) ?? _Gp;
+												_owner.RemoveChild(cardGroupMult);
+												_owner.Add(new CardElementNumber((float)value, CardPrototype.CardType.Transparent));
 											}
 											else
 											{
