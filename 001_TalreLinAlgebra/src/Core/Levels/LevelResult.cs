@@ -122,7 +122,7 @@ namespace TalreLin.Algebra.Core.Levels
                         {
                             for(int j =0; j < _Dev.m_LEqtGroupElt.Count; j++)
                             {
-                                _PlayerSolutionDev.Add(_Dev.m_LEqtGroupElt[j].m_Value,_Dev.m_LEqtGroupElt[j].m_Positiv, false);
+                                _PlayerSolutionDev.Add(_Dev.m_LEqtGroupElt[j].m_Value,_Dev.m_LEqtGroupElt[j].m_Positiv == m_PlayerSolution.m_LEqtGroupElt[i].m_Positiv, false);
                                 _EmpruteIndex.Add(i);
                                 _DevIsOk = true;
                             }
