@@ -66,6 +66,20 @@ namespace TalreLin.Tests
 			NoErrors();
 		}
 
+		// The prefab's skip button (shown when the settings offer free play after the intro): the free-play popup, whose
+		// choice is kept for the next start.
+		[Fact]
+		public void SkipPaymentOffersFreePlayAndKeepsTheChoice()
+		{
+			Start("Ralvania");
+			Object.FindObjectOfType<Ralvania.Family.Subscription.SubscriptionScreenView>().OnSkipClicked("subscription_screen");
+			GameHost.Wait(1f);
+			Assert.Contains("Play some levels for free", Answer(UserDialogManager.DialogType.FreeplayInfo, true));
+			Assert.Equal(SessionData.AccessType.FreePlayAfterIntroFlow, Manager.Session.Data.accessType);
+			Start("Ralvania");
+			Assert.Contains("scenes: ProfileContext, Intro", Screen());
+		}
+
 		[Fact]
 		public void FailedParentGateBuysNothing()
 		{

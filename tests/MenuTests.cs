@@ -1,9 +1,11 @@
 using System.IO;
 using TalreLin.Algebra.App;
+using TalreLin.Zenject.SceneContextHierarchy;
 using TalreLin.Host;
 using UnityEngine;
 using VALROVIA.Persistence;
 using Xunit;
+using Zenject;
 
 namespace TalreLin.Tests
 {
@@ -38,6 +40,23 @@ namespace TalreLin.Tests
 			Assert.Contains("scenes: ProfileContext, ScMenuLevelPractice", screen);
 			Assert.Contains("\"1.\"", screen);
 			Assert.Contains("\"2.\"", screen);
+			NoErrors();
+		}
+
+		// A scene loaded without the fade, as the developer tools load them, keeps the Back button: it leads to the new
+		// menu's own target.
+		[Fact]
+		public void BackButtonOfAMenuLoadedWithoutFadingLeadsToItsOwnTarget()
+		{
+			Start();
+			OpenPracticeLevels();
+			ProjectContext.Instance.Container.Resolve<SceneContextRegistry>().GetSceneContextForScene("ScMenuLevelPractice")
+				.Container.Resolve<ISceneContextLoader>().LoadSceneAsync("ScAbout");
+			GameHost.Wait(1);
+			Assert.Contains("scenes: ProfileContext, ScAbout", Screen());
+			GameHost.Click(32, 32); // back: About's target is the intro
+			GameHost.Wait(2);
+			Assert.Contains("scenes: ProfileContext, Intro", Screen());
 			NoErrors();
 		}
 

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TalreLin.Algebra.App;
+using TalreLin.Algebra.Core.Actions.ActionMisc;
 using TalreLin.Algebra.Core.Equations;
 using TalreLin.Algebra.Core.Equations.History;
 using TalreLin.Algebra.Core.Levels;
@@ -59,6 +61,26 @@ namespace TalreLin.Tests
 			PlayHistoryLevelAndMoveTheTwo();
 			Assert.Equal(new[] { "x+0+2=9", "x+0=9+-2" }, CardLineHistory.m_LEqtTile.Where(t => t.m_Eqt != null).Select(t => t.m_Eqt.Print()));
 			Assert.Contains("[Tick64]", Screen());   // the new line checked against the previous one
+			NoErrors();
+		}
+
+		// The back button of a history line (EquationTile.Draw) does these four steps; the drawer that shows it is not opened here.
+		[Fact]
+		public void PlayGoesOnAfterGoingBackToAHistoryLine()
+		{
+			PlayHistoryLevelAndMoveTheTwo();
+			var tile = CardLineHistory.m_LEqtTile.First(t => t.m_Eqt != null);   // x+0+2=9
+			var lines = LevelController.instance.m_EqtLineList.m_LEqtLine;
+			lines[lines.Count - 1] = (CardLine)tile.m_Eqt.Clone();
+			EquationTile.m_EqtIndex = tile.m_MyIndex + 1;
+			CardLineHistory.ApplyUndo();
+			CardLineHistory.m_ActuEqList = true;
+			GameHost.Wait(1);
+			GameHost.Click(Card(true, 1).x, Card(true, 1).y);   // tap the 0
+			GameHost.Wait(3);
+			GameHost.Drag(Card(true, 1).x, Card(true, 1).y, 800, 450);   // the 2 to the right
+			GameHost.Wait(3);
+			Assert.Equal("x=9+-2", Line.Print());
 			NoErrors();
 		}
 
@@ -139,6 +161,66 @@ namespace TalreLin.Tests
 			GameHost.Wait(3);
 			Assert.Equal("x+(2+3)=9", Board());
 			Assert.IsType<CardElementComplex>(Assert.Single(LevelController.instance.m_CardGroupDeck.GetLCardDeck()));
+			NoErrors();
+		}
+
+		// A tutorial with no hint to show gives back the rules it turned off (MthTutoNAAddNA on x + 3 = 5); one whose
+		// deck is empty lets the level play (MthTutoDeckToBubble on 2x + 3x = 5).
+		[Theory]
+		[InlineData("Key N3", "ChangeSide", "MthTutoNAAddNA", "L1>R", "x=5+-3")]
+		[InlineData("mult(N2;Key) mult(N3;Key)", "NXAddNX", "MthTutoDeckToBubble", "L0>L1", "(5*x)=5")]
+		public void TutorialWithNothingToShowLetsTheLevelPlay(string left, string rules, string tutorial, string move, string after)
+		{
+			StartWithChapter(Level("00", left, "N5", rules, "", ",\"introTuto\":\"" + tutorial + "\""));
+			PlayLevel(0, "00", 2);
+			GameHost.Wait(3);
+			Drag(move);
+			Assert.Equal(after, Board());
+			NoErrors();
+		}
+
+		// MthTutoDeckToDiv's marker shows under the 1·x; tapping the 1 away leaves no x in a product to mark.
+		[Fact]
+		public void DeckToDivTutorialMarkerGoesWhenTheXLeavesItsProduct()
+		{
+			StartWithChapter(Level("00", "mult(N1;Key) N2", "N5", "DeckToDiv Kill1", "N1", ",\"introTuto\":\"MthTutoDeckToDiv\""));
+			PlayLevel(0, "00", 6);
+			Assert.Contains("[gauffre]", Screen());
+			Tap("L0.0");
+			GameHost.Wait(3);
+			Assert.Equal("x+2=5", Board());
+			NoErrors();
+			Assert.DoesNotContain("[gauffre]", Screen());
+		}
+
+		// The fourth level has no recording: show solution stops at once and the level stays as a restart leaves it.
+		[Fact]
+		public void ShowSolutionWithoutARecordingLeavesTheLevelPlayable()
+		{
+			StartWithChapter(Level("00", "Key N1", "N5"), Level("01", "Key N1", "N5"), Level("02", "Key N1", "N5"), Level("03", "Key N1", "N5"));
+			PlayLevel(0, "03", 2);
+			GameHost.Click(992, 32);   // restart, which offers the solution button
+			GameHost.Wait(2);
+			GameHost.Click(832, 20);   // show the solution
+			GameHost.Wait(1);
+			GameHost.Click(512, 394);  // OK on the popup
+			GameHost.Wait(3);
+			Assert.False(LevelController.instance.m_ReadMode);
+			Assert.Contains("[RestartBtnU]", Screen());
+			NoErrors();
+		}
+
+		// The editor's deck picker closed with no card picked hands ActionChangeDeck an empty deck.
+		[Theory]
+		[InlineData("N3")]
+		[InlineData("")]
+		public void ChangingToAnEmptyDeckEnds(string deck)
+		{
+			Play("Key N1", "N5", "ChangeSide", deck);
+			ScPlayBase.m_CurrentScene.actionManager.Add(new ActionChangeDeck(new List<Card>()));
+			GameHost.Wait(2);
+			Assert.Empty(LevelController.instance.m_CardGroupDeck.GetLCardDeck());
+			Assert.DoesNotContain(ScPlayBase.m_CurrentScene.actionManager.actions, a => a is ActionChangeDeck);
 			NoErrors();
 		}
 	}

@@ -103,6 +103,7 @@ namespace TalreLin.Tests
 		[InlineData("-add(N1;Key)", "(1+x)", false)]
 		[InlineData("div(N6;N2)", "(6/2)", true)]
 		[InlineData("C11L", "", true)]
+		[InlineData("add(N1;Key", "", true)]
 		public void DecoderReadsLevelCardStrings(string text, string card, bool positive)
 		{
 			Start();
@@ -126,6 +127,7 @@ namespace TalreLin.Tests
 		[InlineData("Key N3=N5", "Key -N3=N5", false, 1, 0)]
 		[InlineData("Key N3=N5", "Key=N5 N3", false, 1, 0)]
 		[InlineData("Key N3 N4=N5", "Key -N3 -N4=N5", false, 0, 0)]
+		[InlineData("mult(N3;add(mult(N2;Key);Key;N1))=N10", "mult(N3;add(mult(N3;Key);N1))=N10", true, 0, 0)]
 		public void VerificationMarksASingleMistake(string source, string player, bool same, int marked, int markedInHistory)
 		{
 			Start();
