@@ -18,7 +18,7 @@ using Zenject;
 namespace TalreLin.Tests
 {
 	/// <summary>
-	/// The level editor and the developer tools (issue 11). Application.dataPath is put in the test's data folder, with
+	/// The level editor and the developer tools. Application.dataPath is put in the test's data folder, with
 	/// the developer's folders beside it (Target, Target/Records, Data/Target), since their outputs go there. Before and
 	/// after, the statics these tools change are as a fresh start of the program has them.
 	/// </summary>
@@ -170,7 +170,7 @@ namespace TalreLin.Tests
 		}
 
 		// The default sequence (its ScProfile3 has no class, so that step loads nothing): every chapter's recorded
-		// solutions replayed in a row, each replay releasing the input (issue 16); it ends with its report.
+		// solutions replayed in a row, each replay releasing the input; it ends with its report.
 		[Fact]
 		public void PlayAllHelpPlaysEveryLevelsRecordedSolution()
 		{

@@ -68,7 +68,7 @@ namespace TalreLin.Tests
 		}
 	}
 
-	/// <summary>The shipped level data (issue 9), read by the game's own loaders.</summary>
+	/// <summary>The shipped level data, read by the game's own loaders.</summary>
 	public class LevelDataTests : GameTest
 	{
 		// Switches the level bundle as the Intro's Practice button does.

@@ -18,7 +18,7 @@ namespace TalreLin.Tests
 	/// <summary>Progress kept from one start to the next; statistics of play.</summary>
 	public class ProgressTests : GameTest
 	{
-		// Issue 14: a practice win is kept under the practice bundle, the main chapters keep their own stars.
+		// A practice win is kept under the practice bundle, the main chapters keep their own stars.
 		[Fact]
 		public void APracticeWinLeavesTheMainChaptersUntouched()
 		{
