@@ -154,7 +154,7 @@ namespace TalreLin.Algebra.Core.Tutorials.Tuto2
             if (base.DoAction() == false)
                 return false;
             // Rechecked each frame. A failed search leaves the fields null, so a running hint is
-            // aborted and InGame checks m_CardCanDoAction before starting a new hint.
+            // aborted and InGame checks m_CanDoAction before starting a new hint.
             if (m_State != State.Intro)
             {
                 m_CanDoAction = ComputeCanDoAction();
