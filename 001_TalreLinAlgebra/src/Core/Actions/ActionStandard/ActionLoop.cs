@@ -35,7 +35,12 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 			{
 				this.m_CurrentLoop++;
 				// Exact equality is tested, so an m_NbLoop of zero or less never ends the loop.
-				return this.m_CurrentLoop != this.m_NbLoop;
+				bool more = this.m_CurrentLoop != this.m_NbLoop;
+				if (more)
+				{
+					this.RestartPass();
+				}
+				return more;
 			}
 			return true;
 		}
@@ -48,17 +53,24 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 				bool more = this.m_CurrentLoop != this.m_NbLoop;
 				if (more)
 				{
-					// The base series dropped its children when the pass ended; they are put back
-					// before it restarts.
-					foreach (ActionBase ab in this.m_LLoopAction)
-					{
-						base.AddAction(ab);
-					}
-					base.StartAction();
+					this.RestartPass();
 				}
 				return more;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The base series dropped its children when the pass ended; they are put back before it
+		/// restarts.
+		/// </summary>
+		private void RestartPass()
+		{
+			foreach (ActionBase ab in this.m_LLoopAction)
+			{
+				base.AddAction(ab);
+			}
+			base.StartAction();
 		}
 
 		public int m_CurrentLoop;
