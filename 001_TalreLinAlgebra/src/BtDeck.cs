@@ -209,9 +209,13 @@ public class BtDeck : DBButton
 		List<Card> tmpList = new List<Card>();
 		for (int i = 0; i < m_SelectedCardsNegativ.Count; ++i)
 		{
-			Card card = m_SelectedCardsNegativ[i].Clone();
-			card.Turn();
-			tmpList.Add(card);
+			tmpList.Add(m_SelectedCardsNegativ[i].Clone());
+		}
+		// Clones are turned, not the catalogue cards, so the picker keeps showing the
+		// face-up side. Face-down cards come first in the new deck.
+		for (int i = 0; i < tmpList.Count; ++i)
+		{
+			tmpList[i].Turn();
 		}
 		for (int i = 0; i < m_SelectedCardsPositiv.Count; ++i)
 		{
@@ -287,22 +291,7 @@ public class BtDeck : DBButton
 				m_Open2 = !m_Open2;
 				if (!m_Open2)
 				{
-					List<Card> tmpList = new List<Card>();
-					for (int i = 0; i < m_SelectedCardsNegativ.Count; ++i)
-					{
-						tmpList.Add(m_SelectedCardsNegativ[i].Clone());
-					}
-					// Clones are turned, not the catalogue cards, so the picker keeps showing the
-					// face-up side. Face-down cards come first in the new deck.
-					for (int i = 0; i < tmpList.Count; ++i)
-					{
-						tmpList[i].Turn();
-					}
-					for (int i = 0; i < m_SelectedCardsPositiv.Count; ++i)
-					{
-						tmpList.Add(m_SelectedCardsPositiv[i].Clone());
-					}
-					ScPlayBase.m_CurrentScene.actionManager.Add(new ActionChangeDeck(tmpList));
+					ScPlayBase.m_CurrentScene.actionManager.Add(new ActionChangeDeck(BuildSelectedDeck()));
 				}
 
 				LevelController.instance.levelPrototype.m_DeckMode = LevelPrototype.DeckMode.Selected;
