@@ -59,21 +59,7 @@ namespace TalreLin.Algebra.Core.Rules
 
         public override void ExecuteClic(MouseController.Evt _Evt, Card _Card)
         {
-            // By default the target is the 0 itself; it widens to the enclosing product when the 0
-            // is a factor, or when it sits alone in a bracketed sum inside a product.
-            Card _group = _Card;
-
-            if (_Card.parent is CardGroupMult)
-            {
-                _group = _Card.parent;
-                //This is AxAx where only the second A is a group (CardGroupMult) in a multiplication CardGroupAdd in a CardGroupMult we want the whole card 
-                if (_group.parent is CardGroupAdd &&
-                    _group.parent.parent is CardGroupMult &&
-                    (_group.parent as CardGroupAdd).m_LEqtGroupElt.Count == 1)
-                {
-                    _group = _group.parent.parent;
-                }
-            }
+            Card _group = GetKillTarget(_Card);
 
             if (_Card.parent is CardGroupAdd)
             {
@@ -135,20 +121,24 @@ namespace TalreLin.Algebra.Core.Rules
             ExecuteClic(_Evt, _Card);
         }
 
-        private Card GetKillTarget(Card _card)
+        private Card GetKillTarget(Card _Card)
         {
-            Card _target = _card;
-            if (_card.parent is CardGroupMult)
+            // By default the target is the 0 itself; it widens to the enclosing product when the 0
+            // is a factor, or when it sits alone in a bracketed sum inside a product.
+            Card _group = _Card;
+
+            if (_Card.parent is CardGroupMult)
             {
-                _target = _card.parent;
-                if (_target.parent is CardGroupAdd &&
-                    _target.parent.parent is CardGroupMult &&
-                    (_target.parent as CardGroupAdd).m_LEqtGroupElt.Count == 1)
+                _group = _Card.parent;
+                //This is AxAx where only the second A is a group (CardGroupMult) in a multiplication CardGroupAdd in a CardGroupMult we want the whole card 
+                if (_group.parent is CardGroupAdd &&
+                    _group.parent.parent is CardGroupMult &&
+                    (_group.parent as CardGroupAdd).m_LEqtGroupElt.Count == 1)
                 {
-                    _target = _target.parent.parent;
+                    _group = _group.parent.parent;
                 }
             }
-            return _target;
+            return _group;
         }
 
         /// <summary>
