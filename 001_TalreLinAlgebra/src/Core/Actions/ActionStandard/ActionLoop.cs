@@ -33,14 +33,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 		{
 			if (!base.OnGUI())
 			{
-				this.m_CurrentLoop++;
-				// Exact equality is tested, so an m_NbLoop of zero or less never ends the loop.
-				bool more = this.m_CurrentLoop != this.m_NbLoop;
-				if (more)
-				{
-					this.RestartPass();
-				}
-				return more;
+				return this.EndPass();
 			}
 			return true;
 		}
@@ -49,28 +42,29 @@ namespace TalreLin.Algebra.Core.Actions.ActionStandard
 		{
 			if (!base.DoAction())
 			{
-				this.m_CurrentLoop++;
-				bool more = this.m_CurrentLoop != this.m_NbLoop;
-				if (more)
-				{
-					this.RestartPass();
-				}
-				return more;
+				return this.EndPass();
 			}
 			return true;
 		}
 
 		/// <summary>
-		/// The base series dropped its children when the pass ended; they are put back before it
-		/// restarts.
+		/// Counts the pass that ended and, while loops remain, restarts the series: the base series
+		/// dropped its children when the pass ended, so they are put back first.
 		/// </summary>
-		private void RestartPass()
+		private bool EndPass()
 		{
-			foreach (ActionBase ab in this.m_LLoopAction)
+			this.m_CurrentLoop++;
+			// Exact equality is tested, so an m_NbLoop of zero or less never ends the loop.
+			bool more = this.m_CurrentLoop != this.m_NbLoop;
+			if (more)
 			{
-				base.AddAction(ab);
+				foreach (ActionBase ab in this.m_LLoopAction)
+				{
+					base.AddAction(ab);
+				}
+				base.StartAction();
 			}
-			base.StartAction();
+			return more;
 		}
 
 		public int m_CurrentLoop;
