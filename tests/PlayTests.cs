@@ -113,11 +113,7 @@ namespace TalreLin.Tests
 			Start();
 			PlayLevel(1, "01");
 			Assert.False(LevelFunc.IsWon());
-			GameHost.Click(992, 32);   // restart, which offers the solution button
-			GameHost.Wait(2);
-			GameHost.Click(832, 20);   // show the solution
-			GameHost.Wait(1);
-			GameHost.Click(512, 394);  // OK on the popup
+			AskForTheSolution();
 			GameHost.Wait(20);
 			bool won = LevelFunc.IsWon();
 			string line = LevelController.instance.GetEqtLine().Print();

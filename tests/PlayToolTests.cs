@@ -199,11 +199,7 @@ namespace TalreLin.Tests
 		{
 			StartWithChapter(Level("00", "Key N1", "N5"), Level("01", "Key N1", "N5"), Level("02", "Key N1", "N5"), Level("03", "Key N1", "N5"));
 			PlayLevel(0, "03", 2);
-			GameHost.Click(992, 32);   // restart, which offers the solution button
-			GameHost.Wait(2);
-			GameHost.Click(832, 20);   // show the solution
-			GameHost.Wait(1);
-			GameHost.Click(512, 394);  // OK on the popup
+			AskForTheSolution();
 			GameHost.Wait(3);
 			Assert.False(LevelController.instance.m_ReadMode);
 			Assert.Contains("[RestartBtnU]", Screen());

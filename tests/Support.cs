@@ -47,6 +47,16 @@ namespace TalreLin.Tests
 			Assert.Equal("00", LevelController.instance.levelPrototype.m_LevelId);
 		}
 
+		// In a level: restart, which offers the solution button, then show the solution and OK on its popup.
+		protected static void AskForTheSolution()
+		{
+			GameHost.Click(992, 32);
+			GameHost.Wait(2);
+			GameHost.Click(832, 20);
+			GameHost.Wait(1);
+			GameHost.Click(512, 394);
+		}
+
 		/// <summary>Loads a level of a chapter into MathPlay as the level menus do.</summary>
 		protected static void PlayLevel(int chapter, string level, float seconds = 3)
 		{
