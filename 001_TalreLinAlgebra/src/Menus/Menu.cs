@@ -206,12 +206,9 @@ namespace TalreLin.Algebra.Menus
 			}
 			else
 			{
-				backButton = ButtonManager.Instance.GetButton("Back") as DBButton;
-				if (backButton != null)
-				{
-					backButton.InputUp -= OnButtonBackButtonClicked;
-					backButton.InputUp += OnButtonBackButtonClicked;
-				}
+				backButton = ButtonManager.Instance.GetButton("Back");
+				backButton.InputUp -= OnButtonBackButtonClicked;
+				backButton.InputUp += OnButtonBackButtonClicked;
 			}
 		}
 
