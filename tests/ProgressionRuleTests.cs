@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using TalreLin.Algebra.App;
+using TalreLin.Algebra.Core.Levels;
 using TalreLin.Algebra.Core.Progression;
 using TalreLin.Algebra.Menus.Intro;
 using TalreLin.Host;
@@ -44,6 +45,21 @@ namespace TalreLin.Tests
 			Assert.Contains("scenes: ProfileContext, " + scene, Screen());
 			if (scene == "MathPlay")
 				Assert.Equal("0" + tapped, ProfileContext.Instance.LevelToLoad);
+			NoErrors();
+		}
+
+		// After a win, "next" on a level that needs stars opens the level menu, and the level does not start under the fade.
+		[Fact]
+		public void NextOnALevelThatNeedsStarsOpensTheLevelMenu()
+		{
+			StartWithChapter(Level("00", "Key N0", "N1", "Kill0"), Level("01", "Key N1", "N2", extra: ",\"NbrStarsRequired\":1"));
+			PlayLevel(0, "00", 2);
+			GameHost.Click(Card(true, 1).x, Card(true, 1).y);   // tap the 0: three stars
+			GameHost.Wait(6);
+			GameHost.Click(512, 578);   // next, on the win screen
+			Assert.Equal("00", LevelController.instance.levelPrototype.m_LevelId);
+			GameHost.Wait(3);
+			Assert.Contains("scenes: ProfileContext, ScMenuLevel", Screen());
 			NoErrors();
 		}
 	}

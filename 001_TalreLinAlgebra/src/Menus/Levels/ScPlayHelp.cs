@@ -1001,9 +1001,8 @@ namespace TalreLin.Algebra.Menus.Levels
                                     string lvlId = LevelBank.Instance.FindLevelId(newLevel);
                                     Progression.Level progression = this.progressionManager.Progression.GetOrCreateBundle().GetOrCreateChapter(chapterManager.currentChapterId).GetOrCreateLevel(lvlId);
                                     LevelPrototype nextPrototype = LevelBank.Instance.LoadLevelById(lvlId);
-                                    // If the next level is unlocked but needs stars, LoadScene is
-                                    // requested here, and the star check below may still start the
-                                    // level in the same frame.
+                                    // If the next level is unlocked but needs stars, the level
+                                    // menu loads and the star check below is skipped.
                                     if (progression.lockState != LockState.Locked && nextPrototype.m_NbrStarsRequired > 0)
                                     {
                                         LoadScene("ScMenuLevel", true);
@@ -1011,7 +1010,7 @@ namespace TalreLin.Algebra.Menus.Levels
                                     // The next level starts only when the chapter's stars exceed
                                     // its requirement, with strict less-than. With 3 stars and a
                                     // requirement of 3, the menu loads instead.
-                                    if (LevelBank.Instance.LoadLevelById(lvlId).m_NbrStarsRequired < LevelBank.GetCurrentChapterStars(progressionManager.Progression))
+                                    else if (LevelBank.Instance.LoadLevelById(lvlId).m_NbrStarsRequired < LevelBank.GetCurrentChapterStars(progressionManager.Progression))
                                     {
                                         StartNextLevel(newLevel);
                                     }
