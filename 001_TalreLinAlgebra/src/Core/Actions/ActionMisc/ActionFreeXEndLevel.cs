@@ -43,7 +43,7 @@ namespace TalreLin.Algebra.Core.Actions.ActionMisc
 				return false;
 			}
 
-			if(m_ActFade.DoAction() == false)
+			if(m_ActFade == null || m_ActFade.DoAction() == false)
 			{
 				m_DoAction = false;
 			}
