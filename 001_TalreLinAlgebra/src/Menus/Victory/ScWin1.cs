@@ -158,8 +158,8 @@ namespace TalreLin.Algebra.Menus.Victory
             m_StartTime = Time.time;
 
             AudioManager.PlayClip2D((AudioClip)Resources.Load("Sons/win_chapter_alt"));
-            // The next button was added to ButtonManager above and is cleared here, so OnGUI draws
-            // only buttons that are registered after this point.
+            // Clears the buttons already in the list; the next button, still queued by AddButton
+            // above, is not among them and stays.
             ButtonManager.Instance.ClearAllButtons();
             ButtonManager.Instance.ClearCache();
 
